@@ -1,0 +1,13 @@
+using common_gear_lib_api.src.DTO.Requests;
+
+namespace common_gear_lib_api.src.Services.Device;
+
+public interface IDeviceService
+{
+    /// <summary>
+    /// T lets each caller pick its own shape for the device list.
+    /// </summary>
+    Task<T?> GetDevicesAsync<T>();
+    Task<object> PutDeviceInfoAsync(DeviceInfo deviceInfo);
+    Task<object> PutDeviceStatusAsync(DeviceStatus deviceStatus);
+}

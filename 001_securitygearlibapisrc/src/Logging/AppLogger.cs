@@ -10,7 +10,7 @@ namespace security_gear_lib_api.src.Logging;
 public class AppLogger
 {
   private const string ClassName = "AppLogger";
-  public static void SendLog(string className, string logMessage, LogType typeLog, int deviceCode = 0)
+  public static void SendLog(string className, string logMessage, LogType typeLog = LogType.INFORMATION, int deviceCode = 0)
   {
     // Converts deviceCode to string and left-pads it with zeros to 4 digits
     string deviceIdInfo = deviceCode > 0 ? $"[{deviceCode.ToString().PadLeft(4, '0')}] - " : string.Empty;

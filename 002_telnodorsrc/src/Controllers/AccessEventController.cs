@@ -56,7 +56,7 @@ namespace telnodor.src.Controllers
                     }
                     catch(Exception ex) {
                         // Message: Exceção ao carregar as configurações do serviço.
-                        AppLogger.SendLog(ClassName, $"Exceção ao carregar as configurações do serviço. {ex}", LogType.Error);
+                        AppLogger.SendLog(ClassName, $"Exceção ao carregar as configurações do serviço. {ex}", LogType.ERROR);
                         // A configuration failure ends the pass with nothing sent and no event
                         // touched, so all events stay in their current status for the next pass.
                         return listRegisters;
@@ -89,7 +89,7 @@ namespace telnodor.src.Controllers
                                 {
                                     // Message: O evento de acesso veicular 1525 não será enviado para a API pois a placa é inválida (unknown)
                                     // Marca o evento como ApiError para sair da rotina de eventos de acesso pendentes
-                                    AppLogger.SendLog(ClassName, $"O evento de acesso veicular {pendingRegister.Id} não será enviado para a API pois a placa é inválida ({pendingRegister.LicensePlate})", LogType.Warning);
+                                    AppLogger.SendLog(ClassName, $"O evento de acesso veicular {pendingRegister.Id} não será enviado para a API pois a placa é inválida ({pendingRegister.LicensePlate})", LogType.WARNING);
                                     // Still saved by the UpdateAsync after both branches.
                                     pendingRegister.SynchronizationStatus = EventSynchronizationStatus.ApiError;
                                     pendingRegister.ErrorDescription = "Placa inválida (unknown)";
@@ -121,7 +121,7 @@ namespace telnodor.src.Controllers
                                     }   
                                     catch(Exception ex) {
                                         // Message: Foi lançada uma exceção ao sincronizar o acesso veicular 1525. {ex.ToString()}
-                                        AppLogger.SendLog(ClassName, $"Foi lançada uma exceção ao sincronizar o acesso veicular {pendingRegister.Id}. {ex}", LogType.Error, pendingRegister.DeviceId);
+                                        AppLogger.SendLog(ClassName, $"Foi lançada uma exceção ao sincronizar o acesso veicular {pendingRegister.Id}. {ex}", LogType.ERROR, pendingRegister.DeviceId);
                                     }
 
                                     // Only a non-null response flagged Success marks the event
@@ -129,15 +129,15 @@ namespace telnodor.src.Controllers
                                     if(serviceCallback != null && serviceCallback.Success)
                                     {
                                         // Message: Sucesso na sincronização do registro {0}
-                                        AppLogger.SendLog(ClassName, $"Sucesso na sincronização do registro {pendingRegister.Id}", LogType.Success, pendingRegister.DeviceId);
+                                        AppLogger.SendLog(ClassName, $"Sucesso na sincronização do registro {pendingRegister.Id}", LogType.INFORMATION, pendingRegister.DeviceId);
 
                                         if(serviceCallback != null && serviceCallback.Data != null)
                                             listRegisters.AddRange(serviceCallback.Data);
                                         else
-                                            AppLogger.SendLog(ClassName, $"A resposta da API é nula, inválida ou não há registros no retorno.", LogType.Warning);
+                                            AppLogger.SendLog(ClassName, $"A resposta da API é nula, inválida ou não há registros no retorno.", LogType.WARNING);
                                         
                                         // Marca o evento de registro de ponto como sincronizado no banco de dados local
-                                        pendingRegister.SynchronizationStatus = EventSynchronizationStatus.Synchronized;
+                                        pendingRegister.SynchronizationStatus = EventSynchronizationStatus.Processed;
                                         pendingRegister.SynchronizationDateTime = DateTime.Now;
                                     }
                                     else 
@@ -158,16 +158,16 @@ namespace telnodor.src.Controllers
                                         // Message: A API rejeitou a inclusão do registro de evento 1525, do veículo ABC1D45. Status: 400 - Motivo
                                         AppLogger.SendLog(ClassName, $"A API rejeitou a inclusão do registro de evento {pendingRegister.Id} {(!string.IsNullOrEmpty(pendingRegister.LicensePlate) ? ", do veículo " + pendingRegister.LicensePlate + "." : ".")} " + 
                                             $"Status: {serviceCallback?.Status} - {serviceCallback?.Message} | {serviceCallback?.ErrorPath}. " +
-                                        $"{System.Environment.NewLine}Detalhes: {errors}", LogType.Alert);
+                                        $"{System.Environment.NewLine}Detalhes: {errors}", LogType.WARNING);
 
                                         // Caso o retorno da API seja constraint violation - Já existe o registro com esse NSR, deve marcar o evento como cancelado
                                         // para sair da lista de eventos Pending e Error
                                         if(serviceCallback?.Status == 208) 
                                         {
                                             // Message: Registro existente na API! Será cancelado no banco de dados local!
-                                            AppLogger.SendLog(ClassName, "Registro existente na API! Será cancelado no banco de dados local!", LogType.Alert);
+                                            AppLogger.SendLog(ClassName, "Registro existente na API! Será cancelado no banco de dados local!", LogType.WARNING);
                                             // Marca o evento de registro de acesso como cancelado no banco de dados local
-                                            pendingRegister.SynchronizationStatus = EventSynchronizationStatus.Canceled;
+                                            pendingRegister.SynchronizationStatus = EventSynchronizationStatus.AlreadySynchronized;
                                             // Canceled records a synchronization time like success
                                             // does; the other failure statuses leave it unchanged.
                                             pendingRegister.SynchronizationDateTime = DateTime.Now;
@@ -190,7 +190,7 @@ namespace telnodor.src.Controllers
                                         else
                                         {
                                             // Marca o evento de registro de acesso como Inconsistência para tentar novamente na próxima rotina
-                                            pendingRegister.SynchronizationStatus = EventSynchronizationStatus.Inconsistency;
+                                            pendingRegister.SynchronizationStatus = EventSynchronizationStatus.InvalidData;
                                         }
 
                                         // Stored for every failure status, including Inconsistency
@@ -230,7 +230,7 @@ namespace telnodor.src.Controllers
                                 catch(Exception ex)
                                 {
                                     // Message: Foi lançada uma exceção ao sincronizar o evento 1525. {ex.ToString()}
-                                    AppLogger.SendLog(ClassName, $"Foi lançada uma exceção ao sincronizar o evento {pendingRegister.Id}. {ex}", LogType.Error, pendingRegister.DeviceId);
+                                    AppLogger.SendLog(ClassName, $"Foi lançada uma exceção ao sincronizar o evento {pendingRegister.Id}. {ex}", LogType.ERROR, pendingRegister.DeviceId);
                                 }
 
                                 // Same outcome rules as the vehicle path: 208 cancels, 422 and a
@@ -238,15 +238,15 @@ namespace telnodor.src.Controllers
                                 if(serviceCallback != null && serviceCallback.Success)
                                 {
                                     // Message: Sucesso na sincronização do registro {0}
-                                    AppLogger.SendLog(ClassName, $"Sucesso na sincronização do registro {pendingRegister.Id}", LogType.Success, pendingRegister.DeviceId);
+                                    AppLogger.SendLog(ClassName, $"Sucesso na sincronização do registro {pendingRegister.Id}", LogType.INFORMATION, pendingRegister.DeviceId);
 
                                     if(serviceCallback != null && serviceCallback.Data != null)
                                         listRegisters.AddRange(serviceCallback.Data);
                                     else
-                                        AppLogger.SendLog(ClassName, $"A resposta da API é nula, inválida ou não há registros no retorno.", LogType.Warning);
+                                        AppLogger.SendLog(ClassName, $"A resposta da API é nula, inválida ou não há registros no retorno.", LogType.WARNING);
                                     
                                     // Marca o evento de registro de ponto como sincronizado no banco de dados local
-                                    pendingRegister.SynchronizationStatus = EventSynchronizationStatus.Synchronized;
+                                    pendingRegister.SynchronizationStatus = EventSynchronizationStatus.Processed;
                                     pendingRegister.SynchronizationDateTime = DateTime.Now;
                                 }
                                 else 
@@ -263,16 +263,16 @@ namespace telnodor.src.Controllers
                                     // Message: A API rejeitou a inclusão do registro de evento 1525 {(personEventEntity.PersonId > 0 ? $", da pessoa {personEventEntity.PersonId}." : ".")} Status: 400 - Motivo
                                     AppLogger.SendLog(ClassName, $"A API rejeitou a inclusão do registro de evento {pendingRegister.Id} {(pendingRegister.PersonId.GetValueOrDefault() > 0 ? $", da pessoa {pendingRegister.PersonId}." : ".")} " + 
                                         $"Status: {serviceCallback?.Status} - {serviceCallback?.Message} | {serviceCallback?.ErrorPath}. " +
-                                        $"{System.Environment.NewLine}Detalhes: {errors}", LogType.Alert);
+                                        $"{System.Environment.NewLine}Detalhes: {errors}", LogType.WARNING);
 
                                     // Caso o retorno da API seja constraint violation - Já existe o registro com esse NSR, deve marcar o evento como cancelado
                                     // para sair da lista de eventos Pending e Error
                                     if(serviceCallback?.Status == 208) 
                                     {
                                         // Message: Registro existente na API! Será cancelado no banco de dados local!
-                                        AppLogger.SendLog(ClassName, "Registro existente na API! Será cancelado no banco de dados local!", LogType.Alert);
+                                        AppLogger.SendLog(ClassName, "Registro existente na API! Será cancelado no banco de dados local!", LogType.WARNING);
                                         // Marca o evento de registro de acesso como cancelado no banco de dados local
-                                        pendingRegister.SynchronizationStatus = EventSynchronizationStatus.Canceled;
+                                        pendingRegister.SynchronizationStatus = EventSynchronizationStatus.AlreadySynchronized;
                                         pendingRegister.SynchronizationDateTime = DateTime.Now;
                                         errors = "Registro já sincronizado!";
                                     }
@@ -290,7 +290,7 @@ namespace telnodor.src.Controllers
                                     else
                                     {
                                         // Marca o evento de registro de acesso como Inconsistência para tentar novamente na próxima rotina
-                                        pendingRegister.SynchronizationStatus = EventSynchronizationStatus.Inconsistency;
+                                        pendingRegister.SynchronizationStatus = EventSynchronizationStatus.InvalidData;
                                     }
 
                                     pendingRegister.ErrorDescription = errors;
@@ -310,19 +310,19 @@ namespace telnodor.src.Controllers
                             string message = $"Ocorreu uma exceção ao enviar o registro de acesso à API! {ex.ToString()}";
                             // Catches per event so one bad record does not stop the rest of the
                             // list.
-                            AppLogger.SendLog(ClassName, message, LogType.Error);
+                            AppLogger.SendLog(ClassName, message, LogType.ERROR);
                         }
                     }
                 } else {
                     // Logged as Success because an empty queue is the normal idle state.
-                    AppLogger.SendLog(ClassName, "Não há registros de autenticação pendentes de processamento!", LogType.Success);
+                    AppLogger.SendLog(ClassName, "Não há registros de autenticação pendentes de processamento!", LogType.INFORMATION);
                 }
             } 
             catch (Exception ex) 
             {
                 // Message: Ocorreu uma exceção ao buscar os registros de eventos do banco de dados local! {ex}
                 string message = $"Ocorreu uma exceção ao buscar os registros de eventos do banco de dados local! {ex.ToString()}";
-                AppLogger.SendLog(ClassName, message, LogType.Error);
+                AppLogger.SendLog(ClassName, message, LogType.ERROR);
             }
 
             // Holds only the Data items from successful responses; its count is what the caller
@@ -350,13 +350,13 @@ namespace telnodor.src.Controllers
                         // Never null, because PostAccessEvent always returns a list, so the else
                         // branch does not run.
                         if(registers != null)
-                            AppLogger.SendLog(ClassName, registers.Count() > 0 ? $"{registers.Count()} registros de eventos 'Pending' foram sincronizados na API!" : $"Não há registros 'Pending' para sincronizar!", LogType.Success);
+                            AppLogger.SendLog(ClassName, registers.Count() > 0 ? $"{registers.Count()} registros de eventos 'Pending' foram sincronizados na API!" : $"Não há registros 'Pending' para sincronizar!", LogType.INFORMATION);
                         else
-                            AppLogger.SendLog(ClassName, "A resposta da API para a sincronização de registros 'Pending' está nula ou inválida!", LogType.Alert);
+                            AppLogger.SendLog(ClassName, "A resposta da API para a sincronização de registros 'Pending' está nula ou inválida!", LogType.WARNING);
                     }
                     catch(Exception ex)
                     {
-                        AppLogger.SendLog(ClassName, $"Exceção na rotina de processamento de registros 'Pending' na API! {ex}", LogType.Error);
+                        AppLogger.SendLog(ClassName, $"Exceção na rotina de processamento de registros 'Pending' na API! {ex}", LogType.ERROR);
                     }
                     finally
                     {
@@ -370,16 +370,16 @@ namespace telnodor.src.Controllers
                 {
                     try
                     {
-                        List<object>? registers = await PostAccessEvent(EventSynchronizationStatus.Inconsistency);
+                        List<object>? registers = await PostAccessEvent(EventSynchronizationStatus.InvalidData);
 
                         if(registers != null)
-                            AppLogger.SendLog(ClassName, registers.Count() > 0 ? $"{registers.Count()} registros de eventos 'ApiError' foram sincronizados na API!" : $"Não há registros 'ApiError' para sincronizar!", LogType.Success);
+                            AppLogger.SendLog(ClassName, registers.Count() > 0 ? $"{registers.Count()} registros de eventos 'ApiError' foram sincronizados na API!" : $"Não há registros 'ApiError' para sincronizar!", LogType.INFORMATION);
                         else
-                            AppLogger.SendLog(ClassName, "A resposta da API para a sincronização de registros 'ApiError' está nula ou inválida!", LogType.Alert);
+                            AppLogger.SendLog(ClassName, "A resposta da API para a sincronização de registros 'ApiError' está nula ou inválida!", LogType.WARNING);
                     }
                     catch(Exception ex)
                     {
-                        AppLogger.SendLog(ClassName, $"Exceção na rotina de processamento de registros 'ApiError' e 'PersonApiNotFound' na API! {ex}", LogType.Error);
+                        AppLogger.SendLog(ClassName, $"Exceção na rotina de processamento de registros 'ApiError' e 'PersonApiNotFound' na API! {ex}", LogType.ERROR);
                     }
                     finally
                     {

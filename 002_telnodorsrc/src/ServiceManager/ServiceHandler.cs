@@ -12,13 +12,11 @@ public class ServiceHandler : IHostedService
     {
         try
         {
-            // The logging task is discarded, not awaited, so startup never waits on it and
-            // failures inside that task are not caught here.
-            _ = AppLogger.SendLog(ClassName, "Aplicação inicializada!", LogType.system);
+            AppLogger.SendLog(ClassName, "Aplicação inicializada!", LogType.INFORMATION);
         }
         catch (Exception handleEx)
         {
-            _ = AppLogger.SendLog(ClassName, $"Exceção na inicialização da aplicação. {handleEx}", LogType.error);
+            AppLogger.SendLog(ClassName, $"Exceção na inicialização da aplicação. {handleEx}", LogType.ERROR);
             // Rethrowing makes the host stop startup instead of running without the hosted
             // service.
             throw;
@@ -31,13 +29,11 @@ public class ServiceHandler : IHostedService
     {
         try
         {
-            // Like startup, the stop log is fire-and-forget and may not finish before the process
-            // exits.
-            _ = AppLogger.SendLog(ClassName, "Aplicação finalizada!", LogType.system);
+            AppLogger.SendLog(ClassName, "Aplicação finalizada!", LogType.INFORMATION);
         }
         catch (Exception handleEx)
         {
-            _ = AppLogger.SendLog(ClassName, $"Exceção na finalização da aplicação. {handleEx}", LogType.error);
+            AppLogger.SendLog(ClassName, $"Exceção na finalização da aplicação. {handleEx}", LogType.ERROR);
             throw;
         }
 

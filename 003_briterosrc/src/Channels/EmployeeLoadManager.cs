@@ -62,7 +62,7 @@ public class EmployeeLoadManager
         {
             try
             {
-                if(device.ConnectionStatus != ConnectionDeviceStatus.Connected)
+                if(device.ConnectionStatus != ConnectionDeviceStatus.Online)
                 {
                     await Task.Delay(TimeSpan.FromSeconds(30), cancellationToken);
                     continue;
@@ -119,7 +119,7 @@ public class EmployeeLoadManager
             }
             catch (Exception ex)
             {
-                AppLogger.SendLog(ClassName, $"Exceção na rotina de obtenção de cargas de colaboradores da API! {ex}", LogType.Error);
+                AppLogger.SendLog(ClassName, $"Exceção na rotina de obtenção de cargas de colaboradores da API! {ex}", LogType.ERROR);
             }
         }
     }
@@ -151,7 +151,7 @@ public class EmployeeLoadManager
             // Descriptions over 500 characters are cut to 497 plus "...", which is exactly 500.
             if (employee.ReturnDescription?.Length > 500)
             {
-                AppLogger.SendLog(ClassName, "Substring da mensagem de retorno: " + employee.ReturnDescription, LogType.Warning);
+                AppLogger.SendLog(ClassName, "Substring da mensagem de retorno: " + employee.ReturnDescription, LogType.WARNING);
                 employee.ReturnDescription = employee.ReturnDescription.Substring(0, 497) + "...";
             }
 
@@ -162,7 +162,7 @@ public class EmployeeLoadManager
         }
         catch (Exception ex)
         {
-            AppLogger.SendLog(ClassName, $"Exceção ao atualizar a carga de dados do colaborador para status \"Processado Ok\", sequência: {employee?.Sequence}. {ex}", LogType.Error, deviceId);
+            AppLogger.SendLog(ClassName, $"Exceção ao atualizar a carga de dados do colaborador para status \"Processado Ok\", sequência: {employee?.Sequence}. {ex}", LogType.ERROR, deviceId);
         }
     }
     
@@ -176,7 +176,7 @@ public class EmployeeLoadManager
         
             if (employee.ReturnDescription?.Length > 500)
             {
-                AppLogger.SendLog(ClassName, "Substring da mensagem de retorno: " + employee.ReturnDescription, LogType.Warning);
+                AppLogger.SendLog(ClassName, "Substring da mensagem de retorno: " + employee.ReturnDescription, LogType.WARNING);
                 employee.ReturnDescription = employee.ReturnDescription.Substring(0, 497) + "...";
             }
 
@@ -187,7 +187,7 @@ public class EmployeeLoadManager
         }
         catch (Exception ex)
         {
-            AppLogger.SendLog(ClassName, $"Exceção ao atualizar a carga de dados do colaborador para status \"Cancelado\", sequência: {employee?.Sequence}. {ex}", LogType.Error, deviceId);
+            AppLogger.SendLog(ClassName, $"Exceção ao atualizar a carga de dados do colaborador para status \"Cancelado\", sequência: {employee?.Sequence}. {ex}", LogType.ERROR, deviceId);
         }
     }
     

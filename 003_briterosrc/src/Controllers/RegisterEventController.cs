@@ -43,13 +43,13 @@ public class RegisterEventController(
                             List<object>? result = await PostAccessEvent(EventSynchronizationStatus.Pending);
                             if (result != null)
                                 AppLogger.SendLog(ClassName, result.Count > 0 ? $"{result.Count} registros de eventos 'Pending' foram sincronizados na API!" : "Não há registros 'Pending' para sincronizar!");
-                            else AppLogger.SendLog(ClassName, "A resposta da API para a sincronização de registros 'Pending' está nula ou inválida!", LogType.Error);
+                            else AppLogger.SendLog(ClassName, "A resposta da API para a sincronização de registros 'Pending' está nula ou inválida!", LogType.ERROR);
                         }
                         catch (Exception ex)
                         {
                             AppLogger.SendLog(ClassName,
                                 $"Exceção na rotina de processamento de registros 'Pending' na API! {ex}",
-                                LogType.Exception);
+                                LogType.ERROR);
                         }
                     }
                     finally
@@ -72,13 +72,13 @@ public class RegisterEventController(
                             List<object>? result = await PostAccessEvent(EventSynchronizationStatus.ApiError);
                             if (result != null)
                                 AppLogger.SendLog(ClassName, result.Count > 0 ? $"{result.Count} registros de eventos 'ApiError' foram sincronizados na API!" : "Não há registros 'ApiError' para sincronizar!");
-                            else AppLogger.SendLog(ClassName, "A resposta da API para a sincronização de registros 'ApiError' está nula ou inválida!", LogType.Error);
+                            else AppLogger.SendLog(ClassName, "A resposta da API para a sincronização de registros 'ApiError' está nula ou inválida!", LogType.ERROR);
                         }
                         catch (Exception ex)
                         {
                             AppLogger.SendLog(ClassName,
                                 $"Exceção na rotina de processamento de registros 'ApiError' e 'PersonApiNotFound' na API! {ex}",
-                                LogType.Exception);
+                                LogType.ERROR);
                         }
                     }
                     finally
@@ -199,18 +199,18 @@ public class RegisterEventController(
                                 }
                                 catch (Exception ex)
                                 {
-                                    AppLogger.SendLog(ClassName, $"Foi lançada uma exceção ao sincronizar o registro de ponto {registrationEvent.Id}. {ex}", LogType.Exception, registrationEvent.DeviceId);
+                                    AppLogger.SendLog(ClassName, $"Foi lançada uma exceção ao sincronizar o registro de ponto {registrationEvent.Id}. {ex}", LogType.ERROR, registrationEvent.DeviceId);
                                 }
 
                                 if (response != null && response.Success)
                                 {
-                                    AppLogger.SendLog(ClassName, $"Sucesso na sincronização do registro {registrationEvent.Id}", LogType.Success, registrationEvent.DeviceId);
+                                    AppLogger.SendLog(ClassName, $"Sucesso na sincronização do registro {registrationEvent.Id}", LogType.INFORMATION, registrationEvent.DeviceId);
                                     if (response.Data != null)
                                         logs.AddRange(response.Data);
                                     else
-                                        AppLogger.SendLog(ClassName, "A resposta da API é nula, inválida ou não há registros no retorno.", LogType.Warn);
+                                        AppLogger.SendLog(ClassName, "A resposta da API é nula, inválida ou não há registros no retorno.", LogType.WARNING);
 
-                                    registrationEvent.SynchronizationStatus = EventSynchronizationStatus.Synchronized;
+                                    registrationEvent.SynchronizationStatus = EventSynchronizationStatus.Processed;
                                     // Uses local time, not UTC.
                                     registrationEvent.SynchronizationDateTime = DateTime.Now;
                                 }
@@ -235,16 +235,16 @@ public class RegisterEventController(
                                         $"A API rejeitou a inclusão do registro de evento {registrationEvent.Id} {(registrationEvent.PersonId > 0 ? $", da pessoa {registrationEvent.PersonId}." : ".")} " +
                                         $"Status: {response?.Status} - {response?.Message} | {response?.ErrorPath}. " +
                                         $"{Environment.NewLine}Detalhes: {errors}",
-                                        LogType.Error);
+                                        LogType.ERROR);
 
                                     // Status 208 = Já existe um registro com esse uuid.
                                     if (response?.Status == 208)
                                     {
                                         // Como os eventos são enviados na comunicação em lote a cada 10 segundos, existe a possibilidade dele apresentar esse erro caso no envio anterior não tenha retornado os logs na resposta e o registro tenha sido adicionado
-                                        AppLogger.SendLog(ClassName, "Registro existente na API! Será cancelado no banco de dados local!", LogType.Error);
+                                        AppLogger.SendLog(ClassName, "Registro existente na API! Será cancelado no banco de dados local!", LogType.ERROR);
                                         // Canceled is not one of the statuses either loop queries,
                                         // so this event is not sent again.
-                                        registrationEvent.SynchronizationStatus = EventSynchronizationStatus.Canceled;
+                                        registrationEvent.SynchronizationStatus = EventSynchronizationStatus.AlreadySynchronized;
                                         registrationEvent.SynchronizationDateTime = DateTime.Now;
                                         errors = "Registro já sincronizado!";
                                     }
@@ -253,13 +253,13 @@ public class RegisterEventController(
                                         // RuleBreak is not queried by either loop either. Rule
                                         // violations stay parked instead of being resent
                                         // unchanged.
-                                        registrationEvent.SynchronizationStatus = EventSynchronizationStatus.RuleBreak;
+                                        registrationEvent.SynchronizationStatus = EventSynchronizationStatus.InvalidData;
                                     }
                                     else if (!string.IsNullOrEmpty(response?.Message) && response.Status == 400)
                                     {
                                         // A 400 is a rule break only when the API gave a message.
                                         // A bare 400 falls through to ApiError and is retried.
-                                        registrationEvent.SynchronizationStatus = EventSynchronizationStatus.RuleBreak;
+                                        registrationEvent.SynchronizationStatus = EventSynchronizationStatus.InvalidData;
                                     }
                                     else
                                     {
@@ -283,7 +283,7 @@ public class RegisterEventController(
                             // An exception for one event is logged and the loop continues with the
                             // next one. That event's status is left unchanged.
                             string error = $"Ocorreu uma exceção ao enviar o registro de acesso à API! {ex}";
-                            AppLogger.SendLog(ClassName, error, LogType.Exception);
+                            AppLogger.SendLog(ClassName, error, LogType.ERROR);
                         }
                     }
                 }
@@ -296,7 +296,7 @@ public class RegisterEventController(
             // A failure while reading the pending events ends this pass. The events are read again
             // on the next cycle.
             string error = $"Ocorreu uma exceção ao buscar os registros de eventos do banco de dados local! {ex}";
-            AppLogger.SendLog(ClassName, error, LogType.Exception);
+            AppLogger.SendLog(ClassName, error, LogType.ERROR);
         }
 
         return logs;

@@ -109,7 +109,7 @@ namespace tormedex.src.Controllers
                     // not left with duplicate codes.
                     if (responseJson != null && responseJson.Status == (int)RequestStatus.OK && responseJson.SubStatusMessage.Equals("ok", StringComparison.OrdinalIgnoreCase))
                     {
-                        AppLogger.SendLog(ClassName, $"Cartões [{string.Join(", ", cardsRemove)}] excluídos com sucesso do dispositivo!", security_gear_lib_api.src.Enumerators.LogType.INFO, device.Id);
+                        AppLogger.SendLog(ClassName, $"Cartões [{string.Join(", ", cardsRemove)}] excluídos com sucesso do dispositivo!", security_gear_lib_api.src.Enumerators.LogType.INFORMATION, device.Id);
                         status = responseJson;
                     }
                     else
@@ -155,7 +155,7 @@ namespace tormedex.src.Controllers
                             }
                             else
                             {
-                                AppLogger.SendLog(ClassName, $"Cartão {cardCode} adicionado com sucesso para a pessoa {personId}", security_gear_lib_api.src.Enumerators.LogType.INFO, device.Id);
+                                AppLogger.SendLog(ClassName, $"Cartão {cardCode} adicionado com sucesso para a pessoa {personId}", security_gear_lib_api.src.Enumerators.LogType.INFORMATION, device.Id);
                             }
                         }
                         else

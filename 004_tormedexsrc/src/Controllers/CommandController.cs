@@ -39,7 +39,7 @@ public class CommandController(ICommandService commandService, IEmployeeService 
             
             // Staff loads are fed only when the people module is configured; otherwise only
             // commands run.
-            if (AppConfig.Instance.SystemModule == SystemModule.Employee)
+            if (AppConfig.Instance.SystemModule == SystemModule.PontoSoft)
             {
                 Task.Run(() => EmployeeChargeHook(devices), CancellationTokenSource.Token);
             }
@@ -47,7 +47,7 @@ public class CommandController(ICommandService commandService, IEmployeeService 
         catch (Exception exception)
         {
             AppLogger.SendLog(ClassName,
-                $"Exceção na rotina de inicialização dos gerenciadores de comandos e cargas! {exception}", LogType.Exception, 0);
+                $"Exceção na rotina de inicialização dos gerenciadores de comandos e cargas! {exception}", LogType.ERROR, 0);
         }
     }
 
@@ -72,7 +72,7 @@ public class CommandController(ICommandService commandService, IEmployeeService 
             
             if (commands == null)
             {
-                AppLogger.SendLog(ClassName, "Dados do comando são inválidos!",LogType.Warning, deviceId);
+                AppLogger.SendLog(ClassName, "Dados do comando são inválidos!",LogType.WARNING, deviceId);
                 return;
             }
 
@@ -119,7 +119,7 @@ public class CommandController(ICommandService commandService, IEmployeeService 
                         continue;
                     }
                     
-                    AppLogger.SendLog(ClassName, $"O dispositivo está Offline! Comando {command.Id} ignorado nesse ciclo", LogType.Error, device.Id);
+                    AppLogger.SendLog(ClassName, $"O dispositivo está Offline! Comando {command.Id} ignorado nesse ciclo", LogType.ERROR, device.Id);
                     
                     // Offline devices are not failed: the command is released so it can be retried
                     // in a later cycle, and no status is persisted for it here.
@@ -127,7 +127,7 @@ public class CommandController(ICommandService commandService, IEmployeeService 
                 }
                 catch (Exception e)
                 {
-                    AppLogger.SendLog(ClassName, $"Erro ao processar comando {command.Id} do dispositivo {deviceId}: {e.Message}", LogType.Critical, 0);
+                    AppLogger.SendLog(ClassName, $"Erro ao processar comando {command.Id} do dispositivo {deviceId}: {e.Message}", LogType.FATAL, 0);
 
                     // Appends rather than overwrites, so any text already set from a processor
                     // result is kept ahead of the exception message.
@@ -151,7 +151,7 @@ public class CommandController(ICommandService commandService, IEmployeeService 
         {
             if (employees == null)
             {
-                AppLogger.SendLog(ClassName, "Dados da carga de colaborador são inválidos!",LogType.Warning, deviceId);
+                AppLogger.SendLog(ClassName, "Dados da carga de colaborador são inválidos!",LogType.WARNING, deviceId);
                 return;
             }
 
@@ -186,7 +186,7 @@ public class CommandController(ICommandService commandService, IEmployeeService 
                         continue;
                     }
                     
-                    AppLogger.SendLog(ClassName, $"O dispositivo está Offline! Carga {employee.Sequence} ignorada nesse ciclo", LogType.Error, device.Id);
+                    AppLogger.SendLog(ClassName, $"O dispositivo está Offline! Carga {employee.Sequence} ignorada nesse ciclo", LogType.ERROR, device.Id);
 
                     // An offline device leaves the load unconfirmed and released for a later
                     // cycle.
@@ -194,7 +194,7 @@ public class CommandController(ICommandService commandService, IEmployeeService 
                 }
                 catch (Exception e)
                 {
-                    AppLogger.SendLog(ClassName, $"Erro ao processar comando {employee.Sequence} do dispositivo {deviceId}: {e.Message}", LogType.Critical, 0);
+                    AppLogger.SendLog(ClassName, $"Erro ao processar comando {employee.Sequence} do dispositivo {deviceId}: {e.Message}", LogType.FATAL, 0);
 
                     employee.ReturnDescription += "Exceção ao processar a carga do colaborador - " + e.Message;
 

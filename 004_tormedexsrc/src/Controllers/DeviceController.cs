@@ -103,33 +103,33 @@ public class DeviceController
                                 if (string.IsNullOrWhiteSpace(device.IPAddress) || string.IsNullOrWhiteSpace(device.Login) || string.IsNullOrWhiteSpace(device.Password))
                                 {
                                     var text = $"O dispositivo {device.Id} será removido da lista de gerenciamento pois algum dado cadastral [IP: {device.IPAddress}|Login:{device.Login}|Senha:{(string.IsNullOrWhiteSpace(device.Password) ? "" : "***")}] está nulo ou incorreto!";
-                                    AppLogger.SendLog(ClassName, text, LogType.Critical, device.Id);
+                                    AppLogger.SendLog(ClassName, text, LogType.FATAL, device.Id);
                                     listDevice.Remove(device);
                                     continue;
                                 }
 
                                 // Autenticação, obter informações e configurar o dispositivo (Também faz a verificação contínua se está conectado)
-                                if (device.ConnectionStatus != ConnectionDeviceStatus.ConnectedWithEvent)
+                                if (device.ConnectionStatus != ConnectionDeviceStatus.Online)
                                 {
                                     var autenticacaoOk = await Authentication(device);
                                     if (autenticacaoOk)
                                     {
                                         // 🔹 Agora o dispositivo está conectado ao servidor
-                                        device.ConnectionStatus = ConnectionDeviceStatus.ConnectedWithEvent;
+                                        device.ConnectionStatus = ConnectionDeviceStatus.Online;
                                         
                                         //🔹 Obtém informações do dispositivo hikvision fisico
                                         await GetDeviceDetails(device);
 
                                         //🔹 Envia o status do equipamento para o log no servidor
-                                        AppLogger.SendLog(ClassName, $"Status do dispositivo - {device.ConnectionStatus}", LogType.Report, device.Id);
+                                        AppLogger.SendLog(ClassName, $"Status do dispositivo - {device.ConnectionStatus}", LogType.INFORMATION, device.Id);
                                         
                                         //🔹 Configura o equipamento
-                                        ConnectionDeviceStatus deviceStatus = ConnectionDeviceStatus.Disconnected;
+                                        ConnectionDeviceStatus deviceStatus = ConnectionDeviceStatus.Offline;
 
                                         // Vehicular devices skip remote check, capabilities and
                                         // attendance. Only the event server and alert stream are
                                         // configured for them.
-                                        if (device.DeviceOperationMode != DeviceOperationType.Vehicular) // Veicular não envia eventos dos sensores (IO)
+                                        if (device.DeviceOperationMode != DeviceOperationType.LprVehicle) // Veicular não envia eventos dos sensores (IO)
                                         {
                                             // Configura o dispositivo para o remote_check (RC)
                                             await ConfigureAccessControl(device);
@@ -138,14 +138,14 @@ public class DeviceController
                                             await GetDeviceCapabilities(device);
                                             
                                             // Configurar os modos Attendance
-                                            if (AppConfig.SystemModule == SystemModule.SydaRo)
+                                            if (AppConfig.SystemModule == SystemModule.PontoSoft)
                                             {
                                                 await ConfigureDeviceAttendance(device);
                                             }
                                         }
                                         else
                                         {
-                                            AppLogger.SendLog(ClassName, $"O atributo hikModoOperacao é inválido ou equipamento é Veicular => ({device.OperationMode} - {device.DeviceOperationMode}). Não vai configurar \"RemoteCheck\"!", LogType.Info, device.Id);
+                                            AppLogger.SendLog(ClassName, $"O atributo hikModoOperacao é inválido ou equipamento é Veicular => ({device.OperationMode} - {device.DeviceOperationMode}). Não vai configurar \"RemoteCheck\"!", LogType.INFORMATION, device.Id);
                                         }
                                         
                                         // Configurar o Event Server nos equipamentos
@@ -153,9 +153,9 @@ public class DeviceController
                                         {
                                             lastOnlineTime = DateTime.Now;
                                             deviceStatus = await AlertStream(device);
-                                            if (deviceStatus != ConnectionDeviceStatus.ConnectedWithEvent)
+                                            if (deviceStatus != ConnectionDeviceStatus.Online)
                                             {
-                                                AppLogger.SendLog(ClassName, $"Status do dispositivo: {deviceStatus}", LogType.Report, device.Id);
+                                                AppLogger.SendLog(ClassName, $"Status do dispositivo: {deviceStatus}", LogType.INFORMATION, device.Id);
                                             }
                                         }
 
@@ -164,7 +164,7 @@ public class DeviceController
                                 }
 
                                 // Se estiver online atualiza o status do equipamento na API
-                                if(device.ConnectionStatus == ConnectionDeviceStatus.ConnectedWithEvent)
+                                if(device.ConnectionStatus == ConnectionDeviceStatus.Online)
                                 {
                                     // With the loop delay of 40 seconds, this check allows at most
                                     // one status PUT per pass per device.
@@ -175,7 +175,7 @@ public class DeviceController
                                             DeviceId =  device.Id,
                                             Status = true
                                         };
-                                        AppLogger.SendLog(ClassName, $"Rotina de atualização do status do equipamento ({device.ConnectionStatus})", LogType.Report, device.Id);
+                                        AppLogger.SendLog(ClassName, $"Rotina de atualização do status do equipamento ({device.ConnectionStatus})", LogType.INFORMATION, device.Id);
                                         
                                         await _deviceService.PutDeviceStatusAsync(deviceStatus);
                                     }
@@ -183,7 +183,7 @@ public class DeviceController
                             }
                             catch (Exception ex)
                             {
-                                AppLogger.SendLog(ClassName, $"An exception an occurred in DeviceOperation routine! Exception: {ex}", LogType.Error, device.Id);
+                                AppLogger.SendLog(ClassName, $"An exception an occurred in DeviceOperation routine! Exception: {ex}", LogType.ERROR, device.Id);
                             }
                         }
                     }
@@ -194,7 +194,7 @@ public class DeviceController
             }
             catch (Exception e)
             {
-                AppLogger.SendLog(ClassName, $"Ocorreu uma exceção na rotina de controle do dispositivo! {e}", LogType.Error);
+                AppLogger.SendLog(ClassName, $"Ocorreu uma exceção na rotina de controle do dispositivo! {e}", LogType.ERROR);
             }
         });
     }
@@ -209,17 +209,17 @@ public class DeviceController
             var response = await _HikvisionService.LoginAsync(device);
             if (response?.StatusCode == 200)
             {
-                AppLogger.SendLog(ClassName, "Login realizado com sucesso no equipamento.", LogType.Report, device.Id);
+                AppLogger.SendLog(ClassName, "Login realizado com sucesso no equipamento.", LogType.INFORMATION, device.Id);
                 return true;
             }
             else
             {
-                AppLogger.SendLog(ClassName, "Falha ao realizar o login no equipamento.", LogType.Warning, device.Id);
+                AppLogger.SendLog(ClassName, "Falha ao realizar o login no equipamento.", LogType.WARNING, device.Id);
             }
         }
         catch (Exception ex)
         {
-            AppLogger.SendLog(ClassName, $"Ocorreu uma exceção ao fazer login no dispositivo. {ex}", LogType.Error, device.Id);
+            AppLogger.SendLog(ClassName, $"Ocorreu uma exceção ao fazer login no dispositivo. {ex}", LogType.ERROR, device.Id);
         }
 
         return false;
@@ -238,7 +238,7 @@ public class DeviceController
             AccessConfiguration? accessConfig = null;
             // The access-control settings are not read for Vehicular devices, so
             // SaveRegistrationImage defaults to false for them.
-            if (device.DeviceOperationMode != DeviceOperationType.Vehicular)
+            if (device.DeviceOperationMode != DeviceOperationType.LprVehicle)
             {
                 accessConfig = await _HikvisionService.GetAccessControlSettingsAsync(device);
             }
@@ -249,7 +249,7 @@ public class DeviceController
                                           $"Modelo: {deviceInfo.Model} | " +
                                           $"Firmware: {deviceInfo.FirmwareVersion} | " +
                                           $"Build: {deviceInfo.BuildVersion} | " +
-                                          $"Salva Imagem Real Cadastro: {accessConfig?.AccessConfig?.SaveRegistrationImage}", LogType.Info, device.Id);
+                                          $"Salva Imagem Real Cadastro: {accessConfig?.AccessConfig?.SaveRegistrationImage}", LogType.INFORMATION, device.Id);
 
                 bool saveRegistrationImage = accessConfig?.AccessConfig?.SaveRegistrationImage ?? false;
                 device.DeviceDetails = new common_gear_lib_api.src.DTO.Responses.DeviceDetails()
@@ -265,12 +265,12 @@ public class DeviceController
             else
             {
                 AppLogger.SendLog(ClassName, $"Não foi possível obter as informações/configurações do dispositivo, para enviar à API! " +
-                                          $"Modelo: {deviceInfo?.Model} | Firmware: {deviceInfo?.FirmwareVersion} | Salva Imagem Real Cadastro: {accessConfig?.AccessConfig?.SaveRegistrationImage}", LogType.Warning, device.Id);
+                                          $"Modelo: {deviceInfo?.Model} | Firmware: {deviceInfo?.FirmwareVersion} | Salva Imagem Real Cadastro: {accessConfig?.AccessConfig?.SaveRegistrationImage}", LogType.WARNING, device.Id);
             }
         }
         catch (Exception e)
         {
-            AppLogger.SendLog(ClassName, $"Exceção ao obter do dispositivo ou enviar para a API os dados do dispositivo. {e}", LogType.Error, device.Id);
+            AppLogger.SendLog(ClassName, $"Exceção ao obter do dispositivo ou enviar para a API os dados do dispositivo. {e}", LogType.ERROR, device.Id);
         }
     }
 
@@ -294,7 +294,7 @@ public class DeviceController
 
             if (userCapabilities != null && userCapabilities.UserInfo != null && !string.IsNullOrEmpty(userCapabilities.UserInfo.userType.Opt))
             {
-                AppLogger.SendLog(ClassName, $"As capacidades de pessoas do equipamento foram obtidas com sucesso! UserType: {userCapabilities.UserInfo.userType.Opt}", LogType.Info, device.Id);
+                AppLogger.SendLog(ClassName, $"As capacidades de pessoas do equipamento foram obtidas com sucesso! UserType: {userCapabilities.UserInfo.userType.Opt}", LogType.INFORMATION, device.Id);
                 device.Capabilities = new DeviceHikvisionCapabilities()
                 {
                     UserTypeCapability = userCapabilities.UserInfo.userType.Opt
@@ -302,12 +302,12 @@ public class DeviceController
             }
             else
             {
-                AppLogger.SendLog(ClassName, $"Não foi possível obter as capacidades de pessoas do dispositivo! UserType: {userCapabilities?.UserInfo?.userType?.Opt}", LogType.Warning, device.Id);
+                AppLogger.SendLog(ClassName, $"Não foi possível obter as capacidades de pessoas do dispositivo! UserType: {userCapabilities?.UserInfo?.userType?.Opt}", LogType.WARNING, device.Id);
             }
         }
         catch (Exception e)
         {
-            AppLogger.SendLog(ClassName, $"Exceção ao obter as capacidades de pessoas do dispositivo! {e}", LogType.Error, device.Id);
+            AppLogger.SendLog(ClassName, $"Exceção ao obter as capacidades de pessoas do dispositivo! {e}", LogType.ERROR, device.Id);
         }
     }
 
@@ -341,23 +341,23 @@ public class DeviceController
                 // invalid reply.
                 if (configDevice != null && configDevice?.success != null && configDevice?.success == true)
                 {
-                    AppLogger.SendLog(ClassName, $"Sucesso no envio das informações do equipamento para a API! Retorno API: {configDevice?.message}", LogType.Report, device.Id);
+                    AppLogger.SendLog(ClassName, $"Sucesso no envio das informações do equipamento para a API! Retorno API: {configDevice?.message}", LogType.INFORMATION, device.Id);
                 }
                 else
                 {
-                    AppLogger.SendLog(ClassName, $"Retorno inválido da API após envio das informações do equipamento!", LogType.Warning, device.Id);
+                    AppLogger.SendLog(ClassName, $"Retorno inválido da API após envio das informações do equipamento!", LogType.WARNING, device.Id);
                 }
             }
             else
             {
                 AppLogger.SendLog(ClassName, $"Não foi possível obter as informações/configurações do dispositivo, para enviar à API! " +
                                           $"Modelo: {device.DeviceDetails?.Model} | Firmware: {device.DeviceDetails?.FirmwareVersion} | " +
-                                          $"Salva Imagem Real Cadastro: {device.DeviceDetails?.SaveRegistrationImage}", LogType.Warning, device.Id);
+                                          $"Salva Imagem Real Cadastro: {device.DeviceDetails?.SaveRegistrationImage}", LogType.WARNING, device.Id);
             }
         }
         catch (Exception ex)
         {
-            AppLogger.SendLog(ClassName, $"Exceção ao obter do dispositivo ou enviar para a API os dados do dispositivo. {ex}", LogType.Error, device.Id);
+            AppLogger.SendLog(ClassName, $"Exceção ao obter do dispositivo ou enviar para a API os dados do dispositivo. {ex}", LogType.ERROR, device.Id);
         }
     }
 
@@ -367,7 +367,7 @@ public class DeviceController
         // IP for listening, but devices are never told about it.
         if (string.IsNullOrWhiteSpace(AppConfig.EventServerAddress))
         {
-            AppLogger.SendLog(ClassName, $"Não foi possível configurar o servidor de eventos no dispositivo pois o IP local desse host não está configurado corretamente no \"AppConfig.xml\"", LogType.Warning, device.Id);
+            AppLogger.SendLog(ClassName, $"Não foi possível configurar o servidor de eventos no dispositivo pois o IP local desse host não está configurado corretamente no \"AppConfig.xml\"", LogType.WARNING, device.Id);
             return false;
         }
 
@@ -400,7 +400,7 @@ public class DeviceController
         }
         catch (Exception ex)
         {
-            AppLogger.SendLog(ClassName, $"Exceção ao configurar o servidor de gerenciamento dos eventos do dispositivo! {ex}", LogType.Error, device.Id);
+            AppLogger.SendLog(ClassName, $"Exceção ao configurar o servidor de gerenciamento dos eventos do dispositivo! {ex}", LogType.ERROR, device.Id);
         }
         return false;
     }
@@ -422,7 +422,7 @@ public class DeviceController
         };
         if (requestMode.AttendanceModeItem.Mode != "disable")
         {
-            AppLogger.SendLog(ClassName, "Attendance habilitado com sucesso!", LogType.Report);
+            AppLogger.SendLog(ClassName, "Attendance habilitado com sucesso!", LogType.INFORMATION);
         }
 
         var response = await _HikvisionService.PutAttendanceModeAsync(device, requestMode);
@@ -431,7 +431,7 @@ public class DeviceController
         // dereferenced without a null check.
         if (response == null || response.Status != 1 || !response.SubStatusMessage.Equals("ok", StringComparison.OrdinalIgnoreCase))
         {
-            AppLogger.SendLog(ClassName, $"Falha ao habilitar Attendance. Status: {response?.Status}|subStatus: {response?.SubStatusMessage}|", LogType.Warning);
+            AppLogger.SendLog(ClassName, $"Falha ao habilitar Attendance. Status: {response?.Status}|subStatus: {response?.SubStatusMessage}|", LogType.WARNING);
             return false;
         }
 
@@ -534,7 +534,7 @@ public class DeviceController
             // is set and not "N".
             bool remoteCheck = (string.IsNullOrEmpty(device.OperationMode) || device.OperationMode.Equals("L") || string.IsNullOrEmpty(device.RemoteValidation) || device.RemoteValidation.Equals("N")) ? false : true;
 
-            AppLogger.SendLog(ClassName, $"Vai {(remoteCheck ? "ativar" : "desativar")} a Validação Remota no dispositivo.", LogType.Report, device.Id);
+            AppLogger.SendLog(ClassName, $"Vai {(remoteCheck ? "ativar" : "desativar")} a Validação Remota no dispositivo.", LogType.INFORMATION, device.Id);
             AccessConfiguration? accessConfig = await _HikvisionService.GetAccessControlSettingsAsync(device);
 
             // Remote Check
@@ -543,7 +543,7 @@ public class DeviceController
             var result = await _HikvisionService.PutAccessControlSettingsAsync(device, accessConfig);
             if (result is { Status: 1 })
             {
-                AppLogger.SendLog(ClassName, $"A Validação Remota foi {(remoteCheck ? "ativada" : "desativada")} com sucesso no dispositivo", LogType.Info, device.Id);
+                AppLogger.SendLog(ClassName, $"A Validação Remota foi {(remoteCheck ? "ativada" : "desativada")} com sucesso no dispositivo", LogType.INFORMATION, device.Id);
 
                 // Configura o timeout de validação no equipamento caso habilitado o RemoteCheck
                 if (remoteCheck)
@@ -553,12 +553,12 @@ public class DeviceController
             }
             else
             {
-                AppLogger.SendLog(ClassName, $"Resposta inválida do dispositivo ao atualizar as configurações de controle de acesso! Status: {result?.Status}|Message: {result?.SubStatusMessage}|StatusMessage: {result?.StatusMessage}", LogType.Warning, device.Id);
+                AppLogger.SendLog(ClassName, $"Resposta inválida do dispositivo ao atualizar as configurações de controle de acesso! Status: {result?.Status}|Message: {result?.SubStatusMessage}|StatusMessage: {result?.StatusMessage}", LogType.WARNING, device.Id);
             }
         }
         catch (Exception e)
         {
-            AppLogger.SendLog(ClassName, $"Exceção ao configurar o comportamento do controle de acesso (Validação Remota) no dispositivo {e}", LogType.Error, device.Id);
+            AppLogger.SendLog(ClassName, $"Exceção ao configurar o comportamento do controle de acesso (Validação Remota) no dispositivo {e}", LogType.ERROR, device.Id);
         }
     }
 
@@ -578,19 +578,19 @@ public class DeviceController
             var resultRemoteCheck = await _HikvisionService.PutRemoteCheckSettingsAsync(device, remoteCheckSettings);
             if (resultRemoteCheck != null && resultRemoteCheck.Status == 1)
             {
-                AppLogger.SendLog(ClassName, $"A Validação Remota foi ativada com sucesso no dispositivo, com timeout de validação de {AppConfig.EventServerTimeout}", LogType.Info, device.Id);
+                AppLogger.SendLog(ClassName, $"A Validação Remota foi ativada com sucesso no dispositivo, com timeout de validação de {AppConfig.EventServerTimeout}", LogType.INFORMATION, device.Id);
             }
             else
             {
                 AppLogger.SendLog(ClassName, $"O equipamento rejeitou as configurações do RemoteCheck ou a resposta é inválida! " +
                                              $"ErrorMessage: {resultRemoteCheck?.ErrorMessage} |ErrorCode: {resultRemoteCheck?.ErrorCode} |" +
                                              $"ResponseStatus: {resultRemoteCheck?.ResponseStatus} |SubStatusMessage: {resultRemoteCheck?.SubStatusMessage} |" +
-                                             $"Status: {resultRemoteCheck?.Status}", LogType.Warning, device.Id);
+                                             $"Status: {resultRemoteCheck?.Status}", LogType.WARNING, device.Id);
             }
         }
         catch (Exception e)
         {
-            AppLogger.SendLog(ClassName, $"Exceção ao ativar a Validação Remota no dispositivo! {e}", LogType.Error, device.Id);
+            AppLogger.SendLog(ClassName, $"Exceção ao ativar a Validação Remota no dispositivo! {e}", LogType.ERROR, device.Id);
         }
     }
 
@@ -617,7 +617,7 @@ public class DeviceController
             // ResponseHeadersRead returns as soon as the headers arrive, instead of waiting for
             // the endless alert stream.
             var response = await httpClient.SendAsync(request, HttpCompletionOption.ResponseHeadersRead);
-            AppLogger.SendLog(ClassName, $"Enviando a requisição GET - {logUrl}", LogType.Report, device.Id);
+            AppLogger.SendLog(ClassName, $"Enviando a requisição GET - {logUrl}", LogType.INFORMATION, device.Id);
 
             if (response.StatusCode != HttpStatusCode.OK)
             {
@@ -630,27 +630,27 @@ public class DeviceController
                         if (message.SubMessage.Equals("deployExceedMax", StringComparison.OrdinalIgnoreCase))
                         {
                             AppLogger.SendLog(ClassName, $"O recebimento de eventos do dispositivo já está ativo em outro software/serviço ou está travado no dispositivo! " +
-                                                      $"Desative todos os demais softwares de comunicação com o dispositivo e tente novamente. Caso o problema persistir, reinicie o dispositivo!", LogType.Critical, device.Id);
+                                                      $"Desative todos os demais softwares de comunicação com o dispositivo e tente novamente. Caso o problema persistir, reinicie o dispositivo!", LogType.FATAL, device.Id);
 
-                            return ConnectionDeviceStatus.Disconnected;
+                            return ConnectionDeviceStatus.Offline;
                         }
                     }
                 }
             }
             else
             {
-                return ConnectionDeviceStatus.ConnectedWithEvent;
+                return ConnectionDeviceStatus.Online;
             }
 
-            return ConnectionDeviceStatus.Connected;
+            return ConnectionDeviceStatus.Online;
         }
         catch (Exception ex)
         {
             Console.WriteLine($"Exceção no AlertStream: {ex}");
-            AppLogger.SendLog(ClassName, $"Exceção no AlertStream: {ex}", LogType.Error, device.Id);
+            AppLogger.SendLog(ClassName, $"Exceção no AlertStream: {ex}", LogType.ERROR, device.Id);
         }
 
-        return ConnectionDeviceStatus.Error;
+        return ConnectionDeviceStatus.TurnedOff;
     }
 
     public async Task<CommandProcessingResult> TimeSync(Device device)
@@ -668,7 +668,7 @@ public class DeviceController
             var response = await _HikvisionService.TimeSyncAsync(device, requestBody);
             if (response is { Status: 1 })
             {
-                AppLogger.SendLog(ClassName, $"Data/hora atualizados com sucesso!", LogType.Info, device.Id);
+                AppLogger.SendLog(ClassName, $"Data/hora atualizados com sucesso!", LogType.INFORMATION, device.Id);
                 return CommandProcessingResult.Ok();
             }
             else
@@ -679,7 +679,7 @@ public class DeviceController
         }
         catch (Exception ex)
         {
-            AppLogger.SendLog(ClassName, $"Exceção ao tentar atualiza a data/hora do dispositivo! {ex}", LogType.Error);
+            AppLogger.SendLog(ClassName, $"Exceção ao tentar atualiza a data/hora do dispositivo! {ex}", LogType.ERROR);
             return CommandProcessingResult.Fail("Exceção ao tentar atualizar a data/hora!", ex.Message);
         }
 
@@ -708,20 +708,20 @@ public class DeviceController
 
                 if (server == null || localIPAddress == null || !localIPAddress.Equals(server.IpAddress))
                 {
-                    AppLogger.SendLog(ClassName, $"Não foi possível configurar o servidor de eventos no dispositivo pois o IP ({server?.IpAddress}) do servidor cadastrado no {config.SystemModule} não coincide com o IP local desse host ({localIPAddress})", LogType.Warning);
+                    AppLogger.SendLog(ClassName, $"Não foi possível configurar o servidor de eventos no dispositivo pois o IP ({server?.IpAddress}) do servidor cadastrado no {config.SystemModule} não coincide com o IP local desse host ({localIPAddress})", LogType.WARNING);
                     return;
                 }
             }
             catch (Exception ex)
             {
-                AppLogger.SendLog(ClassName, $"Exceção ao obter os dados do servidor na API e fazer o match com o IP local desse host, ou falha ao ler/gravar dados no \"AppConfig.xml\". {ex}", LogType.Error);
+                AppLogger.SendLog(ClassName, $"Exceção ao obter os dados do servidor na API e fazer o match com o IP local desse host, ou falha ao ler/gravar dados no \"AppConfig.xml\". {ex}", LogType.ERROR);
                 return;
             }
         }
 
         try
         {
-            AppLogger.SendLog(ClassName, $"Iniciando o servidor de eventos no endereço: [{localIPAddress}:{port}]", LogType.Report);
+            AppLogger.SendLog(ClassName, $"Iniciando o servidor de eventos no endereço: [{localIPAddress}:{port}]", LogType.INFORMATION);
 
             // RunAsync finishes only when the host shuts down, so StartServer is started with
             // Task.Run rather than awaited.
@@ -798,7 +798,7 @@ public class DeviceController
                                                         // wall-clock time, with no UTC conversion.
                                                         if (eventTime.DateTime < deploymentTime.DateTime)
                                                         {
-                                                            AppLogger.SendLog(ClassName, "Ignorando evento anterior à data de implantação!", LogType.Info);
+                                                            AppLogger.SendLog(ClassName, "Ignorando evento anterior à data de implantação!", LogType.INFORMATION);
                                                             return;
                                                         }
                                                     }
@@ -811,7 +811,7 @@ public class DeviceController
                                 }
                                 catch (Exception ex)
                                 {
-                                    AppLogger.SendLog(ClassName, $"Exceção capturada na rotina de recebimento dos eventos dos dispositivos. {ex}", LogType.Error);
+                                    AppLogger.SendLog(ClassName, $"Exceção capturada na rotina de recebimento dos eventos dos dispositivos. {ex}", LogType.ERROR);
                                 }
                                 finally
                                 {
@@ -827,7 +827,7 @@ public class DeviceController
         }
         catch (Exception e)
         {
-            AppLogger.SendLog(ClassName, $"Exceção capturada na inicialização do servidor de eventos. {e}", LogType.Error);
+            AppLogger.SendLog(ClassName, $"Exceção capturada na inicialização do servidor de eventos. {e}", LogType.ERROR);
         }
     }
 
@@ -917,17 +917,17 @@ public class DeviceController
                 }
                 catch (Exception e)
                 {
-                    AppLogger.SendLog(ClassName, $"Exceção no parser do payload de eventos! {e}", LogType.Critical);
+                    AppLogger.SendLog(ClassName, $"Exceção no parser do payload de eventos! {e}", LogType.FATAL);
                 }
             }
         }
         catch (Microsoft.AspNetCore.Http.BadHttpRequestException e)
         {
-            AppLogger.SendLog(ClassName, $"Exceção na leitura do Stream dos eventos! {e}", LogType.Report);
+            AppLogger.SendLog(ClassName, $"Exceção na leitura do Stream dos eventos! {e}", LogType.INFORMATION);
         }
         catch (Exception e)
         {
-            AppLogger.SendLog(ClassName, $"Exceção na leitura do Stream dos eventos! {e}", LogType.Critical);
+            AppLogger.SendLog(ClassName, $"Exceção na leitura do Stream dos eventos! {e}", LogType.FATAL);
         }
 
         try
@@ -937,7 +937,7 @@ public class DeviceController
         }
         catch (Exception e)
         {
-            AppLogger.SendLog(ClassName, $"Exceção no processamento do evento! {e}", LogType.Critical);
+            AppLogger.SendLog(ClassName, $"Exceção no processamento do evento! {e}", LogType.FATAL);
         }
     }
 
@@ -1053,7 +1053,7 @@ public class DeviceController
                                     // Serialização após o evento ser recebido no Event Server, não será necessário atualizar a cada Sync. Informações provenientes dos modelos serializados:
                                     // Para o evento dos modelos => DS-TCG405-E / DS-TCG406-E (VehicleAccessEventResponse)
                                     // Para o evento dos demais modelos (AccessControlEventResponse)
-                                    if (device.DeviceOperationMode == DeviceOperationType.Vehicular && isDSTCG405Eevent)
+                                    if (device.DeviceOperationMode == DeviceOperationType.LprVehicle && isDSTCG405Eevent)
                                     {
                                         VehicleAccessEventResponse? vehicularEvent = JsonConvert.DeserializeObject<VehicleAccessEventResponse>(mj);
                                         if (vehicularEvent != null)
@@ -1069,12 +1069,12 @@ public class DeviceController
                                             // Verifica se realmente é o evento de acesso e se está com os dados corretos
                                             if (ISAPIEventTransaction.IsAccessEvent(accessControlEvent.AccessController.MinorEventType) && string.IsNullOrEmpty(accessControlEvent.AccessController.CardCode) && string.IsNullOrEmpty(accessControlEvent.AccessController.PersonId))
                                             {
-                                                AppLogger.SendLog(ClassName, $"O evento {accessControlEvent.AccessController.EventId} | {accessControlEvent.AccessController.PersonId} - parece não ser evento de acesso ou não possui as informações (crachá, cód. pessoa, etc) necessárias para validação do acesso!", LogType.Report);
+                                                AppLogger.SendLog(ClassName, $"O evento {accessControlEvent.AccessController.EventId} | {accessControlEvent.AccessController.PersonId} - parece não ser evento de acesso ou não possui as informações (crachá, cód. pessoa, etc) necessárias para validação do acesso!", LogType.INFORMATION);
                                                 continue;
                                             }
 
                                             //🔹Verifica se o modo de operação é RemoteCheck
-                                            if (AppConfig.SystemModule == SystemModule.SydaRo && accessControlEvent.AccessController.RemoteCheckEnable && device.RemoteValidation == "S" && device.DeviceOperationMode == DeviceOperationType.Liberation)
+                                            if (AppConfig.SystemModule == SystemModule.AkitaSoft && accessControlEvent.AccessController.RemoteCheckEnable && device.RemoteValidation == "S" && device.DeviceOperationMode == DeviceOperationType.AccessController)
                                             {
                                                 await _eventController.ValidatesAccessApi(device, accessControlEvent);
                                             }
@@ -1092,17 +1092,17 @@ public class DeviceController
                                 }
                                 catch (Exception innerException)
                                 {
-                                    AppLogger.SendLog(ClassName, $"Exceção capturada no tratamento do evento recebido do dispositivo! {innerException}", LogType.Error, device.Id);
+                                    AppLogger.SendLog(ClassName, $"Exceção capturada no tratamento do evento recebido do dispositivo! {innerException}", LogType.ERROR, device.Id);
                                 }
                             }
                             else
                             {
-                                AppLogger.SendLog(ClassName, $"O dispositivo de IP {ipAddress} que gerou eventos nesse servidor não foi encontrado na lista de dispositivos desse serviço!", LogType.Warning);
+                                AppLogger.SendLog(ClassName, $"O dispositivo de IP {ipAddress} que gerou eventos nesse servidor não foi encontrado na lista de dispositivos desse serviço!", LogType.WARNING);
                             }
                         }
                         else
                         {
-                            AppLogger.SendLog(ClassName, $"JSON inválido ou incompleto.", LogType.Notify);
+                            AppLogger.SendLog(ClassName, $"JSON inválido ou incompleto.", LogType.INFORMATION);
                         }
                     }
                 }
@@ -1127,7 +1127,7 @@ public class DeviceController
                         {
                             // Serialização após o evento ser recebido no Event Server, não será necessário atualizar a cada Sync. Informações provenientes dos modelos serializados:
                             // Para o evento do modelo => iDS-2CD7A46G0/P-IZHS
-                            if (device.DeviceOperationMode == DeviceOperationType.Vehicular)
+                            if (device.DeviceOperationMode == DeviceOperationType.LprVehicle)
                             {
                                 // Only this model's XML is deserialized as an ANPR event. Any
                                 // other Vehicular model falls through to the "not vehicular" log.
@@ -1147,7 +1147,7 @@ public class DeviceController
                                                 // part.
                                                 if (string.IsNullOrEmpty(afEventResult.AccessDateTime) || string.IsNullOrEmpty(afEventResult.ANPR?.LicensePlate))
                                                 {
-                                                    AppLogger.SendLog(ClassName, $"O evento recebido ({afEventResult.ANPR?.LicensePlate}) - parece não ser evento de acesso ou não possui as informações (data/hora, placa, etc) necessárias para validação do acesso!", LogType.Report);
+                                                    AppLogger.SendLog(ClassName, $"O evento recebido ({afEventResult.ANPR?.LicensePlate}) - parece não ser evento de acesso ou não possui as informações (data/hora, placa, etc) necessárias para validação do acesso!", LogType.INFORMATION);
                                                     continue;
                                                 }
 
@@ -1156,18 +1156,18 @@ public class DeviceController
                                         }
                                         catch (Exception innerException)
                                         {
-                                            AppLogger.SendLog(ClassName, $"Exceção capturada no tratamento do evento recebido do dispositivo! {innerException}", LogType.Error, device.Id);
+                                            AppLogger.SendLog(ClassName, $"Exceção capturada no tratamento do evento recebido do dispositivo! {innerException}", LogType.ERROR, device.Id);
                                         }
                                     }
                                     continue;
                                 }
                             }
 
-                            AppLogger.SendLog(ClassName, "Não é evento de equipamento veicular!", LogType.Info, device.Id);
+                            AppLogger.SendLog(ClassName, "Não é evento de equipamento veicular!", LogType.INFORMATION, device.Id);
                         }
                         else
                         {
-                            AppLogger.SendLog(ClassName, "O dispositivo de IP " + ipAddress + " que gerou eventos nesse servidor não foi encontrado na lista de dispositivos desse serviço!", LogType.Warning);
+                            AppLogger.SendLog(ClassName, "O dispositivo de IP " + ipAddress + " que gerou eventos nesse servidor não foi encontrado na lista de dispositivos desse serviço!", LogType.WARNING);
                         }
                     }
                 }
@@ -1175,11 +1175,11 @@ public class DeviceController
         }
         catch (JsonReaderException e)
         {
-            AppLogger.SendLog(ClassName, $"Exceção ao ler o conteúdo JSON: {e}", LogType.Error);
+            AppLogger.SendLog(ClassName, $"Exceção ao ler o conteúdo JSON: {e}", LogType.ERROR);
         }
         catch (Exception e)
         {
-            AppLogger.SendLog(ClassName, $"Exceção no processamento da mensagem {e}", LogType.Error);
+            AppLogger.SendLog(ClassName, $"Exceção no processamento da mensagem {e}", LogType.ERROR);
         }
     }
     
@@ -1203,7 +1203,7 @@ public class DeviceController
                             // 🔹 Sincroniza a data/hora com o servidor central - TimeSync
                             var cprTimeSync = await TimeSync(device);
 
-                            if (device.ConnectionStatus == ConnectionDeviceStatus.ConnectedWithEvent)
+                            if (device.ConnectionStatus == ConnectionDeviceStatus.Online)
                             {
                                 /*
                                  * Informações do dispositivo enviar para API caso tenha algo alterado de Firmware, Build ou Salva Cadastro Real, sem a necessidade de reiniciar o serviço
@@ -1221,7 +1221,7 @@ public class DeviceController
                 }
                 catch (Exception ex)
                 {
-                    AppLogger.SendLog(ClassName, $"Exceção na execução das tarefas recorrentes dos dispositivos! {ex}", LogType.Error);
+                    AppLogger.SendLog(ClassName, $"Exceção na execução das tarefas recorrentes dos dispositivos! {ex}", LogType.ERROR);
                 }
             }
         });

@@ -9,7 +9,6 @@ using tormedex.src.Helper;
 using tormedex.src.Mappings.Requests.AccessEvent;
 using tormedex.src.Mappings.Responses;
 using tormedex.src.Mappings.Responses.DSTCG405E;
-using tormedex.src.Mappings.Responses.DSTCG405E.resources;
 using tormedex.src.Mappings.Responses.IDS2CD7A46G0PIZHS;
 using tormedex.src.Services.AccessEvent;
 using security_gear_lib_api.src.Enumerators;
@@ -62,7 +61,7 @@ namespace tormedex.src.Controllers
                 string cardCode = !string.IsNullOrEmpty(accessController.CardCode) ? accessController.CardCode : "0";
                 string personId = alarmInfo.AccessController.PersonId;
 
-                AppLogger.SendLog(ClassName, $"[{alarmInfo.DateTime}] - Validando o acesso da pessoa {personId} com o cartão {cardCode}", LogType.DBG, device.Id);
+                AppLogger.SendLog(ClassName, $"[{alarmInfo.DateTime}] - Validando o acesso da pessoa {personId} com o cartão {cardCode}", LogType.DEBUG, device.Id);
 
                 // Without a configured direction, the access is treated as an entry ("E").
                 string accessStatus = !string.IsNullOrEmpty(device.AccessDirection) ? device.AccessDirection : "E";
@@ -82,7 +81,7 @@ namespace tormedex.src.Controllers
                 // single line; a null message is replaced with a fixed text.
                 string validationMessage = Regex.Replace(validationResponse?.Message?.Trim() ?? "Validação de acesso", @"\s+", " ");
 
-                AppLogger.SendLog(ClassName, $"Status validação: {validationResponse?.AccessStatus} - {validationMessage}. ID do evento no dispositivo: {accessController.EventId}", LogType.DBG, device.Id);
+                AppLogger.SendLog(ClassName, $"Status validação: {validationResponse?.AccessStatus} - {validationMessage}. ID do evento no dispositivo: {accessController.EventId}", LogType.DEBUG, device.Id);
 
                 // The flag is true whenever the returned status is anything other than 1,
                 // including a null response; despite its name, a true value marks the access as
@@ -124,7 +123,7 @@ namespace tormedex.src.Controllers
             }
             catch (Exception e)
             {
-                AppLogger.SendLog(ClassName, $"Exceção na validação do acesso! {e}", LogType.ERR, device.Id);
+                AppLogger.SendLog(ClassName, $"Exceção na validação do acesso! {e}", LogType.ERROR, device.Id);
             }
         }
 
@@ -142,7 +141,7 @@ namespace tormedex.src.Controllers
                 {
                     if (!DateTimeOffset.TryParse(anprResponse.AccessDateTime, out DateTimeOffset timeRecord))
                     {
-                        AppLogger.SendLog(ClassName, $"Não foi possível obter a data/hora do registro | placa: {anprResponse.ANPR.LicensePlate} | hora: {anprResponse.AccessDateTime}", LogType.WRN);
+                        AppLogger.SendLog(ClassName, $"Não foi possível obter a data/hora do registro | placa: {anprResponse.ANPR.LicensePlate} | hora: {anprResponse.AccessDateTime}", LogType.WARNING);
                         return;
                     }
 
@@ -168,7 +167,7 @@ namespace tormedex.src.Controllers
                 {
                     if (!DateTimeOffset.TryParse(vehicleResponse.AccessDateTime, out DateTimeOffset timeRecord))
                     {
-                        AppLogger.SendLog(ClassName, $"Não foi possível obter a data/hora do registro | placa: {vehicleResponse.Vehicle.LicensePlateDetails.LicensePlate} | hora: {vehicleResponse.AccessDateTime}", LogType.WRN);
+                        AppLogger.SendLog(ClassName, $"Não foi possível obter a data/hora do registro | placa: {vehicleResponse.Vehicle.LicensePlateDetails.LicensePlate} | hora: {vehicleResponse.AccessDateTime}", LogType.WARNING);
                         return;
                     }
 
@@ -198,7 +197,7 @@ namespace tormedex.src.Controllers
                 {
                     if (!DateTimeOffset.TryParse(alarmInfo.DateTime, out DateTimeOffset eventDateTime))
                     {
-                        AppLogger.SendLog(ClassName, $"Não foi possível obter a data/hora do registro {alarmInfo.AccessController.EventId} | pessoa: {alarmInfo.AccessController.PersonId} | hora: {alarmInfo.DateTime}", LogType.WRN);
+                        AppLogger.SendLog(ClassName, $"Não foi possível obter a data/hora do registro {alarmInfo.AccessController.EventId} | pessoa: {alarmInfo.AccessController.PersonId} | hora: {alarmInfo.DateTime}", LogType.WARNING);
                         return;
                     }
 
@@ -215,7 +214,7 @@ namespace tormedex.src.Controllers
                     int.TryParse(alarmInfo.AccessController.PersonId, out int personId);
                     long.TryParse(alarmInfo.AccessController.CardCode, out long cardCode);
 
-                    AppLogger.SendLog(ClassName, $"Salvando o evento no banco de dados. ID Evento:{alarmInfo.AccessController.EventId}|Pessoa: {personId}|cartão: {cardCode}", LogType.DBG, device.Id);
+                    AppLogger.SendLog(ClassName, $"Salvando o evento no banco de dados. ID Evento:{alarmInfo.AccessController.EventId}|Pessoa: {personId}|cartão: {cardCode}", LogType.DEBUG, device.Id);
 
                     var accessStatusType = "";
 
@@ -245,7 +244,7 @@ namespace tormedex.src.Controllers
                         // The area change is requested only when a direction applies, remote
                         // validation is on ("S") and the device acts as a controller; any failure
                         // is logged and the save still goes ahead.
-                        if (!accessStatus.Equals("F") && device.RemoteValidation == "S" && device.DeviceOperationMode == common_gear_lib_api.src.Enumerators.DeviceOperationType.Controlador)
+                        if (!accessStatus.Equals("F") && device.RemoteValidation == "S" && device.DeviceOperationMode == common_gear_lib_api.src.Enumerators.DeviceOperationType.AccessController)
                         {
                             try
                             {
@@ -262,12 +261,12 @@ namespace tormedex.src.Controllers
                                 });
                                 if (apiResponse != null && !string.IsNullOrEmpty(apiResponse.CardCode))
                                 {
-                                    AppLogger.SendLog(ClassName, $"Nível do cadastro da pessoa com cartão {apiResponse.CardCode} foi atualizado para o sentido {apiResponse.AccessType}.", LogType.DBG, device.Id);
+                                    AppLogger.SendLog(ClassName, $"Nível do cadastro da pessoa com cartão {apiResponse.CardCode} foi atualizado para o sentido {apiResponse.AccessType}.", LogType.DEBUG, device.Id);
                                 }
                             }
                             catch (Exception e)
                             {
-                                AppLogger.SendLog(ClassName, $"Exceção na rotina de atualização de área ({accessStatus}) para o cartão {cardCode}. {e}", LogType.ERR, device.Id);
+                                AppLogger.SendLog(ClassName, $"Exceção na rotina de atualização de área ({accessStatus}) para o cartão {cardCode}. {e}", LogType.ERROR, device.Id);
                             }
                         }
                         accessStatusType = ISAPIEventTransaction.GetStatusByISAPIEvent(alarmInfo.AccessController.MinorEventType);
@@ -305,11 +304,11 @@ namespace tormedex.src.Controllers
                     return;
                 }
 
-                AppLogger.SendLog(ClassName, "Não vai salvar nenhum registro pois seus dados são inválidos!", LogType.ERR);
+                AppLogger.SendLog(ClassName, "Não vai salvar nenhum registro pois seus dados são inválidos!", LogType.ERROR);
             }
             catch (Exception e)
             {
-                AppLogger.SendLog(ClassName, $"Ocorreu uma exceção ao salvar o evento na base de dados local. {e}", LogType.ERR);
+                AppLogger.SendLog(ClassName, $"Ocorreu uma exceção ao salvar o evento na base de dados local. {e}", LogType.ERROR);
             }
         }
 
@@ -337,7 +336,7 @@ namespace tormedex.src.Controllers
 
                 if (!isValidStartDateTimeStr)
                 {
-                    AppLogger.SendLog(ClassName, $"Não foi possível formatar a data \"{startDateFilter}\" para o formato esperado \"dd/MM/yyyy\", pois provavelmente o formato de data do computador está diferente!", LogType.WRN);
+                    AppLogger.SendLog(ClassName, $"Não foi possível formatar a data \"{startDateFilter}\" para o formato esperado \"dd/MM/yyyy\", pois provavelmente o formato de data do computador está diferente!", LogType.WARNING);
                     return CommandProcessingResult.Fail("Falha ao formatar a data parametrizada! Insira a data no formato \"dd/MM/yyyy\"!", "Erro ao formatar a data!");
                 }
 
@@ -366,7 +365,7 @@ namespace tormedex.src.Controllers
                 {
                     if (!DateTimeOffset.TryParse(accessEvent.EventDateTime, out DateTimeOffset eventDateTime))
                     {
-                        AppLogger.SendLog(ClassName, $"Não foi possível obter a data/hora do registro {accessEvent.EventId} | pessoa: {accessEvent.PersonId} | hora: {accessEvent.EventDateTime}", LogType.WRN);
+                        AppLogger.SendLog(ClassName, $"Não foi possível obter a data/hora do registro {accessEvent.EventId} | pessoa: {accessEvent.PersonId} | hora: {accessEvent.EventDateTime}", LogType.WARNING);
                         continue;
                     }
 
@@ -380,7 +379,7 @@ namespace tormedex.src.Controllers
                     int.TryParse(accessEvent.PersonId, out int personId);
                     long.TryParse(accessEvent.CardCode, out long cardCode);
 
-                    AppLogger.SendLog(ClassName, $"Salvando o evento no banco de dados. ID Evento:{accessEvent.EventId}|Pessoa: {personId}|cartão: {cardCode}", LogType.DBG, device.Id);
+                    AppLogger.SendLog(ClassName, $"Salvando o evento no banco de dados. ID Evento:{accessEvent.EventId}|Pessoa: {personId}|cartão: {cardCode}", LogType.DEBUG, device.Id);
 
                     await _registrationEvent.SaveEventRegisterDatabase(new RegistrationEvent()
                     {
@@ -410,7 +409,7 @@ namespace tormedex.src.Controllers
             var idEvents = string.Join(", ", eventIdsWithError.Select(x => x));
             // This suffix is appended to every failure, even when the event ID list is empty.
             exceptionMessage += $"\"\n\" Exceção ao salvar os registros no banco de dados do serviço: [{idEvents}].";
-            AppLogger.SendLog(ClassName, exceptionMessage, LogType.ERR);
+            AppLogger.SendLog(ClassName, exceptionMessage, LogType.ERROR);
             return CommandProcessingResult.Fail(errorMessage, exceptionMessage);
         }
 
@@ -465,18 +464,18 @@ namespace tormedex.src.Controllers
                             searchId++;
 
                             accessEvents.AddRange(accessControlEvent.AccessEvents);
-                            AppLogger.SendLog(ClassName, $"Há {totalResultsFromDevice} eventos do tipo {eventType} e coletou {paginationIndex} nessa paginação.", LogType.DBG, device.Id);
+                            AppLogger.SendLog(ClassName, $"Há {totalResultsFromDevice} eventos do tipo {eventType} e coletou {paginationIndex} nessa paginação.", LogType.DEBUG, device.Id);
                         }
                         else
                         {
-                            AppLogger.SendLog(ClassName, "Não há registros de eventos ou chegou ao fim da paginação da lista de eventos do dispositivo.", LogType.DBG, device.Id);
+                            AppLogger.SendLog(ClassName, "Não há registros de eventos ou chegou ao fim da paginação da lista de eventos do dispositivo.", LogType.DEBUG, device.Id);
                             break;
                         }
                     }
                 }
                 catch (Exception ex)
                 {
-                    AppLogger.SendLog(ClassName, $"Exceção ao obter os eventos por data: {ex}", LogType.ERR, device.Id);
+                    AppLogger.SendLog(ClassName, $"Exceção ao obter os eventos por data: {ex}", LogType.ERROR, device.Id);
                 }
             }
 

@@ -4,7 +4,7 @@ using tormedex.src.DTO;
 using tormedex.src.Exceptions;
 using tormedex.src.Helper;
 using tormedex.src.Helper.ObjectSerialization;
-using tormedex.src.Mappings.Generics.UserData;
+using static tormedex.src.Mappings.Generics.UserData;
 using tormedex.src.Mappings.Requests.Face;
 using tormedex.src.Mappings.Responses;
 using tormedex.src.Mappings.Responses.Face;
@@ -78,7 +78,7 @@ public class FacialBiometricController
                 if (status == null)
                 {
                     string log = $"A resposta da ISAPI está nula e provavelmente a face da pessoa {personId} não foi carregada!";
-                    AppLogger.SendLog(ClassName, log, LogType.Error, device.Id);
+                    AppLogger.SendLog(ClassName, log, LogType.ERROR, device.Id);
                     continue;
                 }
                 else if (!status.SubStatusMessage.Equals("ok", StringComparison.OrdinalIgnoreCase) || status.Status != 1)
@@ -104,15 +104,15 @@ public class FacialBiometricController
                         messageByError[error] = value;
                     }
                     value.Add(personId);
-                    AppLogger.SendLog(ClassName, $"Imagem da face da pessoa {personId} rejeitada pelo dispositivo! {error}", LogType.Error, device.Id);
+                    AppLogger.SendLog(ClassName, $"Imagem da face da pessoa {personId} rejeitada pelo dispositivo! {error}", LogType.ERROR, device.Id);
                     continue;
                 }
-                AppLogger.SendLog(ClassName, $"A face da pessoa {personId} foi incluída com sucesso no dispositivo!", LogType.Successful, device.Id);
+                AppLogger.SendLog(ClassName, $"A face da pessoa {personId} foi incluída com sucesso no dispositivo!", LogType.INFORMATION, device.Id);
             }
             catch (Exception ex)
             {
                 string message = $"Exceção ao enviar/alterar a face da pessoa {face?.PersonControl?.PersonId}.";
-                AppLogger.SendLog(ClassName, message + " Detalhes: " + ex.Message, LogType.FullError, device.Id);
+                AppLogger.SendLog(ClassName, message + " Detalhes: " + ex.Message, LogType.ERROR, device.Id);
                 return CommandProcessingResult.Fail(message, ex.Message);
             }
         }
@@ -166,14 +166,14 @@ public class FacialBiometricController
                     paginationIndex += response.AmountResults;
                     searchId++;
                     listFace.AddRange(response.ListFace);
-                    AppLogger.SendLog(ClassName, $"Total de {counter} faces na consulta e {paginationIndex} obtida(s) na paginação atual.", LogType.Information, device.Id);
+                    AppLogger.SendLog(ClassName, $"Total de {counter} faces na consulta e {paginationIndex} obtida(s) na paginação atual.", LogType.INFORMATION, device.Id);
                     continue;
                 }
-                AppLogger.SendLog(ClassName, "Não há mais faces ou já chegou ao fim da paginação da lista de faces do dispositivo.", LogType.Information, device.Id);
+                AppLogger.SendLog(ClassName, "Não há mais faces ou já chegou ao fim da paginação da lista de faces do dispositivo.", LogType.INFORMATION, device.Id);
             }
             catch (Exception ex)
             {
-                AppLogger.SendLog(ClassName, $"Exceção capturada ao tentar obter {(!string.IsNullOrEmpty(personId) ? "a face da pessoa " + personId : "as faces de todas as pessoas no dispositivo")}. {ex}", LogType.FullError, device.Id);
+                AppLogger.SendLog(ClassName, $"Exceção capturada ao tentar obter {(!string.IsNullOrEmpty(personId) ? "a face da pessoa " + personId : "as faces de todas as pessoas no dispositivo")}. {ex}", LogType.ERROR, device.Id);
                 continue;
             }
             break;
@@ -211,18 +211,18 @@ public class FacialBiometricController
                         // result is keyed by int.
                         if (int.TryParse(face.PersonId, out int number))
                         {
-                            AppLogger.SendLog(ClassName, $"A face da pessoa {number} foi coletada do dispositivo com sucesso. Adicionando à lista de backup de faces.", LogType.Successful, device.Id);
+                            AppLogger.SendLog(ClassName, $"A face da pessoa {number} foi coletada do dispositivo com sucesso. Adicionando à lista de backup de faces.", LogType.INFORMATION, device.Id);
                             // Dictionary.Add throws when a person id repeats. The catch below logs
                             // that, and the first image for the id is kept.
                             peopleFaces.Add(number, base64String);
                         }
                         else
-                            AppLogger.SendLog(ClassName, $"Não foi possível converter o código da pessoa \"{face.PersonId}\" para numérico!", LogType.Error, device.Id);
+                            AppLogger.SendLog(ClassName, $"Não foi possível converter o código da pessoa \"{face.PersonId}\" para numérico!", LogType.ERROR, device.Id);
                     }
                 }
                 catch (Exception e)
                 {
-                    AppLogger.SendLog(ClassName, $"Exceção ao obter a face do usuário! {e}", LogType.FullError, device.Id);
+                    AppLogger.SendLog(ClassName, $"Exceção ao obter a face do usuário! {e}", LogType.ERROR, device.Id);
                 }
             }
         }
@@ -238,7 +238,7 @@ public class FacialBiometricController
     {
         try
         {
-            AppLogger.SendLog(ClassName, $"{listPeople.Count} faces definidas para exclusão", LogType.Successful, device.Id);
+            AppLogger.SendLog(ClassName, $"{listPeople.Count} faces definidas para exclusão", LogType.INFORMATION, device.Id);
             // All people go to the device in a single delete request, so the outcome is one pass
             // or fail for the whole list.
             RemoveFaceRequest request = new()
@@ -259,18 +259,18 @@ public class FacialBiometricController
             // faces.
             if (response.Status == 1 && response.SubStatusMessage.Equals("ok", StringComparison.OrdinalIgnoreCase))
             {
-                AppLogger.SendLog(ClassName, $"Sucesso na exclusão da(s) {listPeople.Count} face(s) do dispositivo.", LogType.Successful, device.Id);
+                AppLogger.SendLog(ClassName, $"Sucesso na exclusão da(s) {listPeople.Count} face(s) do dispositivo.", LogType.INFORMATION, device.Id);
                 return CommandProcessingResult.Ok();
             }
 
             string message = $"Falha ao excluir a(s) {listPeople.Count} face(s) do dispositivo! Status: {response.Status}|StatusMessage: {response.SubStatusMessage}";
-            AppLogger.SendLog(ClassName, message, LogType.Error, device.Id);
+            AppLogger.SendLog(ClassName, message, LogType.ERROR, device.Id);
             return CommandProcessingResult.Fail("Não foi possível excluir as faces do dispositivo.",message);
         }
         catch (Exception ex)
         {
             string message = "Exceção ao excluir a(s) face(s) do dispositivo!";
-            AppLogger.SendLog(ClassName, message + " " + ex, LogType.FullError, device.Id);
+            AppLogger.SendLog(ClassName, message + " " + ex, LogType.ERROR, device.Id);
             return CommandProcessingResult.Fail(message, ex.ToString());
         }
     }
@@ -288,7 +288,7 @@ public class FacialBiometricController
         // through to the throw at the end of the method.
         if (mimeFace == null || mimeFace.Stream == null || string.IsNullOrWhiteSpace(mimeFace.ContentType))
         {
-            AppLogger.SendLog(ClassName, exceptionMessage, LogType.Error, 0);
+            AppLogger.SendLog(ClassName, exceptionMessage, LogType.ERROR, 0);
         }
         else
         {
@@ -312,7 +312,7 @@ public class FacialBiometricController
 
                             AddFaceRemotelyResponse addFaceRemotelyResponse = (AddFaceRemotelyResponse)serializer.Deserialize(xmlReader);
                             AppLogger.SendLog(ClassName, $"Falha na captura da face! O dispositivo não identificou a face da pessoa ou o rosto ficou mal " +
-                                $"posicionado na área demarcada na tela do dispositivo! Retorno do dispositivo referente a captura: {addFaceRemotelyResponse?.CaptureProgress}", LogType.Error, 0);
+                                $"posicionado na área demarcada na tela do dispositivo! Retorno do dispositivo referente a captura: {addFaceRemotelyResponse?.CaptureProgress}", LogType.ERROR, 0);
                             throw new FaceRemotelyException();
                         }
                     }
@@ -373,7 +373,7 @@ public class FacialBiometricController
                                                     string base64Face = Convert.ToBase64String(ms.ToArray());
                                                     if (!string.IsNullOrWhiteSpace(base64Face))
                                                     {
-                                                        AppLogger.SendLog(ClassName, $"Sucesso na captura remota da face!", LogType.Successful, device.Id);
+                                                        AppLogger.SendLog(ClassName, $"Sucesso na captura remota da face!", LogType.INFORMATION, device.Id);
                                                         return base64Face;
                                                     }
                                                 }
@@ -389,7 +389,7 @@ public class FacialBiometricController
                         }
                         catch (Exception ex)
                         {
-                            AppLogger.SendLog(ClassName, $"Exceção na captura remota da face! {ex}", LogType.FullError, device.Id);
+                            AppLogger.SendLog(ClassName, $"Exceção na captura remota da face! {ex}", LogType.ERROR, device.Id);
                         }
                         // Reaching this line means no usable JPEG part was found, or parsing
                         // threw.
@@ -439,7 +439,7 @@ public class FacialBiometricController
                                         string base64Face = Convert.ToBase64String(img.ToArray());
                                         if (!string.IsNullOrWhiteSpace(base64Face))
                                         {
-                                            AppLogger.SendLog(ClassName, $"Sucesso na captura remota da face!", LogType.Successful, device.Id);
+                                            AppLogger.SendLog(ClassName, $"Sucesso na captura remota da face!", LogType.INFORMATION, device.Id);
                                             return base64Face;
                                         }
                                         else
@@ -451,14 +451,14 @@ public class FacialBiometricController
                             }
                             catch (Exception ex)
                             {
-                                AppLogger.SendLog(ClassName, $"Exceção no parser do payload de eventos! {ex}", LogType.Debug, 0);
+                                AppLogger.SendLog(ClassName, $"Exceção no parser do payload de eventos! {ex}", LogType.DEBUG, 0);
                                 continue;
                             }
                         }
                     }
                     catch (Exception ex)
                     {
-                        AppLogger.SendLog(ClassName, $"Exceção na captura remota da face! {ex}", LogType.FullError, device.Id);
+                        AppLogger.SendLog(ClassName, $"Exceção na captura remota da face! {ex}", LogType.ERROR, device.Id);
                     }
                 }
                 // Se não completou nem um dos parsers acima, então joga a exception para o retorno

@@ -4,7 +4,7 @@ namespace tormedex.src.Controllers
     using tormedex.src.DTO;
     using tormedex.src.Exceptions;
     using tormedex.src.Helper.ObjectSerialization;
-    using tormedex.src.Mappings.Generics.UserData;
+    using static tormedex.src.Mappings.Generics.UserData;
     using tormedex.src.Mappings.Requests.Fingerprint;
     using tormedex.src.Mappings.Responses;
     using tormedex.src.Mappings.Responses.Fingerprint;
@@ -50,7 +50,7 @@ namespace tormedex.src.Controllers
                 int? personId = fingerprints.FirstOrDefault()?.PersonControl?.PersonId; // Obtém o ID da pessoa
                 if (personId != null && personId > 0)
                 {
-                    AppLogger.SendLog(ClassName, $"Iniciando a remoção das digitais [{string.Join(", ", fingersId)}] da pessoa {personId} no dispositivo, antes de incluir as digitais vindas da API.", LogType.Info, device.Id);
+                    AppLogger.SendLog(ClassName, $"Iniciando a remoção das digitais [{string.Join(", ", fingersId)}] da pessoa {personId} no dispositivo, antes de incluir as digitais vindas da API.", LogType.INFORMATION, device.Id);
                     // The errors returned by the removal are discarded, so a failed pre-delete
                     // does not stop the sends. A resend of an existing finger can then come back
                     // as the ReaderStatus 5 duplicate case.
@@ -71,7 +71,7 @@ namespace tormedex.src.Controllers
                     if (fingerId > 10)
                     {
                         string detailMessage = $"O número da biometria {fingerprint.BiometricsNumber} é inválido! O número máximo de digitais por pessoa é 10.";
-                        AppLogger.SendLog(ClassName, detailMessage, LogType.Error, device.Id);
+                        AppLogger.SendLog(ClassName, detailMessage, LogType.ERROR, device.Id);
                         errors.Add(new ErrorCommandItem { PersonId = Int32.Parse(personId), ErrorMessageCode = "Número de biometria inválido", ExceptionMessage = detailMessage });
                         continue;
                     }
@@ -99,7 +99,7 @@ namespace tormedex.src.Controllers
                             ErrorMessageCode = $"Falha no envio de digitais",
                             ExceptionMessage = exceptionMessage,
                         });
-                        AppLogger.SendLog(ClassName, exceptionMessage, LogType.Error, device.Id);
+                        AppLogger.SendLog(ClassName, exceptionMessage, LogType.ERROR, device.Id);
                         continue;
                     }
 
@@ -117,7 +117,7 @@ namespace tormedex.src.Controllers
                         string detailMessage = status.ReaderStatus == 5 && status.ErrorMessage == personId
                             ? "O template biométrico para o mesmo dedo já existe no dispositivo!"
                             : $"SubStatus: {response.SubStatusMessage}| Status: {response.StatusMessage}| Error: {response.ErrorMessage}";
-                        AppLogger.SendLog(ClassName, $"{exceptionMessage} - {detailMessage ?? ""}", LogType.Error, device.Id);
+                        AppLogger.SendLog(ClassName, $"{exceptionMessage} - {detailMessage ?? ""}", LogType.ERROR, device.Id);
                         errors.Add(new ErrorCommandItem()
                         {
                             PersonId = Int32.Parse(personId),
@@ -127,12 +127,12 @@ namespace tormedex.src.Controllers
                         continue;
                     }
 
-                    AppLogger.SendLog(ClassName, $"Digital {fingerprint.BiometricsNumber} incluída com sucesso ao usuário {personId}.", LogType.Info, 0);
+                    AppLogger.SendLog(ClassName, $"Digital {fingerprint.BiometricsNumber} incluída com sucesso ao usuário {personId}.", LogType.INFORMATION, 0);
                 }
                 catch (Exception ex)
                 {
                     string exceptionMessage = $"Exceção ao enviar/alterar as digitais da pessoa {personId}. Detalhes: {ex.Message}";
-                    AppLogger.SendLog(nameof(FingerprintBiometricController), exceptionMessage, LogType.Fatal, device.Id);
+                    AppLogger.SendLog(nameof(FingerprintBiometricController), exceptionMessage, LogType.FATAL, device.Id);
                     errors.Add(new ErrorCommandItem()
                     {
                         PersonId = Int32.Parse(personId),
@@ -175,7 +175,7 @@ namespace tormedex.src.Controllers
                     // stops when the person has fewer than ten fingers.
                     if (response == null || response.GetFingerprint.Status.Equals("NoFP", StringComparison.OrdinalIgnoreCase))
                     {
-                        AppLogger.SendLog(ClassName, $"Não há digitais ou a resposta do dispositivo é nula ou inválida! Status: {response?.GetFingerprint?.Status}|ResponseStatus: {response?.GetFingerprint.ResponseStatus}", LogType.Error, device.Id);
+                        AppLogger.SendLog(ClassName, $"Não há digitais ou a resposta do dispositivo é nula ou inválida! Status: {response?.GetFingerprint?.Status}|ResponseStatus: {response?.GetFingerprint.ResponseStatus}", LogType.ERROR, device.Id);
                         break; // Se não for possível obter uma dígital do usuário a operação pode ser interrompida, uma vez que o status do "response.GetFingerprint.ResponseStatus" provavelmente não será 1.
                     }
 
@@ -189,7 +189,7 @@ namespace tormedex.src.Controllers
                     // general catch then logs it and the partial map is returned.
                     fingerprintsDevice.Add(internalFingerprintId, fingerprintTemplate);
 
-                    AppLogger.SendLog(ClassName, $"Sucesso na captura da digital {responseLastFingerPrintById.FingerprintId} da pessoa {personId}", LogType.Info, device.Id);
+                    AppLogger.SendLog(ClassName, $"Sucesso na captura da digital {responseLastFingerPrintById.FingerprintId} da pessoa {personId}", LogType.INFORMATION, device.Id);
                 }
             }
             catch (DeviceConnectionException ex)
@@ -200,7 +200,7 @@ namespace tormedex.src.Controllers
             }
             catch (Exception exception)
             {
-                AppLogger.SendLog(ClassName, $"Exceção ao enviar/alterar as digitais da pessoa {personId}. Detalhes: {exception}", LogType.Fatal, device.Id);
+                AppLogger.SendLog(ClassName, $"Exceção ao enviar/alterar as digitais da pessoa {personId}. Detalhes: {exception}", LogType.FATAL, device.Id);
             }
 
             return fingerprintsDevice;
@@ -218,7 +218,7 @@ namespace tormedex.src.Controllers
             {
                 if (people != null)
                 {
-                    AppLogger.SendLog(ClassName, people.Count > 0 ? $"{people.Count} digitais definidas para exclusão do dispositivo!" : "Não há digitais definidas para exclusão do dispositivo!", LogType.Info, device.Id);
+                    AppLogger.SendLog(ClassName, people.Count > 0 ? $"{people.Count} digitais definidas para exclusão do dispositivo!" : "Não há digitais definidas para exclusão do dispositivo!", LogType.INFORMATION, device.Id);
                     foreach (GetPersonDetail person in people)
                     {
                         try
@@ -233,19 +233,19 @@ namespace tormedex.src.Controllers
                             if (response == null)
                             {
                                 string exceptionMessage = $"Falha genérica ao excluir as digitais do dispositivo! A resposta do dispositivo está nula ou é inválida!";
-                                AppLogger.SendLog(ClassName, exceptionMessage, LogType.Error, device.Id);
+                                AppLogger.SendLog(ClassName, exceptionMessage, LogType.ERROR, device.Id);
                                 errors.Add(new ErrorCommandItem { PersonId = Int32.Parse(person.PersonId), ErrorMessageCode = $"Sem resposta da ISAPI!", ExceptionMessage = exceptionMessage });
                             }
                             else if (response.Status != 1 || !response.SubStatusMessage.Equals("ok", StringComparison.OrdinalIgnoreCase))
                             {
-                                AppLogger.SendLog(ClassName, $"Ocorreu um erro ao remover a(s) digital(ais) da pessoa {person.PersonId}. Status: {response.Status}|Message: {response.StatusMessage}|StatusMessage: {response.SubStatusMessage}", LogType.Error, device.Id);
+                                AppLogger.SendLog(ClassName, $"Ocorreu um erro ao remover a(s) digital(ais) da pessoa {person.PersonId}. Status: {response.Status}|Message: {response.StatusMessage}|StatusMessage: {response.SubStatusMessage}", LogType.ERROR, device.Id);
                                 // A rejected delete is recorded with PersonId 0, so the caller
                                 // cannot tell which person failed.
                                 errors.Add(new ErrorCommandItem { PersonId = 0, ErrorMessageCode = response.StatusMessage, ExceptionMessage = response.SubStatusMessage });
                             }
                             else
                             {
-                                AppLogger.SendLog(ClassName, $"A(s) digital(ais) da pessoa {person.PersonId} foram removidas do equipamento com sucesso!", LogType.Info, device.Id);
+                                AppLogger.SendLog(ClassName, $"A(s) digital(ais) da pessoa {person.PersonId} foram removidas do equipamento com sucesso!", LogType.INFORMATION, device.Id);
                             }
 
                             // The delay runs only after a request that completes; when a request
@@ -256,7 +256,7 @@ namespace tormedex.src.Controllers
                         {
                             // Per-person exceptions are only logged and add no error item, so the
                             // returned list can be empty even when deletes failed.
-                            AppLogger.SendLog(ClassName, $"Exceção ao tentar remover as digitais da pessoa {person.PersonId}! {exception}", LogType.Fatal, device.Id);
+                            AppLogger.SendLog(ClassName, $"Exceção ao tentar remover as digitais da pessoa {person.PersonId}! {exception}", LogType.FATAL, device.Id);
                         }
                     }
                 }
@@ -264,7 +264,7 @@ namespace tormedex.src.Controllers
             catch (Exception exception)
             {
                 errors.Add(new ErrorCommandItem { PersonId = 0, ErrorMessageCode = $"Exceção no processo de remoção das biometrias digitais : {exception.Message}" });
-                AppLogger.SendLog(ClassName, $"Exceção no processo de remoção das biometrias digitais: {exception}", LogType.Fatal, device.Id);
+                AppLogger.SendLog(ClassName, $"Exceção no processo de remoção das biometrias digitais: {exception}", LogType.FATAL, device.Id);
             }
 
             return errors;
@@ -286,7 +286,7 @@ namespace tormedex.src.Controllers
             Stream? responseStream = await fingerprintBiometricsService.CaptureFingerprintRemotelyAsync(device, request);
             if (responseStream == null)
             {
-                AppLogger.SendLog(ClassName, exceptionMessage, LogType.Error, device.Id);
+                AppLogger.SendLog(ClassName, exceptionMessage, LogType.ERROR, device.Id);
             }
             else
             {
@@ -320,26 +320,26 @@ namespace tormedex.src.Controllers
                                         // returned and falls through to the final throw.
                                         if (!string.IsNullOrEmpty(response.FingerprintTemplate))
                                         {
-                                            AppLogger.SendLog(ClassName, $"Sucesso na captura remota da digital {fingerprintId}! Qualidade da biometria: {response.FingerprintQuality}|Template: {response.FingerprintTemplate}", LogType.Info, device.Id);
+                                            AppLogger.SendLog(ClassName, $"Sucesso na captura remota da digital {fingerprintId}! Qualidade da biometria: {response.FingerprintQuality}|Template: {response.FingerprintTemplate}", LogType.INFORMATION, device.Id);
                                             return response.FingerprintTemplate ?? throw new FingerprintRemotelyException();
                                         }
                                     }
                                     else if (deserializedNotation is GenericResponseXml errorResponse)
                                     {
-                                        AppLogger.SendLog(ClassName, "Falha ao capturar a digital remotamente! O dispositivo não identificou a digital da pessoa ou o dedo ficou mal posicionado no leitor biométrico do dispositivo! Retorno do dispositivo referente a captura: " + errorResponse?.StatusMessage, LogType.Error, device.Id);
+                                        AppLogger.SendLog(ClassName, "Falha ao capturar a digital remotamente! O dispositivo não identificou a digital da pessoa ou o dedo ficou mal posicionado no leitor biométrico do dispositivo! Retorno do dispositivo referente a captura: " + errorResponse?.StatusMessage, LogType.ERROR, device.Id);
                                     }
                                 }
                             }
                             else
                             {
-                                AppLogger.SendLog(ClassName, $"Conteúdo inesperado na resposta do dispositivo referente à captura remota da digital! " + detectResponseXml, LogType.Error, device.Id);
+                                AppLogger.SendLog(ClassName, $"Conteúdo inesperado na resposta do dispositivo referente à captura remota da digital! " + detectResponseXml, LogType.ERROR, device.Id);
                             }
                         }
                     }
                 }
                 catch (Exception ex)
                 {
-                    AppLogger.SendLog(ClassName, $"Exceção no tratamento da captura remota da digital! {ex}", LogType.Fatal, device.Id);
+                    AppLogger.SendLog(ClassName, $"Exceção no tratamento da captura remota da digital! {ex}", LogType.FATAL, device.Id);
                 }
             }
 

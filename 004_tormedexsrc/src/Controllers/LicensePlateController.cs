@@ -28,7 +28,7 @@ namespace tormedex.src.Controllers
             if(string.IsNullOrWhiteSpace(model) || licensePlates == null || licensePlates.Count == 0)
             {
                 var message = "Modelo da câmera LPR ou lista de placas inválidos! Não serão enviados cadastros de placas!";
-                SendLog(ClassName, message, LogType.Warning, device.Id);
+                SendLog(ClassName, message, LogType.WARNING, device.Id);
                 listErrors.Add(new ErrorCommandItem { ErrorMessageCode = "Lista de placas ou modelo do dispositivo inválidos!", ExceptionMessage = message });
 
                 return listErrors;
@@ -70,7 +70,7 @@ namespace tormedex.src.Controllers
 
                 // This is logged when the plate is queued, before the device has accepted it.
                 // Success or failure is logged per batch below.
-                SendLog(ClassName, $"Placa {licensePlate.LicensePlate} adicionada à lista de inclusão!", LogType.Information, 0);
+                SendLog(ClassName, $"Placa {licensePlate.LicensePlate} adicionada à lista de inclusão!", LogType.INFORMATION, 0);
             }
 
             // Sends the plates in batches of at most amountMaxLicensePlates (15), in input order.
@@ -92,13 +92,13 @@ namespace tormedex.src.Controllers
                     // batch.
                     var message = result != null ? $"{(licensePlates.Count > 1 ? "Algumas placas foram rejeitadas pelo equipamento!" : "Placa parametrizada foi rejeitada pelo equipamento!")}! {result.Status} - {result.StatusMessage} - {result.SubStatusMessage}" : "Retorno inválido do equipamento ao enviar a lista de placas!";
 
-                    SendLog(ClassName, message, LogType.Error, device.Id);
+                    SendLog(ClassName, message, LogType.ERROR, device.Id);
                     // The error item lists the plates of the failed batch, so the caller knows
                     // which ones to resend.
                     listErrors.Add(new ErrorCommandItem { ErrorMessageCode = "Falha ao enviar a lista de placas!", ExceptionMessage = message + " - " + string.Join(", ", licensePlateBatch.Select(x => x.LicensePlate)) });
                 }
                 else
-                    SendLog(ClassName, $"Sucesso na inclusão das placas mencionadas acima!", LogType.Information, device.Id);
+                    SendLog(ClassName, $"Sucesso na inclusão das placas mencionadas acima!", LogType.INFORMATION, device.Id);
             }
 
             return listErrors;
@@ -118,7 +118,7 @@ namespace tormedex.src.Controllers
             if(string.IsNullOrWhiteSpace(model) && (licensePlates == null || licensePlates.Count == 0))
             {
                 var message = "Não foi possível identificar qual o modelo da câmera LPR e não há placas na lista de exclusão, portanto nenhuma exclusão de placas será efetivada!";
-                SendLog(ClassName, message, LogType.Warning, device.Id);
+                SendLog(ClassName, message, LogType.WARNING, device.Id);
                 error.Add(new ErrorCommandItem { ErrorMessageCode = "Falha ao excluir a(s) placa(s)", ExceptionMessage = message });
 
                 return error;
@@ -130,11 +130,11 @@ namespace tormedex.src.Controllers
             {
                 licensePlatesRemove.DeleteAllLicensePlates = true;
 
-                SendLog(ClassName, $"Iniciando o processo de exclusão de todas as placas!", LogType.Information, device.Id);
+                SendLog(ClassName, $"Iniciando o processo de exclusão de todas as placas!", LogType.INFORMATION, device.Id);
             }
             else if(removeAll && !string.IsNullOrWhiteSpace(model) && model.Equals("iDS-2CD7A46G0/P-IZHS"))
             {
-                SendLog(ClassName, $"Iniciando o processo de exclusão de todas as placas!", LogType.Information, device.Id);
+                SendLog(ClassName, $"Iniciando o processo de exclusão de todas as placas!", LogType.INFORMATION, device.Id);
 
                 // For this model, "remove all" is done by reading every stored plate and then
                 // deleting each one by Id. Any licensePlates passed in are ignored.
@@ -157,7 +157,7 @@ namespace tormedex.src.Controllers
                 }
                 else
                 {
-                    SendLog(ClassName, $"Placa {plate} não encontrada no dispositivo para processar a exclusão!", LogType.Warning, device.Id);
+                    SendLog(ClassName, $"Placa {plate} não encontrada no dispositivo para processar a exclusão!", LogType.WARNING, device.Id);
                     error.Add(new ErrorCommandItem { ErrorMessageCode = "Placa não encontrada no dispositivo!", ExceptionMessage = $"A Placa {plate} não foi encontrada no dispositivo para processar a exclusão!" });
                     return error;
                 }
@@ -171,7 +171,7 @@ namespace tormedex.src.Controllers
 
                 licensePlates.ForEach(plate =>
                 {
-                    SendLog(ClassName, $"A placa {plate.LicensePlate} será excluída! (Adicionada à lista de exclusão)", LogType.Information, device.Id);
+                    SendLog(ClassName, $"A placa {plate.LicensePlate} será excluída! (Adicionada à lista de exclusão)", LogType.INFORMATION, device.Id);
                 });
             }
 
@@ -181,7 +181,7 @@ namespace tormedex.src.Controllers
             if (result == null || result.Status != 1 || !result.StatusMessage.Equals("OK", StringComparison.OrdinalIgnoreCase))
                 error.Add(new ErrorCommandItem { ErrorMessageCode = "Falha ao excluir placa(s)", ExceptionMessage = result == null ? "Sem resposta ou retorno inválido do equipamento!" : $"Exclusão de placas com erro! {result.Status} - {result.StatusMessage} - {result.SubStatusMessage}" });
             else
-                SendLog(ClassName, $"Sucesso na exclusão das placas mencionadas acima!", LogType.Information, device.Id);
+                SendLog(ClassName, $"Sucesso na exclusão das placas mencionadas acima!", LogType.INFORMATION, device.Id);
 
             return error;
         }
@@ -235,13 +235,13 @@ namespace tormedex.src.Controllers
                                         Tag = item.TagCard
                                     });
                                 }
-                                SendLog(ClassName, $"Total de {counter} placas para essa consulta e {paginationIndex} nessa paginação", LogType.Debug, device.Id);
+                                SendLog(ClassName, $"Total de {counter} placas para essa consulta e {paginationIndex} nessa paginação", LogType.DEBUG, device.Id);
                             }
                             else
                             {
                                 // This branch is also reached when a search simply finds no plate,
                                 // so it does not always mean a device fault.
-                                SendLog(ClassName, $"Resposta inválida, placa não encontrada ou não há placas de veículos no dispositivo!", LogType.Error, device.Id);
+                                SendLog(ClassName, $"Resposta inválida, placa não encontrada ou não há placas de veículos no dispositivo!", LogType.ERROR, device.Id);
                                 break;
                             }
                         }
@@ -265,11 +265,11 @@ namespace tormedex.src.Controllers
                                         Tag = item.TagCard
                                     });
                                 }
-                                SendLog(ClassName, $"Total de {counter} placas para essa consulta e {paginationIndex} nessa paginação", LogType.Debug, device.Id);
+                                SendLog(ClassName, $"Total de {counter} placas para essa consulta e {paginationIndex} nessa paginação", LogType.DEBUG, device.Id);
                             }
                             else
                             {
-                                SendLog(ClassName, $"Resposta inválida, placa não encontrada ou não há placas de veículos no dispositivo!", LogType.Error, device.Id);
+                                SendLog(ClassName, $"Resposta inválida, placa não encontrada ou não há placas de veículos no dispositivo!", LogType.ERROR, device.Id);
                                 break;
                             }
                         }
@@ -281,7 +281,7 @@ namespace tormedex.src.Controllers
                 {
                     // Exceptions are logged and stop the paging. They are not passed on to the
                     // caller.
-                    SendLog(ClassName, $"Exceção ao obter o(s) cadastro(s) de placas do dispositivo! {ex}", LogType.Exception, device.Id);
+                    SendLog(ClassName, $"Exceção ao obter o(s) cadastro(s) de placas do dispositivo! {ex}", LogType.ERROR, device.Id);
                     break;
                 }
             }

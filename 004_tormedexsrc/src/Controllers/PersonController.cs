@@ -2,9 +2,9 @@ using tormedex.src.Config;
 using tormedex.src.DTO;
 using tormedex.src.Enumerators;
 using tormedex.src.Mappings.Generics;
-using tormedex.src.Mappings.Generics.UserData;
+using static tormedex.src.Mappings.Generics.UserData;
 using tormedex.src.Mappings.Requests.User;
-using tormedex.src.Mappings.Requests.User.PersonRequest;
+using static tormedex.src.Mappings.Requests.User.PersonRequest;
 using tormedex.src.Mappings.Responses;
 using tormedex.src.Services.Person;
 using common_gear_lib_api.src.Controllers;
@@ -13,6 +13,7 @@ using common_gear_lib_api.src.Models;
 using common_gear_lib_api.src.Templates;
 using security_gear_lib_api.src.Enumerators;
 using security_gear_lib_api.src.Logging;
+using People = common_gear_lib_api.src.Models.People;
 
 namespace tormedex.src.Controllers;
 
@@ -85,7 +86,7 @@ public class PersonController(IPersonService personService, CardController cardC
                   // Anything else is treated as a rejection by the device.
                   if (responseJson.Status == 1 && responseJson.SubStatusMessage.Equals("ok", StringComparison.OrdinalIgnoreCase))
                   {
-                     AppLogger.SendLog(ClassName,$"O cadastro da pessoa {person.PersonId} {(person.ExistsOnDevice ? "foi atualizado com sucesso no dispositivo" : "foi adicionado com sucesso no dispositivo")}", LogType.SUCCESS, device.Id);
+                     AppLogger.SendLog(ClassName,$"O cadastro da pessoa {person.PersonId} {(person.ExistsOnDevice ? "foi atualizado com sucesso no dispositivo" : "foi adicionado com sucesso no dispositivo")}", LogType.INFORMATION, device.Id);
 
                      // Execute o envio de crachás separadamente para aproveitar ao máximo os recursos da ISAPI
                      var cardList = new Dictionary<string, Dictionary<string, CardType>>
@@ -139,14 +140,14 @@ public class PersonController(IPersonService personService, CardController cardC
                   ErrorMessageCode = errorMessageCode, 
                   ExceptionMessage = exceptionMessage
                });
-               AppLogger.SendLog(ClassName, exceptionMessage, LogType.CRITICAL, device.Id);
+               AppLogger.SendLog(ClassName, exceptionMessage, LogType.FATAL, device.Id);
             }
          }
          catch (Exception e)
          {
             // Exceptions caught here are only logged. The person is not added to errors, so
             // TotalErrorRecords does not count them.
-            AppLogger.SendLog(ClassName, $"Exceção ao sincronizar o cadastro da pessoa {person.PersonId} no dispositivo! {e}", LogType.CRITICAL, 0);
+            AppLogger.SendLog(ClassName, $"Exceção ao sincronizar o cadastro da pessoa {person.PersonId} no dispositivo! {e}", LogType.FATAL, 0);
          }
       }
       
@@ -357,7 +358,7 @@ public class PersonController(IPersonService personService, CardController cardC
          }
          catch (Exception e)
          {
-            AppLogger.SendLog(ClassName, $"Exceção ao obter os cadastros das pessoas do dispositivo! {e}", LogType.CRITICAL, device.Id);
+            AppLogger.SendLog(ClassName, $"Exceção ao obter os cadastros das pessoas do dispositivo! {e}", LogType.FATAL, device.Id);
          }
          
          // A page with no results or a thrown exception ends the loop. Pages already read are kept

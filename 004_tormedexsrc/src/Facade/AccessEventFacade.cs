@@ -28,7 +28,7 @@ namespace tormedex.src.Facade
             catch (Exception ex)
             {
                 string message = "Exceção genérica na coleta de eventos de backup.";
-                AppLogger.SendLog(ClassName, $"{message} {ex}", LogType.Error, 0);
+                AppLogger.SendLog(ClassName, $"{message} {ex}", LogType.ERROR, 0);
                 return CommandProcessingResult.Fail(message, ex.ToString());
             }
         }

@@ -27,7 +27,7 @@ namespace tormedex.src.Facade
             {
                 // The message text here is identical to the one in the event facade.
                 string message = "Exceção genérica na coleta de eventos de backup.";
-                AppLogger.SendLog(ClassName, $"{message} {ex}", LogType.Error, 0);
+                AppLogger.SendLog(ClassName, $"{message} {ex}", LogType.ERROR, 0);
                 return CommandProcessingResult.Fail(message, ex.ToString());
             }
         }

@@ -79,11 +79,11 @@ namespace tormedex.src.Facade
                             // response counts as success.
                             if (postBiometricReq != null)
                             {
-                                AppLogger.SendLog(ClassName, $"Face da pessoa {person} copiada com sucesso para o sistema!", LogType.Information);
+                                AppLogger.SendLog(ClassName, $"Face da pessoa {person} copiada com sucesso para o sistema!", LogType.INFORMATION);
                             }
                             else
                             {
-                                AppLogger.SendLog(ClassName, $"A API rejeitou o envio da face da pessoa {person}!", LogType.Error);
+                                AppLogger.SendLog(ClassName, $"A API rejeitou o envio da face da pessoa {person}!", LogType.ERROR);
 
                                 peopleWithError.Add(person);
                             }
@@ -92,7 +92,7 @@ namespace tormedex.src.Facade
                         {
                             peopleWithError.Add(person);
 
-                            AppLogger.SendLog(ClassName, $"Exceção ao enviar a face da pessoa {person} para API! {ex}", LogType.Critical);
+                            AppLogger.SendLog(ClassName, $"Exceção ao enviar a face da pessoa {person} para API! {ex}", LogType.FATAL);
                         }
                     }
                 }
@@ -118,7 +118,7 @@ namespace tormedex.src.Facade
                 // both the exception and the person list.
                 stackTrace += "Não foi possível coletar as faces das seguintes pessoas para a API: " + $"[{persons}].";
 
-                AppLogger.SendLog(ClassName, stackTrace, LogType.Critical);
+                AppLogger.SendLog(ClassName, stackTrace, LogType.FATAL);
 
                 return CommandProcessingResult.Fail(errorMessage, stackTrace);
             }
@@ -149,13 +149,13 @@ namespace tormedex.src.Facade
                     return CommandProcessingResult.Fail($"A API rejeitou a face da pessoa {personId} capturada remotamente.", remotelyFace?.message != null ? remotelyFace.message : "");
                 }
 
-                AppLogger.SendLog(ClassName, $"Face da pessoa {personId} capturada remotamente com sucesso!", LogType.Information, device.Id);
+                AppLogger.SendLog(ClassName, $"Face da pessoa {personId} capturada remotamente com sucesso!", LogType.INFORMATION, device.Id);
 
                 return CommandProcessingResult.Ok();
             }
             catch (DeviceConnectionException ex)
             {
-                AppLogger.SendLog(ClassName, $"Exceção de conectividade com o dispositivo capturada! {ex}", LogType.Error, device.Id);
+                AppLogger.SendLog(ClassName, $"Exceção de conectividade com o dispositivo capturada! {ex}", LogType.ERROR, device.Id);
 
                 return CommandProcessingResult.Fail("Falha na captura remota da face!", "O dispositivo não possui conectividade com o serviço ou excedeu o tempo limite de resposta!", new { canRetry = true });
             }
@@ -171,7 +171,7 @@ namespace tormedex.src.Facade
             {
                 var person = new common_gear_lib_api.src.DTO.PersonData
                 {
-                    BiometricsType = common_gear_lib_api.src.Enumerators.BiometricsType.Facial
+                    BiometricsType = common_gear_lib_api.src.Enumerators.BiometricsType.Hikvision
                 };
 
                 // A parameter that is not a number leaves PersonId at its default, and a negative
@@ -249,7 +249,7 @@ namespace tormedex.src.Facade
                 {
                     string message = "A referência do dispositivo é inválida!";
 
-                    AppLogger.SendLog(ClassName, message, LogType.Error);
+                    AppLogger.SendLog(ClassName, message, LogType.ERROR);
 
                     return CommandProcessingResult.Fail(message);
                 }
@@ -259,7 +259,7 @@ namespace tormedex.src.Facade
                     string detail = @$"O cadastro do dispositivo 
                {device?.DeviceDetails?.Model} - {device?.DeviceDetails?.FirmwareVersion} - {device?.DeviceDetails?.BuildVersion} não permite manipulações em comandos de biometrias faciais.";
 
-                    AppLogger.SendLog(ClassName, message + " - " + detail, LogType.Error);
+                    AppLogger.SendLog(ClassName, message + " - " + detail, LogType.ERROR);
 
                     return CommandProcessingResult.Fail(message, detail);
                 }

@@ -115,13 +115,13 @@ namespace tormedex.src.Facade
                             if (result == null || result?.success == null || result?.success == false)
                             {
                                 errors.Add(person.PersonId);
-                                AppLogger.SendLog(ClassName, $"Resposta inválida da API ao salvar a biometria digital! {result?.message}", LogType.Error, device.Id);
+                                AppLogger.SendLog(ClassName, $"Resposta inválida da API ao salvar a biometria digital! {result?.message}", LogType.ERROR, device.Id);
                             }
                         }
                         catch (Exception ex)
                         {
                             errors.Add(person.PersonId);
-                            AppLogger.SendLog(ClassName, $"Exceção ao enviar a biometria digital para a API! {ex}", LogType.Critical, device.Id);
+                            AppLogger.SendLog(ClassName, $"Exceção ao enviar a biometria digital para a API! {ex}", LogType.FATAL, device.Id);
                         }
                     }
                     else
@@ -135,7 +135,7 @@ namespace tormedex.src.Facade
                 catch (Exception ex)
                 {
                     errors.Add(person.PersonId);
-                    AppLogger.SendLog(ClassName, $"Exceção ao obter as biometrias digitais do dispositivo! {ex}", LogType.Critical, device.Id);
+                    AppLogger.SendLog(ClassName, $"Exceção ao obter as biometrias digitais do dispositivo! {ex}", LogType.FATAL, device.Id);
                 }
             }
 
@@ -150,7 +150,7 @@ namespace tormedex.src.Facade
             // "total". For example, 2 failures out of 5 persons is partial, and 5 out of 5 is
             // total.
             string message = $"Falha {(listPerson.Count > errors.Count ? "parcial" : "total")} no envio das digitais para a API das pessoas: [{ids}]";
-            AppLogger.SendLog(ClassName, generalMessage + " - " + message, LogType.Error, 0);
+            AppLogger.SendLog(ClassName, generalMessage + " - " + message, LogType.ERROR, 0);
             return CommandProcessingResult.Fail(generalMessage, message);
         }
 
@@ -172,7 +172,7 @@ namespace tormedex.src.Facade
                     [
                         new PersonData {
                             PersonId = targetPersonId,
-                            BiometricsType = BiometricsType.Fingerprint
+                            BiometricsType = BiometricsType.HikvisionD
                         }
                     ];
                 }
@@ -214,7 +214,7 @@ namespace tormedex.src.Facade
                             }
                             else
                             {
-                                AppLogger.SendLog(ClassName, "Não enviará biometrias da API para o dispositivo pois há mais digitais no dispositivo do que na API.", LogType.Info);
+                                AppLogger.SendLog(ClassName, "Não enviará biometrias da API para o dispositivo pois há mais digitais no dispositivo do que na API.", LogType.INFORMATION);
                             }
                         }
                         else
@@ -249,7 +249,7 @@ namespace tormedex.src.Facade
                         {
                             errorsCommand.ForEach(err =>
                             {
-                                AppLogger.SendLog(ClassName, $"{err.ErrorMessageCode} - {err.ExceptionMessage} - Código da Pessoa: {err.PersonId}", LogType.Error, device.Id);
+                                AppLogger.SendLog(ClassName, $"{err.ErrorMessageCode} - {err.ExceptionMessage} - Código da Pessoa: {err.PersonId}", LogType.ERROR, device.Id);
                                 errors.Add(err.PersonId);
                                 // The return statement only leaves the lambda. The loop continues
                                 // with the next error.
@@ -259,14 +259,14 @@ namespace tormedex.src.Facade
                     }
                     else
                     {
-                        AppLogger.SendLog(ClassName, $"Resposta inválida ou não há digitais no banco de dados para a pessoa {person.PersonId}", LogType.Error, device.Id);
+                        AppLogger.SendLog(ClassName, $"Resposta inválida ou não há digitais no banco de dados para a pessoa {person.PersonId}", LogType.ERROR, device.Id);
                         errors.Add(person.PersonId);
                     }
                 }
                 catch (Exception ex)
                 {
                     errors.Add(person.PersonId);
-                    AppLogger.SendLog(ClassName, $"Exceção ao obter as biometrias digitais da API ou ao enviá-las para o dispositivo! {ex}", LogType.Error, device.Id);
+                    AppLogger.SendLog(ClassName, $"Exceção ao obter as biometrias digitais da API ou ao enviá-las para o dispositivo! {ex}", LogType.ERROR, device.Id);
                 }
             }
 
@@ -278,7 +278,7 @@ namespace tormedex.src.Facade
             string ids = String.Join(", ", errors.Select(x => x));
             string generalMessage = "Erro ao processar o envio de biometrias digitais para o dispositivo!";
             string message = $"Falha {(persons.Count > errors.Count ? "parcial" : "total")} no envio das digitais para o dispositivo, das pessoas: [{ids}]";
-            AppLogger.SendLog(ClassName, generalMessage + " - " + message, LogType.Error, 0);
+            AppLogger.SendLog(ClassName, generalMessage + " - " + message, LogType.ERROR, 0);
             return CommandProcessingResult.Fail(generalMessage, message);
         }
 
@@ -303,7 +303,7 @@ namespace tormedex.src.Facade
                 {
                     errors.ForEach(error =>
                     {
-                        AppLogger.SendLog(ClassName, $"{error.ErrorMessageCode} - {error.ExceptionMessage} - Código da Pessoa: {error.PersonId}", LogType.Error, device.Id);
+                        AppLogger.SendLog(ClassName, $"{error.ErrorMessageCode} - {error.ExceptionMessage} - Código da Pessoa: {error.PersonId}", LogType.ERROR, device.Id);
                         personErrors.Add(error.PersonId);
                         return;
                     });
@@ -322,7 +322,7 @@ namespace tormedex.src.Facade
             string ids = String.Join(", ", personErrors.Select(x => x));
             string generalMessage = "Erro ao processar a exclusão de biometrias digitais do dispositivo!";
             string message = $"Falha {(listPeople.Count > personErrors.Count ? "parcial" : "total")} na exclusão das digitais do dispositivo, para as pessoas: [{ids}]";
-            AppLogger.SendLog(ClassName, generalMessage + " - " + message, LogType.Error, 0);
+            AppLogger.SendLog(ClassName, generalMessage + " - " + message, LogType.ERROR, 0);
             return CommandProcessingResult.Fail(generalMessage, message);
         }
 
@@ -411,7 +411,7 @@ namespace tormedex.src.Facade
             }
             catch (tormedex.src.Exceptions.DeviceConnectionException ex)
             {
-                AppLogger.SendLog(ClassName, $"Exceção de conectividade com o dispositivo capturada! {ex}", LogType.Error, device.Id);
+                AppLogger.SendLog(ClassName, $"Exceção de conectividade com o dispositivo capturada! {ex}", LogType.ERROR, device.Id);
                 return CommandProcessingResult.Fail("Falha na captura remota da digital!",
                     "O dispositivo não possui conectividade com o serviço ou excedeu o tempo limite de resposta!",
                     new { ReenvioOcorrencia = true }
@@ -420,7 +420,7 @@ namespace tormedex.src.Facade
             catch (Exception ex)
             {
                 string generalMessage = "Exceção ao capturar a digital remotamente.";
-                AppLogger.SendLog(ClassName, generalMessage + ex.ToString(), LogType.Critical, 0);
+                AppLogger.SendLog(ClassName, generalMessage + ex.ToString(), LogType.FATAL, 0);
                 return CommandProcessingResult.Fail(generalMessage, ex.ToString());
             }
 
@@ -437,7 +437,7 @@ namespace tormedex.src.Facade
                 if (deviceRequest == null)
                 {
                     string msg = "A referência do dispositivo é inválida!";
-                    AppLogger.SendLog(ClassName, msg, LogType.Error, 0);
+                    AppLogger.SendLog(ClassName, msg, LogType.ERROR, 0);
                     return CommandProcessingResult.Fail(msg);
                 }
 
@@ -447,7 +447,7 @@ namespace tormedex.src.Facade
                 {
                     string generalMsg = "O dispositivo não permite processar comandos biométricos digitais";
                     string msg = $"O cadastro do dispositivo \r\n               {deviceRequest?.DeviceDetails?.Model} - {deviceRequest?.DeviceDetails?.FirmwareVersion} - {deviceRequest?.DeviceDetails?.BuildVersion} não permite manipulações em comandos de biometrias digitais.";
-                    AppLogger.SendLog(ClassName, generalMsg + " - " + msg, LogType.Error, 0);
+                    AppLogger.SendLog(ClassName, generalMsg + " - " + msg, LogType.ERROR, 0);
                     return CommandProcessingResult.Fail(generalMsg, msg);
                 }
 

@@ -8,6 +8,7 @@ using telnodor.src.DTO.Responses;
 using telnodor.src.Services.Vehicle;
 
 using common_gear_lib_api.src.DTO;
+using common_gear_lib_api.src.Enumerators;
 using common_gear_lib_api.src.Models;
 using common_gear_lib_api.src.Services.Command;
 using common_gear_lib_api.src.Templates;
@@ -65,7 +66,7 @@ namespace tormedex.src.Facade
                         // Only entries matching both the plate and the tag of the last match are
                         // removed.
                         licensePlateApi.RemoveAll(p => p.LicensePlate.Equals(removeItem?.LicensePlate) && p.Tag == removeItem.Tag);
-                        AppLogger.SendLog(ClassName, "A placa " + licensePlateRegex + " será removida da lista pois há dois ou mais cadastro para a mesma placa!", LogType.Warning, device.Id);
+                        AppLogger.SendLog(ClassName, "A placa " + licensePlateRegex + " será removida da lista pois há dois ou mais cadastro para a mesma placa!", LogType.WARNING, device.Id);
 
                         sameLicensePlate.Clear();
                     }
@@ -105,7 +106,7 @@ namespace tormedex.src.Facade
                     {
                         removeErrors.ForEach(error =>
                         {
-                            AppLogger.SendLog(ClassName, $"{error.ErrorMessageCode} - {error.ExceptionMessage} - Pessoa: {error.PersonId}", LogType.Error, device.Id);
+                            AppLogger.SendLog(ClassName, $"{error.ErrorMessageCode} - {error.ExceptionMessage} - Pessoa: {error.PersonId}", LogType.ERROR, device.Id);
                             errors.Add(error.PersonId);
                         });
                     }
@@ -116,7 +117,7 @@ namespace tormedex.src.Facade
                     var addErrors = await _licensePlateDevice.AddLicensePlate(device, newLicensePlates);
                     addErrors.ForEach(error =>
                     {
-                        AppLogger.SendLog(ClassName, $"{error.ErrorMessageCode} - {error.ExceptionMessage} - Pessoa: {error.PersonId}", LogType.Error, device.Id);
+                        AppLogger.SendLog(ClassName, $"{error.ErrorMessageCode} - {error.ExceptionMessage} - Pessoa: {error.PersonId}", LogType.ERROR, device.Id);
                         errors.Add(error.PersonId);
                     });
                 }
@@ -138,7 +139,7 @@ namespace tormedex.src.Facade
                 // "parcial".
                 var description = $"Falha {(licensePlateApi.Count > errors.Count ? "parcial" : "total")} sincronização das placas no dispositivo! Placas: [{errorIds}]";
                 // This summary log is sent with 0 in place of the device id.
-                AppLogger.SendLog(ClassName, summaryMessage + " - " + description, LogType.Error, 0);
+                AppLogger.SendLog(ClassName, summaryMessage + " - " + description, LogType.ERROR, 0);
                 return CommandProcessingResult.Fail(summaryMessage, description);
             }
             return CommandProcessingResult.Ok();
@@ -183,10 +184,10 @@ namespace tormedex.src.Facade
                 // A failed cast to Device is caught below and reported as a command failure.
                 Device dev = (Device)device;
 
-                return command.DeviceCommandType switch
+                return (DeviceCommandType)command.DeviceCommandType switch
                 {
-                    DeviceCommandType.SynchronizeLicensePlate => await SynchronizeLicensePlates(dev, licensePlate),
-                    DeviceCommandType.RemoveLicensePlate => await RemoveLicensePlates(dev, licensePlate),
+                    DeviceCommandType.AddLicensePlates => await SynchronizeLicensePlates(dev, licensePlate),
+                    DeviceCommandType.RemoveLicensePlates => await RemoveLicensePlates(dev, licensePlate),
                     _ => CommandProcessingResult.Fail($"Comando {command.DeviceCommandType} inválido no contexto de gerenciamento de veículos")
                 };
             }

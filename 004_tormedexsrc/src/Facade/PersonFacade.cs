@@ -6,12 +6,13 @@ using common_gear_lib_api.src.Services.ListPeopleDevice;
 using common_gear_lib_api.src.Services.Person;
 using tormedex.src.Controllers;
 using tormedex.src.DTO;
-using tormedex.src.Mappings.Generics.UserData;
+using static tormedex.src.Mappings.Generics.UserData;
 using britero.src.DTO;
 using britero.src.Enumerators;
 using britero.src.Services.Employee;
 using security_gear_lib_api.src.Logging;
 using security_gear_lib_api.src.Enumerators;
+using People = common_gear_lib_api.src.DTO.People;
 
 namespace tormedex.src.Facade;
 
@@ -72,14 +73,14 @@ public class PersonFacade : ICommandHandler, IEmployeeLoadHandler
         try
         {
             // A synthetic command of type 201 lets employee loads reuse AddPerson; starting at
-            // NeedCheck means the mapped load status stays NeedCheck unless something downstream
+            // Pending means the mapped load status stays Pending unless something downstream
             // changes command.Status.
             var command = new Command()
             {
                 Parameter = employee.PersonId.ToString(),
                 DeviceId = device.Id,
                 DeviceCommandType = 201,
-                Status = CommandStatus.NeedCheck
+                Status = CommandStatus.Pending
             };
 
             // The load's operation is passed through so that "E" (exclusion) skips the API lookup
@@ -87,16 +88,16 @@ public class PersonFacade : ICommandHandler, IEmployeeLoadHandler
             var result = await AddPerson(command, device, cancellationToken, employee.Operation);
 
             employee.ReturnDescription = command.ReturnDescription;
-            // Any status not listed falls back to Running, so a new CommandStatus value shows as
+            // Any status not listed falls back to Processing, so a new CommandStatus value shows as
             // still in progress rather than as success.
             employee.Status = command.Status switch
             {
-                CommandStatus.Executed => EmployeeLoadStatus.Success,
-                CommandStatus.NeedCheck => EmployeeLoadStatus.NeedCheck,
-                CommandStatus.ExecutionError => EmployeeLoadStatus.ExecutionError,
-                CommandStatus.Cancelled => EmployeeLoadStatus.Cancelled,
-                CommandStatus.Running => EmployeeLoadStatus.Running,
-                _ => EmployeeLoadStatus.Running
+                CommandStatus.Processed => EmployeeLoadStatus.Processed,
+                CommandStatus.Pending => EmployeeLoadStatus.Pending,
+                CommandStatus.CompletedError => EmployeeLoadStatus.CompletedError,
+                CommandStatus.Cancelled => EmployeeLoadStatus.Canceled,
+                CommandStatus.Processing => EmployeeLoadStatus.Processing,
+                _ => EmployeeLoadStatus.Processing
             };
             
             return result;
@@ -169,7 +170,7 @@ public class PersonFacade : ICommandHandler, IEmployeeLoadHandler
                     syncPersonError.Errors.ForEach
                     (error =>
                         {
-                            AppLogger.SendLog(ClassName, $"{error.ErrorMessageCode} - {error.ExceptionMessage} - Código da Pessoa: {error.PersonId}", LogType.Error, device.Id);
+                            AppLogger.SendLog(ClassName, $"{error.ErrorMessageCode} - {error.ExceptionMessage} - Código da Pessoa: {error.PersonId}", LogType.ERROR, device.Id);
                             errors.Add(error.PersonId);
                         }
                     );
@@ -201,7 +202,7 @@ public class PersonFacade : ICommandHandler, IEmployeeLoadHandler
                                 if (!resultFace.Success)
                                 {
                                     errors.Add(person.PersonId);
-                                    AppLogger.SendLog(ClassName, $"Erro ao incluir no dispositivo a biometria facial da pessoa: {person.PersonId}", LogType.Error, device.Id);
+                                    AppLogger.SendLog(ClassName, $"Erro ao incluir no dispositivo a biometria facial da pessoa: {person.PersonId}", LogType.ERROR, device.Id);
                                 }
                             }
                         }
@@ -212,7 +213,7 @@ public class PersonFacade : ICommandHandler, IEmployeeLoadHandler
                             if (!resultFingerprint.Success)
                             {
                                 errors.Add(person.PersonId);
-                                AppLogger.SendLog(ClassName, $"Erro ao incluir no dispositivo a biometria digital da pessoa: {person.PersonId}", LogType.Error, device.Id);
+                                AppLogger.SendLog(ClassName, $"Erro ao incluir no dispositivo a biometria digital da pessoa: {person.PersonId}", LogType.ERROR, device.Id);
                             }
                         }
 
@@ -225,7 +226,7 @@ public class PersonFacade : ICommandHandler, IEmployeeLoadHandler
                         // An exception for one person is logged and counted, and the loop goes on
                         // with the rest.
                         errors.Add(person.PersonId);
-                        AppLogger.SendLog(ClassName, $"Exceção ao sincronizar o cadastro da pessoa {person.PersonId} no dispositivo! {exPerson}", security_gear_lib_api.src.Enumerators.LogType.Exception, device.Id);
+                        AppLogger.SendLog(ClassName, $"Exceção ao sincronizar o cadastro da pessoa {person.PersonId} no dispositivo! {exPerson}", security_gear_lib_api.src.Enumerators.LogType.ERROR, device.Id);
                     }
                 }
             }
@@ -247,7 +248,7 @@ public class PersonFacade : ICommandHandler, IEmployeeLoadHandler
             var arrIds = string.Join(", ", errors.Select(x => x));
             var errMsg = "Erro durante a sincronização cadastral das pessoas no dispositivo!";
             var errDetail = $"Falha {((listCount > errors.Count) ? "parcial" : "total")} na sincronização cadastral das pessoas no dispositivo, para as pessoas: [{arrIds}]";
-            AppLogger.SendLog(ClassName, errMsg + " - " + errDetail, LogType.Error, 0);
+            AppLogger.SendLog(ClassName, errMsg + " - " + errDetail, LogType.ERROR, 0);
             return CommandProcessingResult.Fail(errMsg, errDetail);
         }
     }
@@ -303,7 +304,7 @@ public class PersonFacade : ICommandHandler, IEmployeeLoadHandler
 
                     AppLogger.SendLog(ClassName, $"Foram encontrados {peopleNotListed.Count} cadastros que não foram listados pela API, possivelmente trata-se de cadastros não autênticos do " +
                                                                           $"Sistema (cadastros realizados no Menu ou WebServer do equipamento).{Environment.NewLine}" +
-                                                                          $"Cadastros:{Environment.NewLine}" + String.Join(Environment.NewLine, peopleContents), security_gear_lib_api.src.Enumerators.LogType.Warning, hikDevice.Id);
+                                                                          $"Cadastros:{Environment.NewLine}" + String.Join(Environment.NewLine, peopleContents), security_gear_lib_api.src.Enumerators.LogType.WARNING, hikDevice.Id);
                 }
 
                 var listPeople = new ListPeople
@@ -356,7 +357,7 @@ public class PersonFacade : ICommandHandler, IEmployeeLoadHandler
                 if (peopleUpdated != null && peopleUpdated.Count > 0)
                 {
                     var hasPeopleWithErrors = peopleUpdated.Where(p => p.Errors != null && p.Errors.Count > 0).ToList();
-                    AppLogger.SendLog(ClassName, $"Foram sincronizadas {peopleDevice?.Count} informações cadastrais do dispositivo no Sistema! {(hasPeopleWithErrors != null && hasPeopleWithErrors.Count > 0 ? $"A API indicou que {hasPeopleWithErrors.Count} delas estão com erros! Detalhes abaixo:" : "")}", LogType.Debug, device.Id);
+                    AppLogger.SendLog(ClassName, $"Foram sincronizadas {peopleDevice?.Count} informações cadastrais do dispositivo no Sistema! {(hasPeopleWithErrors != null && hasPeopleWithErrors.Count > 0 ? $"A API indicou que {hasPeopleWithErrors.Count} delas estão com erros! Detalhes abaixo:" : "")}", LogType.DEBUG, device.Id);
                     
                     peopleUpdated.ForEach
                     (
@@ -366,7 +367,7 @@ public class PersonFacade : ICommandHandler, IEmployeeLoadHandler
                                 errors.Add(person.PersonId);
                                 person.Errors.ForEach
                                 (
-                                    error => AppLogger.SendLog(ClassName, $"Erro ao sincronizar o cadastro da pessoa {person.PersonId} no Sistema! {error}", LogType.Error, device.Id)
+                                    error => AppLogger.SendLog(ClassName, $"Erro ao sincronizar o cadastro da pessoa {person.PersonId} no Sistema! {error}", LogType.ERROR, device.Id)
                                 );
                             }
                         }
@@ -394,7 +395,7 @@ public class PersonFacade : ICommandHandler, IEmployeeLoadHandler
             // among the unlisted records that were also sent, so the verdict can read total even
             // when some records succeeded.
             var errDetail = $"Falha {((personCount > errors.Count) ? "parcial" : "total")} na sincronização dos dados cadastrais das pessoas na API: [{arrIds}]";
-            AppLogger.SendLog(ClassName, errMsg + " - " + errDetail, security_gear_lib_api.src.Enumerators.LogType.Error, 0);
+            AppLogger.SendLog(ClassName, errMsg + " - " + errDetail, security_gear_lib_api.src.Enumerators.LogType.ERROR, 0);
             return CommandProcessingResult.Fail(errMsg, errDetail);
         }
     }

@@ -1,4 +1,3 @@
-using security_gear_lib_api.src.Helpers.Configurations;
 using security_gear_lib_api.src.Logging;
 using security_gear_lib_api.src.Tasks;
 using security_gear_lib_api.src.Enumerators;
@@ -17,7 +16,6 @@ using common_gear_lib_api.src.Infrastructure.Data;
 using telnodor.src.Controllers;
 using britero.src.Controllers;
 using tormedex.src.Controllers;
-using common_gear_lib_api.src.Helpers.Constants;
 using common_gear_lib_api.src.Config;
 
 
@@ -48,7 +46,7 @@ namespace tormedex.src.StartApp {
             IHost builder = DependencyInjector.CreateHostBuilder()
             .SecurityLibInjections()
             .CommonLibInjections()
-            .AkitaLibInjections()
+            .PelneniaLibInjections()
             .PontoLibInjections()
             .Build();
 
@@ -93,7 +91,7 @@ namespace tormedex.src.StartApp {
 
                 // Only one synchronisation routine starts, chosen by the configured module: access
                 // events for ACCESS_CONTROL, register events for any other value.
-                if (AppConfig.Instance.SystemModule == SystemModule.ACCESS_CONTROL)
+                if (AppConfig.Instance.SystemModule == SystemModule.AkitaSoft)
                     serviceProvider.GetRequiredService<AccessEventController>().TaskSynchronizeRegisters();
                 else
                     serviceProvider.GetRequiredService<RegisterEventController>().TaskSynchronizeRegisters();

@@ -187,7 +187,7 @@ public class CommandManager
             {
                 // The loop does not wait after an exception, so a server that keeps failing is
                 // polled again at once.
-                AppLogger.SendLog(ClassName, $"Exceção na rotina de obtenção de comandos da API! {ex}", LogType.Error);
+                AppLogger.SendLog(ClassName, $"Exceção na rotina de obtenção de comandos da API! {ex}", LogType.ERROR);
             }
         }
     }
@@ -238,14 +238,14 @@ public class CommandManager
             // Cut to 80 characters in all: 77 plus "...". The full text goes to the log first.
             if (command.ErrorDescription?.Length > 80)
             {
-                AppLogger.SendLog(ClassName, $"Substring da mensagem de erro: " + command.ErrorDescription, LogType.Warning);
+                AppLogger.SendLog(ClassName, $"Substring da mensagem de erro: " + command.ErrorDescription, LogType.WARNING);
                 command.ErrorDescription = command.ErrorDescription[..77] + "...";
             }
 
             // Cut to 500 characters in all: 497 plus "...".
             if (command.ReturnDescription?.Length > 500)
             {
-                AppLogger.SendLog(ClassName, $"Substring da mensagem de retorno: " + command.ReturnDescription, LogType.Warning);
+                AppLogger.SendLog(ClassName, $"Substring da mensagem de retorno: " + command.ReturnDescription, LogType.WARNING);
                 command.ReturnDescription = command.ReturnDescription[..497] + "...";
             }
 
@@ -260,7 +260,7 @@ public class CommandManager
         }
         catch (Exception ex)
         {
-            AppLogger.SendLog(ClassName, $"Exceção ao atualizar o comando para status de \"Processado Ok\", id comando: {command?.Id}. {ex}", LogType.Error, deviceId);
+            AppLogger.SendLog(ClassName, $"Exceção ao atualizar o comando para status de \"Processado Ok\", id comando: {command?.Id}. {ex}", LogType.ERROR, deviceId);
         }
     }
 
@@ -286,13 +286,13 @@ public class CommandManager
             // Same 80 and 500 limits as in the success path.
             if (command.ErrorDescription?.Length > 80)
             {
-                AppLogger.SendLog(ClassName, $"Substring da mensagem de erro: " + command.ErrorDescription, LogType.Warning);
+                AppLogger.SendLog(ClassName, $"Substring da mensagem de erro: " + command.ErrorDescription, LogType.WARNING);
                 command.ErrorDescription = command.ErrorDescription[..77] + "...";
             }
 
             if (command.ReturnDescription?.Length > 500)
             {
-                AppLogger.SendLog(ClassName, $"Substring da mensagem de retorno: " + command.ReturnDescription, LogType.Warning);
+                AppLogger.SendLog(ClassName, $"Substring da mensagem de retorno: " + command.ReturnDescription, LogType.WARNING);
                 command.ReturnDescription = command.ReturnDescription[..497] + "...";
             }
 
@@ -309,7 +309,7 @@ public class CommandManager
         }
         catch (Exception ex)
         {
-            AppLogger.SendLog(ClassName, $"Exceção ao atualizar o comando para status \"Concluído com Erro\", id comando: {command?.Id}. {ex}", LogType.Error, deviceId);
+            AppLogger.SendLog(ClassName, $"Exceção ao atualizar o comando para status \"Concluído com Erro\", id comando: {command?.Id}. {ex}", LogType.ERROR, deviceId);
         }
     }
 

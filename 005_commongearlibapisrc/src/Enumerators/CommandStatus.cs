@@ -12,5 +12,6 @@ public enum CommandStatus
     /// Not set anywhere in this manager; the failure path sends it unchanged when a caller sets it.
     /// </summary>
     Timeout = 7,
-    CompletedError = 9
+    CompletedError = 9,
+    Cancelled = 10
 }

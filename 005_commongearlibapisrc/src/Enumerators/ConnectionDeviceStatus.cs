@@ -8,5 +8,6 @@ public enum ConnectionDeviceStatus
     /// Only Online is polled; every other value waits 30 seconds.
     /// </summary>
     Online = 2, // -> Device está online
-    Offline = 3 // -> Device caiu conexão e está offline
+    Offline = 3, // -> Device caiu conexão e está offline
+    ALL = 4 // -> Todos os status (sem filtro)
 }

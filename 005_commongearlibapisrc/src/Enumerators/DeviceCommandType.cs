@@ -37,5 +37,27 @@ public enum DeviceCommandType
     /// Remote captures rank first in the polling order, ahead of synchronization.
     /// </summary>
     CaptureFaceRemotely = 220,
-    CaptureFingerprintRemotely = 221
+    CaptureFingerprintRemotely = 221,
+
+    // -> Validados pelo CommandProcessor
+    DeleteUserOnTerminal = 300,
+    DeleteTheAllowedTimeOfTheUser = 301,
+    DeleteUserSingleDevice = 302,
+    DeletePersonPhotoOnTerminal = 303,
+    DeletePersonPhotoOnContingencyDevice = 304,
+    DeletePersonFingerOnContingencyDevice = 305,
+    DeletePersonTagOnContingencyDevice = 306,
+    SendPersonPhotoTakeFromBase64 = 307,
+    SendPersonPhotoTakeFromUrl = 308,
+    SendTheTimeToTheUser = 309,
+    ChangeAdministratorPassword = 310,
+    ChangeSupervisorPassword = 311,
+    ChangeMenuPasswordOnYourDevice = 312,
+    ChangeMenuUserOnYourDevice = 313,
+    ManageFreeAccessLiberations = 314,
+    ManageAssociationOfPassesWithPeople = 315,
+    ChangeContingencyDevicesAdministratorPassword = 316,
+    ManageLiberationsRestrictedByInterval = 317,
+    SetInitialSyncDate = 318,
+    SyncDataBasedOnStartDate = 319
 }

@@ -18,7 +18,7 @@ public static class EventUtils
             // difference by the UTC offset.
             var timeDifference = DateTime.Now - registerDateTime;
             var minutesDifference = timeDifference.TotalMinutes;
-            var threshold = AppConfig.Instance.SystemModule == SystemModule.PA4 ? 4d : 1d;
+            var threshold = AppConfig.Instance.SystemModule == SystemModule.PontoSoft ? 4d : 1d;
             // Abs also accepts punches slightly in the future, for example 0.5 minutes ahead
             // counts as online.
             return Math.Abs(minutesDifference) <= threshold ? "S" : "N";

@@ -88,7 +88,7 @@ public class IOProvider
             // Logged with the full exception, then rethrown with it as the inner exception, so
             // startup fails when storage cannot be prepared.
             string message = $"Ocorreu uma exceção genérica ao gerenciar os recursos de diretórios e arquivos da aplicação.{Environment.NewLine}{ex}";
-            AppLogger.SendLog(ClassName, message, LogType.Error);
+            AppLogger.SendLog(ClassName, message, LogType.ERROR);
             throw new Exception(message, ex);
         }
     }

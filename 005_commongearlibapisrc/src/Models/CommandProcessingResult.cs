@@ -23,7 +23,7 @@ namespace common_gear_lib_api.src.Models
         /// <summary>
         /// Processing options sent from handler.
         /// </summary>
-        public object? Options { get; set; }
+        public dynamic? Options { get; set; }
 
         /// <summary>
         /// Sinalizes that process were successfully succeeded.

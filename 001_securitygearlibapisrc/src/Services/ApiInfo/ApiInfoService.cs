@@ -15,7 +15,7 @@ public class ApiInfoService
 
   public async Task<ApiInfoResponse?> GetApiInfoAsync()
   {
-    var responseApi = await ServiceApi.SendAsync<ApiInfoResponse?>(method: HttpMethod.Get, endpoint: "/v1/apiInfo");
+    var responseApi = await ServiceApi.SendAsync<ApiInfoResponse?>(httpMethod: HttpMethod.Get, endpoint: "/v1/apiInfo");
     return responseApi ?? throw new Exception("Resposta inválida da API referente a requisição \"/v1/apiInfo\"");
   }
 

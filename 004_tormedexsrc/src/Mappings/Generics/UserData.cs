@@ -101,6 +101,8 @@ namespace tormedex.src.Mappings.Generics
         {
             [JsonProperty("value")]
             public string? Cpf { get; set; }
+            [JsonProperty("name")]
+            public string? PersonalName { get; set; }
         }
     }
 }

@@ -6,6 +6,8 @@ using tormedex.src.Services.ISAPI;
 
 namespace tormedex.src.Services.AccessEvent
 {
+    using Device = tormedex.src.DTO.Device;
+
     /// <summary>
     /// Fornece métodos para realizar solicitações HTTP ao serviço da HikVision relacionadas a eventos de acesso;.
     /// </summary>

@@ -57,14 +57,14 @@ namespace tormedex.src.Services.Configuration
                 try
                 {
                     string jsonContent = File.ReadAllText(PathProvider.ConfigFilePath);
-                    AppLogger.SendLog(ClassName, $"Conteúdo carregado de configurações: {jsonContent}", LogType.Info);
+                    AppLogger.SendLog(ClassName, $"Conteúdo carregado de configurações: {jsonContent}", LogType.INFORMATION);
                     AppConfig? config = JsonConvert.DeserializeObject<AppConfig>(jsonContent);
                     // A file holding only null deserializes to null and leaves the current
                     // settings as they are without an error.
                     if (config != null)
                     {
                         AppConfig.UpdateSettings(config);
-                        AppLogger.SendLog(ClassName, "[Inicial] Configurações carregadas", LogType.Info);
+                        AppLogger.SendLog(ClassName, "[Inicial] Configurações carregadas", LogType.INFORMATION);
                     }
                 }
                 catch (Exception ex)
@@ -75,7 +75,7 @@ namespace tormedex.src.Services.Configuration
             else
             {
                 string message =  $"Não foi possível localizar o arquivo de configurações do {AppName}";
-                AppLogger.SendLog(ClassName, message, LogType.Warn);
+                AppLogger.SendLog(ClassName, message, LogType.WARNING);
                 throw new Exception($"Erro ao carregar configurações iniciais: {message}");
             }
         }
@@ -89,7 +89,7 @@ namespace tormedex.src.Services.Configuration
             {
                 try
                 {
-                    AppLogger.SendLog(ClassName, $"Iniciando o processo de atualização das configurações do {AppName} em 'runtime'.", LogType.Debug);
+                    AppLogger.SendLog(ClassName, $"Iniciando o processo de atualização das configurações do {AppName} em 'runtime'.", LogType.DEBUG);
                     LoadSettingsFromFile();
                 }
                 catch (Exception ex)

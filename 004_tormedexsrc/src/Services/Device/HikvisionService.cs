@@ -34,7 +34,7 @@ namespace tormedex.src.Services.Device
             string url = UrlMaker.BuildUrl(device, "/ISAPI/Security/userCheck");
             // Terminals in LPR mode answer the user check in a different shape, so their reply is
             // read as LPRLoginResponse and only its status and status code are copied over.
-            if (device.DeviceOperationMode == DeviceOperationType.Lpr)
+            if (device.DeviceOperationMode == DeviceOperationType.LprVehicle)
             {
                 LPRLoginResponse? lprResponse = await _isapiService.SendAsync<LPRLoginResponse?>(device, HttpMethod.Get, url);
                 if (lprResponse != null)

@@ -1,9 +1,7 @@
 using System.Net;
 using Newtonsoft.Json;
 using System.Xml.Serialization;
-using tormedex.src.Mappings.Converters;
 using tormedex.src.Mappings.Requests.Face;
-using tormedex.src.Mappings.Settings;
 using tormedex.src.Mappings.Responses;
 using tormedex.src.DTO;
 using tormedex.src.Exceptions;
@@ -11,6 +9,8 @@ using tormedex.src.Helper.ObjectSerialization;
 using System.Net.Http.Headers;
 
 namespace tormedex.src.Services.ISAPI {
+    using Device = tormedex.src.DTO.Device;
+
     /// <summary>
     /// Service responsável por toda a comunicação com a ISAPI de dispositivos Hikvision do Agent
     /// </summary>

@@ -6,6 +6,8 @@ using tormedex.src.Utils;
 using System.Net.Http;
 
 namespace tormedex.src.Services.LicensePlate {
+    using Device = tormedex.src.DTO.Device;
+
     /// <summary>
     /// Service responsável por realizar toda a manipulação das rotas de Placas Veiculares (Método GET, PUT, POST, DELETE)
     /// Na rota PUT podemos fazer o envio/alteração de placas

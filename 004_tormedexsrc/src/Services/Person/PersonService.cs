@@ -7,6 +7,8 @@ using static System.Net.Mime.MediaTypeNames;
 using System.Net.Http;
 
 namespace tormedex.src.Services.Person {
+    using Device = tormedex.src.DTO.Device;
+
     /// <summary>
     /// Service responsável por realizar toda a manipulação das rotas de Pessoas (Método GET, PUT, POST, DELETE)
     /// Na rota POST podemos fazer a pesquisa de usuários

@@ -49,13 +49,13 @@ namespace common_gear_lib_api.src.Infrastructure.Data
                 DbConnection.Execute(createRegistrationEventsTable);
                 DbConnection.Execute(createPeopleTable);
 
-                AppLogger.SendLog(ClassName, "Banco de dados e tabelas verificadas/criadas com sucesso.", LogType.Success);
+                AppLogger.SendLog(ClassName, "Banco de dados e tabelas verificadas/criadas com sucesso.", LogType.INFORMATION);
             }
             catch (Exception ex)
             {
                 string errorMessage = $"Erro ao criar o arquivo do banco de dados, ou o banco de dados ou as tabelas: {ex.Message}";
 
-                AppLogger.SendLog(ClassName, errorMessage, LogType.Error);
+                AppLogger.SendLog(ClassName, errorMessage, LogType.ERROR);
                 // Rethrows with the message only, so the original exception type and stack trace
                 // are lost.
                 throw new(errorMessage);

@@ -12,6 +12,6 @@ public interface IBiometryService
     /// step failed.
     /// </summary>
     Task<List<PostFacialBiometricsCommand>> PostBiometricsCommandAsync(BiometricsCommand biometricsCommand);
-    Task<object?> PostBiometricsCommandBatchAsync(BiometricsCommandBatch biometricsCommandBatch);
-    Task<object?> PostRemotelyCapturedFaceAsync(RemotelyCapturedFace remotelyCapturedFace);
+    Task<dynamic?> PostBiometricsCommandBatchAsync(BiometricsCommandBatch biometricsCommandBatch);
+    Task<dynamic?> PostRemotelyCapturedFaceAsync(RemotelyCapturedFace remotelyCapturedFace);
 }

@@ -54,7 +54,7 @@ public class CommandProcessor(ICommandHandlerFactory handlerFactory)
     {
         var message = "Parâmetro nulo ou inválido! ";
 
-        switch (command.DeviceCommandType)
+        switch ((DeviceCommandType)command.DeviceCommandType)
         {
             case DeviceCommandType.DeleteUserOnTerminal:
             case DeviceCommandType.DeleteTheAllowedTimeOfTheUser:
@@ -117,7 +117,7 @@ public class CommandProcessor(ICommandHandlerFactory handlerFactory)
                 return command.Status;
         }
 
-        AppLogger.SendLog(ClassName, message, LogType.Error);
+        AppLogger.SendLog(ClassName, message, LogType.ERROR);
 
         // The command is marked as failed and its reason is recorded on the command, so the caller
         // sees both.

@@ -54,7 +54,7 @@ public class ConfigService
                 var fileContent = File.ReadAllText(PathProvider.ConfigFilePath);
 
                 // The whole file content is written to the log on every load.
-                AppLogger.SendLog(ClassName, $"Conteúdo carregado de configurações: {fileContent}", LogType.Warning);
+                AppLogger.SendLog(ClassName, $"Conteúdo carregado de configurações: {fileContent}", LogType.WARNING);
 
                 var settings = JsonConvert.DeserializeObject<AppConfig>(fileContent);
 
@@ -64,7 +64,7 @@ public class ConfigService
                 {
                     AppConfig.UpdateSettings(settings);
 
-                    AppLogger.SendLog(ClassName, "[Inicial] Configurações carregadas", LogType.Warning);
+                    AppLogger.SendLog(ClassName, "[Inicial] Configurações carregadas", LogType.WARNING);
                 }
             }
             catch (Exception ex)
@@ -76,7 +76,7 @@ public class ConfigService
         {
             var message = $"Não foi possível localizar o arquivo de configurações do {AppName}";
 
-            AppLogger.SendLog(ClassName, message, LogType.Critical);
+            AppLogger.SendLog(ClassName, message, LogType.FATAL);
 
             throw new Exception($"Erro ao carregar configurações iniciais: {message}");
         }
@@ -92,7 +92,7 @@ public class ConfigService
         {
             try
             {
-                AppLogger.SendLog(ClassName, $"Iniciando o processo de atualização das configurações do {AppName} em 'runtime'.", LogType.Information);
+                AppLogger.SendLog(ClassName, $"Iniciando o processo de atualização das configurações do {AppName} em 'runtime'.", LogType.INFORMATION);
 
                 LoadSettingsFromFile();
             }

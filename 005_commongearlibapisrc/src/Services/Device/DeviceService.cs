@@ -30,12 +30,12 @@ public class DeviceService(IServiceApi serviceApi, ILicenseService licenseServic
         // content, lets the listing go ahead.
         if (license.Equals("N"))
         {
-            AppLogger.SendLog(ClassName, "Licença inválida!", LogType.Critical);
+            AppLogger.SendLog(ClassName, "Licença inválida!", LogType.FATAL);
             throw new InvalidLicenseException();
         }
 
         AppLogger.SendLog(ClassName, $"Licença é válida? {license}. A licença é válida e poderá listar os dispositivos!",
-            LogType.Information);
+            LogType.INFORMATION);
 
         var config = AppConfig.Instance;
 
@@ -52,7 +52,7 @@ public class DeviceService(IServiceApi serviceApi, ILicenseService licenseServic
             { "codServidor", serverId }
         };
 
-        if (config.SystemModule == SystemModule.Akita)
+        if (config.SystemModule == SystemModule.AkitaSoft)
             parameters.Add("tipoModelo", deviceModelType);
 
         var endpoint = EndpointBuilder.Build("/v1/equipamentos", parameters);

@@ -8,6 +8,6 @@ public interface IDeviceService
     /// T lets each caller pick its own shape for the device list.
     /// </summary>
     Task<T?> GetDevicesAsync<T>();
-    Task<object> PutDeviceInfoAsync(DeviceInfo deviceInfo);
-    Task<object> PutDeviceStatusAsync(DeviceStatus deviceStatus);
+    Task<dynamic> PutDeviceInfoAsync(DeviceInfo deviceInfo);
+    Task<dynamic> PutDeviceStatusAsync(DeviceStatus deviceStatus);
 }

@@ -8,5 +8,5 @@ public interface ILicenseService
     /// <summary>
     /// Retorna / valida a licença do hardware Smart.
     /// </summary>
-    Task<object?> GetCheckLicenseAsync();
+    Task<dynamic?> GetCheckLicenseAsync();
 }

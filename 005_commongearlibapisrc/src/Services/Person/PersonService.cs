@@ -30,7 +30,7 @@ public class PersonService(IServiceApi serviceApi) : IPersonService
 
         // The Akita module and the other modules return different payload shapes from the same
         // endpoint. The result is held as dynamic so one mapper call can take either list.
-        dynamic responseApi = AppConfig.Instance.SystemModule == SystemModule.Akita
+        dynamic responseApi = AppConfig.Instance.SystemModule == SystemModule.AkitaSoft
             ? await serviceApi.SendAsync<ApiResponse<PersonResponse>>(HttpMethod.Get, endpoint)
             : await serviceApi.SendAsync<ApiResponse<EmployeeResponse>>(HttpMethod.Get, endpoint);
 

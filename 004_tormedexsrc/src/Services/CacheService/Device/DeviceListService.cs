@@ -91,7 +91,7 @@ namespace tormedex.src.Services.CacheService.Device
                         // empty result means the device is kept.
                         string errorMessage = string.IsNullOrEmpty(formattedIPAddress)
                             ? $"O endereço IP informado para formatação é inválido! Revise o cadastro do equipamento {device.Id} na ASW0040 (Akita Soft)! O equipamento será removido da lista!"
-                            : AppConfig.Instance.SystemModule == SystemModule.EMPLOYEE_PUNCH_CLOCK && string.IsNullOrWhiteSpace(device.OperationMode) // Modo de operação verificado apenas para o registro de ponto
+                            : AppConfig.Instance.SystemModule == SystemModule.PontoSoft && string.IsNullOrWhiteSpace(device.OperationMode) // Modo de operação verificado apenas para o registro de ponto
                                 ? $"O modo de operação do equipamento é inválido! Revise o cadastro do equipamento {device.Id} na ASW0040 (Akita Soft)! O equipamento será removido da lista!"
                                 : string.IsNullOrEmpty(formattedIPAddress) && string.IsNullOrWhiteSpace(device.OperationMode)
                                     ? $"O endereço IP informado para formatação e o modo de operação são inválidos! Revise o cadastro do equipamento {device.Id} na ASW0040 (Akita Soft)! O equipamento será removido da lista!"
@@ -101,7 +101,7 @@ namespace tormedex.src.Services.CacheService.Device
                         // normalised, so nothing downstream sees its raw IP.
                         if (!string.IsNullOrEmpty(errorMessage))
                         {
-                            AppLogger.SendLog(ClassName, errorMessage, LogType.WARN, device.Id);
+                            AppLogger.SendLog(ClassName, errorMessage, LogType.WARNING, device.Id);
                             CachedDevices?.Remove(device);
                             continue;
                         }
@@ -111,26 +111,26 @@ namespace tormedex.src.Services.CacheService.Device
                         // punch-clock mode, a device can be kept with an INVALID operation mode.
                         device.DeviceOperationMode = device.OperationMode switch
                         {
-                            "L" => DeviceOperationType.LOGICAL_SIMULTANEOUS,
-                            "C" => DeviceOperationType.CONDITIONED,
-                            "V" => DeviceOperationType.LOGICAL,
-                            _ => DeviceOperationType.INVALID
+                            "L" => DeviceOperationType.Reader,
+                            "C" => DeviceOperationType.AccessController,
+                            "V" => DeviceOperationType.LprVehicle,
+                            _ => DeviceOperationType.None
                         };
 
                         // The type code arrives as a string. Any value other than "1" to "9" is
-                        // kept as DeviceType.INVALID, not removed.
+                        // kept as DeviceType.None, not removed.
                         device.DeviceTypeEnum = device.DeviceType switch
                         {
-                            "1" => DeviceType.HIKVISION_QR_CODE_CARD_FINGERPRINT_PROXIMITY,
-                            "2" => DeviceType.HIKVISION_CARD_FINGERPRINT_PROXIMITY,
-                            "3" => DeviceType.HIKVISION_FINGERPRINT_PROXIMITY,
-                            "4" => DeviceType.HIKVISION_FINGERPRINT_PROXIMITY_FINGERPRINT_READER,
-                            "5" => DeviceType.HIKVISION_FACE_CARD_FINGERPRINT_PROXIMITY,
-                            "6" => DeviceType.HIKVISION_FACE_FINGERPRINT_PASSWORD_PROXIMITY,
-                            "7" => DeviceType.HIKVISION_FACE_QRCODE_CARD_PROXIMITY,
-                            "8" => DeviceType.HIKVISION_FACE_CARD_FINGERPRINT,
-                            "9" => DeviceType.HIKVISION_FACE_MASK_FINGERPRINT_PASSWORD,
-                            _ => DeviceType.INVALID
+                            "1" => DeviceType.Access,
+                            "2" => DeviceType.Point,
+                            "3" => DeviceType.Cafeteria,
+                            "4" => DeviceType.Reserve,
+                            "5" => DeviceType.CafeteriaOptions,
+                            "6" => DeviceType.Transport,
+                            "7" => DeviceType.Material,
+                            "8" => DeviceType.Vehicle,
+                            "9" => DeviceType.Parking,
+                            _ => DeviceType.None
                         };
                     }
                 }
@@ -138,7 +138,7 @@ namespace tormedex.src.Services.CacheService.Device
                 {
                     // Any failure, including a malformed payload, is only logged. The method then
                     // falls through and returns whatever list was cached before.
-                    AppLogger.SendLog(ClassName, $"Não foi possível obter a lista de dispositivos atualizada da API! {ex}", LogType.EXCEPTION, 0);
+                    AppLogger.SendLog(ClassName, $"Não foi possível obter a lista de dispositivos atualizada da API! {ex}", LogType.ERROR, 0);
                 }
             }
 
@@ -160,7 +160,7 @@ namespace tormedex.src.Services.CacheService.Device
         /// <returns></returns>
         public List<DTO.Device> GetOnlineDevices()
         {
-            return GetListByStatus(ConnectionDeviceStatus.ONLINE);
+            return GetListByStatus(ConnectionDeviceStatus.Online);
         }
 
 
@@ -170,7 +170,7 @@ namespace tormedex.src.Services.CacheService.Device
         /// <returns></returns>
         public List<DTO.Device> GetOfflineDevices()
         {
-            return GetListByStatus(ConnectionDeviceStatus.OFFLINE);
+            return GetListByStatus(ConnectionDeviceStatus.Offline);
         }
 
         /// <summary>
@@ -179,7 +179,7 @@ namespace tormedex.src.Services.CacheService.Device
         /// <returns></returns>
         public List<DTO.Device> GetTurnedOffDevices()
         {
-            return GetListByStatus(ConnectionDeviceStatus.DESACTIVATED);
+            return GetListByStatus(ConnectionDeviceStatus.TurnedOff);
         }
 
         /// <summary>

@@ -67,7 +67,7 @@ namespace common_gear_lib_api.src.Infrastructure.Data.Repositories
             IEnumerable<RegistrationEvent> recordsToDelete = await DbConnection.QueryAsync<RegistrationEvent>(deleteInstruction, parameters);
             if (recordsToDelete == null || !recordsToDelete.Any())
             {
-                AppLogger.SendLog(ClassName, "Nenhum registro para excluir.", LogType.Success);
+                AppLogger.SendLog(ClassName, "Nenhum registro para excluir.", LogType.INFORMATION);
                 return;
             }
 
@@ -76,7 +76,7 @@ namespace common_gear_lib_api.src.Infrastructure.Data.Repositories
             await DeleteAsync(recordsToDelete);
 
             string deletedRecordsIds = string.Join(", ", recordsToDelete.Select(rec => rec.Id));
-            AppLogger.SendLog(ClassName, $"Foi excluída a lista de registros sincronizados há mais de 60 dias: [{deletedRecordsIds}]", LogType.Warning);
+            AppLogger.SendLog(ClassName, $"Foi excluída a lista de registros sincronizados há mais de 60 dias: [{deletedRecordsIds}]", LogType.WARNING);
         }
 
         public async Task UpdateAsync(RegistrationEvent entity)

@@ -52,14 +52,14 @@ namespace common_gear_lib_api.src.Services.CacheService.Device
                     {
                         message = $"Resposta da API sobre a solicitação dos dispositivos {(deviceResponse == null ? "é nula e não retornou detalhes de erros" : $"indica os seguintes erros: status {deviceResponse.Status} | mensagem: {deviceResponse.Message} | path: {deviceResponse.ErrorPath}")}";
 
-                        AppLogger.SendLog(ClassName, message, LogType.Warning);
+                        AppLogger.SendLog(ClassName, message, LogType.WARNING);
                     }
                 }
                 catch (Exception exception)
                 {
                     Console.WriteLine($"Não foi possível obter a lista de dispositivos atualizada da API! {exception}");
 
-                    AppLogger.SendLog(ClassName, $"Não foi possível obter a lista de dispositivos atualizada da API! {exception}", LogType.Exception);
+                    AppLogger.SendLog(ClassName, $"Não foi possível obter a lista de dispositivos atualizada da API! {exception}", LogType.ERROR);
                 }
             }
 

@@ -13,10 +13,11 @@ internal class Program {
         // Set first, before Initialize builds the host and before any HttpClient is created by the
         // services.
         AppContext.SetSwitch("System.Net.Http.UseSocketsHttpHandler", false);
+        // Registered before Initialize, which blocks while the host runs, so Ctrl+C ends the process.
+        Console.CancelKeyPress += new ConsoleCancelEventHandler(ExitEvent);
+
         StartupRoutine startAppService = new StartupRoutine();
         startAppService.Initialize();
-
-        Console.CancelKeyPress += new ConsoleCancelEventHandler(ExitEvent);
 
         // Reached only after Initialize returns. ReadKey(true) takes keys without echoing them,
         // and the loop never ends on its own, so the process exits through ExitEvent.

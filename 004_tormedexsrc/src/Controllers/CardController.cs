@@ -41,6 +41,8 @@ namespace tormedex.src.Controllers
         public async Task<Dictionary<string, CardType>> GetCardsAsync(Device device, Dictionary<string, CardType> dictionaryCards)
         {
             var cards = dictionaryCards.Keys.Select(card => new CardRequest.CardListItem() { CardCode = card }).ToList();
+            // With no card to look up, the search would have no filter and return every card of the terminal.
+            if (cards.Count == 0) return new Dictionary<string, CardType>();
             return await GetCardsPaginator(device, null, cards) ?? new Dictionary<string, CardType>();
         }
         /// <summary>

@@ -194,7 +194,7 @@ public class PersonController(IPersonService personService, CardController cardC
          var personIdInt = int.Parse(personId);
          try
          {
-            request.RemovePersonInfo.PersonIdList.Add(new PersonIdItem { PersonId = personId });
+            request.RemovePersonInfo.PersonIdList = [new PersonIdItem { PersonId = personId }];
             var responseJson = await _personService.DeletePeopleAsync(device, request);
             var msgPersonResult = $"{responseJson.Status} - {responseJson.StatusMessage}.";
             Console.WriteLine($"Retorno do equipamento, ao enviar o cadastro da pessoa {msgPersonResult}");

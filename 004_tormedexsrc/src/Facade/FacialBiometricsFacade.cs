@@ -157,7 +157,7 @@ namespace tormedex.src.Facade
             {
                 AppLogger.SendLog(ClassName, $"Exceção de conectividade com o dispositivo capturada! {ex}", LogType.ERROR, device.Id);
 
-                return CommandProcessingResult.Fail("Falha na captura remota da face!", "O dispositivo não possui conectividade com o serviço ou excedeu o tempo limite de resposta!", new { canRetry = true });
+                return CommandProcessingResult.Fail("Falha na captura remota da face!", "O dispositivo não possui conectividade com o serviço ou excedeu o tempo limite de resposta!", new { Timeout = true });
             }
             catch (Exception ex)
             {

@@ -414,7 +414,7 @@ namespace tormedex.src.Facade
                 AppLogger.SendLog(ClassName, $"Exceção de conectividade com o dispositivo capturada! {ex}", LogType.ERROR, device.Id);
                 return CommandProcessingResult.Fail("Falha na captura remota da digital!",
                     "O dispositivo não possui conectividade com o serviço ou excedeu o tempo limite de resposta!",
-                    new { ReenvioOcorrencia = true }
+                    new { Timeout = true }
                 );
             }
             catch (Exception ex)

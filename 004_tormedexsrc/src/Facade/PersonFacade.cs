@@ -278,7 +278,7 @@ public class PersonFacade : ICommandHandler, IEmployeeLoadHandler
                 (
                     devicePerson => peopleApi.Any(apiPerson => 
                         apiPerson.PersonId.ToString() == devicePerson.PersonId &&
-                        devicePerson.PersonExtendData.FirstOrDefault()?.Cpf == apiPerson.Cpf.ToString())
+                        devicePerson.PersonExtendData?.FirstOrDefault()?.Cpf == apiPerson.Cpf.ToString())
                 ).ToList();
 
                 if (peopleSynced == null || peopleSynced.Count == 0)
@@ -297,8 +297,8 @@ public class PersonFacade : ICommandHandler, IEmployeeLoadHandler
                     (
                         p =>
                         {
-                            peopleContents.Add($"Cod. Pessoa: {p.PersonId} Nome: {p.PersonExtendData.FirstOrDefault()?.PersonalName}" +
-                                               $"CPF: {p.PersonExtendData.FirstOrDefault()?.Cpf} (Faces: {p.AmountFaces} Digitais: {p.AmountFingerprints}).");
+                            peopleContents.Add($"Cod. Pessoa: {p.PersonId} Nome: {p.PersonExtendData?.FirstOrDefault()?.PersonalName}" +
+                                               $"CPF: {p.PersonExtendData?.FirstOrDefault()?.Cpf} (Faces: {p.AmountFaces} Digitais: {p.AmountFingerprints}).");
                         }
                     );
 

@@ -13,8 +13,7 @@ public class ApiHealthService
 
   public async Task<HealthResponse?> GetHealthAsync()
   {
-    string endpoint = UrlMaker.BuildUrl("/v1/health");
-    var responseApi = await ServiceApi.SendAsync<HealthResponse?>(HttpMethod.Get, endpoint);
+    var responseApi = await ServiceApi.SendAsync<HealthResponse?>(HttpMethod.Get, "/v1/health");
     return responseApi ?? throw new Exception("Resposta inválida da API referente a requisição \"/v1/health\"");
   }
 }

@@ -47,9 +47,9 @@ namespace britero.src.Services.Employee
                 { "codRelogio", deviceId },
             };
 
-            // A lifted comparison: null, zero and negative status all skip the filter, so every
-            // load for the device is requested.
-            if (status > 0)
+            // Pending is 0, so any given status is sent; only a null status requests every load
+            // for the device.
+            if (status.HasValue)
                 parameters.Add("status", status);
 
             var endpoint = EndpointBuilder.Build(ApiRoutes.EmployeeLoad, parameters);

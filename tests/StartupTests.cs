@@ -1,0 +1,47 @@
+using common_gear_lib_api.src.Exceptions;
+using common_gear_lib_api.src.Services.Device;
+using Microsoft.Extensions.DependencyInjection;
+using security_gear_lib_api.src.Services.ApiInfo;
+using security_gear_lib_api.src.Tasks;
+using Xunit;
+
+namespace tests;
+
+[Collection("program")]
+public class StartupTests(ProgramFixture program)
+{
+    [Fact]
+    public async Task The_daily_routine_writes_the_server_api_name_and_version_into_the_settings()
+    {
+        program.Store.ApiInfo = new("CentralServer", $"v{Guid.NewGuid():N}");
+        var settings = Path.Combine(AppContext.BaseDirectory, "security-gear-lib-apiConfig", "application.json");
+
+        _ = program.Services.GetRequiredService<DailyRoutineTask>().ExecuteAsync();
+
+        await ProgramFixture.WaitFor(() => File.ReadAllText(settings).Contains(program.Store.ApiInfo.Version));
+        Assert.Contains("\"apiName\": \"CentralServer\"", File.ReadAllText(settings));
+    }
+
+    [Fact]
+    public async Task A_refused_token_is_renewed_once_and_the_request_resent()
+    {
+        var info = program.Services.GetRequiredService<ApiInfoService>();
+        await info.GetApiInfoAsync();
+        int tokens = program.Store.IssuedTokens.Count, calls = program.Store.ApiInfoCalls;
+
+        program.Store.RevokeTokens();
+        var answer = await info.GetApiInfoAsync();
+
+        Assert.Equal(program.Store.ApiInfo.Nome, answer!.ApiName);
+        Assert.Equal(tokens + 1, program.Store.IssuedTokens.Count);
+        Assert.Equal(calls + 1, program.Store.ApiInfoCalls);
+    }
+
+    [Fact]
+    public async Task The_device_list_is_refused_while_the_licence_is_not_valid()
+    {
+        var devices = program.Services.GetRequiredService<IDeviceService>();
+
+        await Assert.ThrowsAsync<InvalidLicenseException>(() => devices.GetDevicesAsync<object>());
+    }
+}

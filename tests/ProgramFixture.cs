@@ -8,6 +8,8 @@ using Newtonsoft.Json.Linq;
 using security_gear_lib_api.src.DependencyInjection;
 using security_gear_lib_api.src.Logging;
 using stubs.CentralServer;
+using stubs.Device;
+using tormedex.src.Controllers;
 using telnodor.src.HostBuilder;
 using britero.src.HostBuilder;
 using tormedex.src.StartApp;
@@ -31,6 +33,14 @@ public sealed class ProgramFixture : IAsyncLifetime
     private IHost host = null!;
 
     /// <summary>
+    /// The device stand-ins by device code: 1 (face terminal) and 2 (DS-TCG405-E) as the server's
+    /// data names them, 3 answering another password than the list gives, 5 an iDS-2CD7A46G0/P-IZHS.
+    /// </summary>
+    public Dictionary<int, WebApplication> Devices { get; } = new();
+    public DeviceState Device(int id) => Devices[id].Services.GetRequiredService<DeviceState>();
+    public tormedex.src.DTO.Device ProgramDevice(int id) => Services.GetRequiredService<tormedex.src.Services.CacheService.Device.IDeviceListService>().GetDevices().First(d => d.Id == id);
+
+    /// <summary>
     /// Hands the program the devices of the stand-in's data as the server would send them.
     /// </summary>
     private class ServerDataDeviceList(ServerStore store) : IDeviceCacheService
@@ -46,6 +56,23 @@ public sealed class ProgramFixture : IAsyncLifetime
     {
         Server = CentralServerApp.Build([]);
         await Server.StartAsync();
+
+        // Test devices beside those of the data file: a wrong password, an empty address, a second plate layout.
+        var device = Store.Devices[0];
+        Store.Devices.Add(Copy(device, 3, "127.0.0.4", "8083", "SenhaErrada"));
+        Store.Devices.Add(Copy(device, 4, "", "8084", device.HikSenha));
+        Store.Devices.Add(Copy(Store.Devices[1], 5, "127.0.0.5", "8085", device.HikSenha));
+        foreach (var (id, args) in new Dictionary<int, string[]>
+                 {
+                     [1] = ["--address", "127.0.0.2", "--port", "8081"],
+                     [2] = ["--address", "127.0.0.3", "--port", "8082", "--model", "DS-TCG405-E"],
+                     [3] = ["--address", "127.0.0.4", "--port", "8083"],
+                     [5] = ["--address", "127.0.0.5", "--port", "8085", "--model", "iDS-2CD7A46G0/P-IZHS"],
+                 })
+        {
+            Devices[id] = DeviceApp.Build(args);
+            await Devices[id].StartAsync();
+        }
 
         security_gear_lib_api.src.Helpers.IOProvider.ManagesResources();
         common_gear_lib_api.src.Helpers.IOProvider.ManagesResources();
@@ -64,13 +91,34 @@ public sealed class ProgramFixture : IAsyncLifetime
         Services.GetRequiredService<security_gear_lib_api.src.Services.Configuration.ConfigService>().Start();
         Services.GetRequiredService<common_gear_lib_api.src.Services.Configuration.ConfigService>().Start();
         Services.GetRequiredService<DatabaseInitializer>().EnsureCreated();
+
+        // As StartupRoutine.Start goes on: commands, then the device routine and its event server.
+        Services.GetRequiredService<CommandController>().Start();
+        Services.GetRequiredService<DeviceController>().ExecuteDeviceOperations();
+    }
+
+    private static stubs.CentralServer.Device Copy(stubs.CentralServer.Device device, int id, string ip, string port, string password)
+    {
+        var copy = System.Text.Json.JsonSerializer.Deserialize<stubs.CentralServer.Device>(System.Text.Json.JsonSerializer.Serialize(device))!;
+        copy.CodRelogio = id;
+        copy.HikEndIp = ip;
+        copy.HikPortaIp = port;
+        copy.HikSenha = password;
+        return copy;
     }
 
     public async Task DisposeAsync()
     {
         host.Dispose();
+        foreach (var device in Devices.Values) await device.StopAsync();
         await Server.StopAsync();
     }
+
+    /// <summary>
+    /// What the program has logged so far (its log files, as the logger writes them).
+    /// </summary>
+    public static string Log() => string.Concat(Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "logs")).Select(file =>
+        new StreamReader(new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)).ReadToEnd()));
 
     /// <summary>
     /// Waits until the condition holds, or fails after the timeout.

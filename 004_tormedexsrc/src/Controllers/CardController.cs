@@ -89,8 +89,8 @@ namespace tormedex.src.Controllers
                 var cardsAdd = cardsChanged ? cardsApiList.Select(card => card.Key).ToList() :
                     cardsApiList.Where(card => !cardsByPerson.ContainsKey(card.Key) || cardsByPerson[card.Key] != card.Value).Select(card => card.Key).ToList();
 
-                // If existing user had cards registered and nothing to remove or add, it means user is already updated
-                if (cardsByPerson.Count != 0 && cardsRemove.Count == 0 && cardsAdd.Count == 0)
+                // Nothing to remove or add means the user's cards are already updated (or the user has none)
+                if (cardsRemove.Count == 0 && cardsAdd.Count == 0)
                 {
                     AppLogger.SendLog(ClassName, $"O usuário {personId} já possui os cartões atualizados! Não precisará atualizá-los", security_gear_lib_api.src.Enumerators.LogType.DEBUG, device.Id);
                     return new GenericResponseJson() { StatusMessage = "ok" };

@@ -1,4 +1,9 @@
+using common_gear_lib_api.src.DTO;
+using common_gear_lib_api.src.Enumerators;
 using common_gear_lib_api.src.HostBuilder;
+using common_gear_lib_api.src.Services.Command;
+using security_gear_lib_api.src.Enumerators;
+using AppConfig = common_gear_lib_api.src.Config.AppConfig;
 using common_gear_lib_api.src.Infrastructure.Data;
 using common_gear_lib_api.src.Services.CacheService.Device;
 using Microsoft.AspNetCore.Builder;
@@ -37,6 +42,8 @@ public sealed class ProgramFixture : IAsyncLifetime
     /// data names them, 3 answering another password than the list gives, 5 an iDS-2CD7A46G0/P-IZHS.
     /// </summary>
     public Dictionary<int, WebApplication> Devices { get; } = new();
+    /// <summary>The employee loads of the server's data, handed to the server by the tests that use them.</summary>
+    public List<stubs.CentralServer.EmployeeLoad> Loads { get; } = new();
     public DeviceState Device(int id) => Devices[id].Services.GetRequiredService<DeviceState>();
     public tormedex.src.DTO.Device ProgramDevice(int id) => Services.GetRequiredService<tormedex.src.Services.CacheService.Device.IDeviceListService>().GetDevices().First(d => d.Id == id);
 
@@ -90,11 +97,22 @@ public sealed class ProgramFixture : IAsyncLifetime
         Services.GetRequiredService<tormedex.src.Services.Configuration.ConfigService>().Start();
         Services.GetRequiredService<security_gear_lib_api.src.Services.Configuration.ConfigService>().Start();
         Services.GetRequiredService<common_gear_lib_api.src.Services.Configuration.ConfigService>().Start();
+        // Its monitor loads the file once more at once and swaps the settings object: the tests
+        // change the module on the object the program then reads.
+        var loaded = AppConfig.Instance;
+        for (int i = 0; i < 30 && AppConfig.Instance == loaded; i++) await Task.Delay(100);
         Services.GetRequiredService<DatabaseInitializer>().EnsureCreated();
 
         // As StartupRoutine.Start goes on: commands, then the device routine and its event server.
+        // The commands start as in PontoSoft, so that the employee-load hook is attached too; the
+        // tests switch the module where a job needs it, and bring their own loads.
+        Loads.AddRange(Store.EmployeeLoads);
+        Store.EmployeeLoads.Clear();
+        AppConfig.Instance.SystemModule = SystemModule.PontoSoft;
         Services.GetRequiredService<CommandController>().Start();
+        AppConfig.Instance.SystemModule = SystemModule.AkitaSoft;
         Services.GetRequiredService<DeviceController>().ExecuteDeviceOperations();
+        await WaitFor(() => ProgramDevice(1).ConnectionStatus == ConnectionDeviceStatus.Online);
     }
 
     private static stubs.CentralServer.Device Copy(stubs.CentralServer.Device device, int id, string ip, string port, string password)
@@ -113,6 +131,33 @@ public sealed class ProgramFixture : IAsyncLifetime
         foreach (var device in Devices.Values) await device.StopAsync();
         await Server.StopAsync();
     }
+
+    /// <summary>
+    /// Queues a command on the server, as a user does, in the given module, and waits until the
+    /// program has ended it (Processed or CompletedError) on the server.
+    /// </summary>
+    public async Task<stubs.CentralServer.Command> Run(int device, int code, string? parameter = null, SystemModule module = SystemModule.AkitaSoft, int seconds = 90)
+    {
+        await Gate.WaitAsync();
+        AppConfig.Instance.SystemModule = module;
+        try
+        {
+            var queued = await Services.GetRequiredService<ICommandService>().PostDeviceCommandAsync(new common_gear_lib_api.src.DTO.Command
+            {
+                DeviceId = device, DeviceCommandType = code, Parameter = parameter, Status = CommandStatus.Pending
+            });
+            var command = Store.Commands.First(c => c.Id == queued[0].Id);
+            await WaitFor(() => command.StatusEnvio is 3 or 9, seconds);
+            return command;
+        }
+        finally
+        {
+            AppConfig.Instance.SystemModule = SystemModule.AkitaSoft;
+            Gate.Release();
+        }
+    }
+
+    private static readonly SemaphoreSlim Gate = new(1);
 
     /// <summary>
     /// What the program has logged so far (its log files, as the logger writes them).

@@ -272,13 +272,13 @@ public class PersonFacade : ICommandHandler, IEmployeeLoadHandler
             if (peopleDevice != null && peopleDevice.Count > 0 && peopleApi != null && peopleApi.Count > 0)
             {
                 // A device record counts as synced only if both the id and the CPF of its first
-                // extended-data entry match the API. A record with no extended data has a null CPF
-                // and never matches.
+                // extended-data entry match the API. A record with no extended data was written
+                // without CPF, so it matches a person whose CPF is 0.
                 var peopleSynced = peopleDevice.Where
                 (
                     devicePerson => peopleApi.Any(apiPerson => 
                         apiPerson.PersonId.ToString() == devicePerson.PersonId &&
-                        devicePerson.PersonExtendData?.FirstOrDefault()?.Cpf == apiPerson.Cpf.ToString())
+                        (devicePerson.PersonExtendData?.FirstOrDefault()?.Cpf ?? "0") == apiPerson.Cpf.ToString())
                 ).ToList();
 
                 if (peopleSynced == null || peopleSynced.Count == 0)

@@ -158,8 +158,8 @@ public class FacialBiometricController
                 };
 
                 var response = await hx.GetFacesAsync(device, request);
-                // A null reply or an empty page ends the paging through the break below. The faces
-                // gathered so far are still returned.
+                // A null reply, an empty page or a failing one ends the paging through the break
+                // below. The faces gathered so far are still returned.
                 if (response != null && response.AmountResults > 0)
                 {
                     counter = response.TotalResults;
@@ -174,7 +174,6 @@ public class FacialBiometricController
             catch (Exception ex)
             {
                 AppLogger.SendLog(ClassName, $"Exceção capturada ao tentar obter {(!string.IsNullOrEmpty(personId) ? "a face da pessoa " + personId : "as faces de todas as pessoas no dispositivo")}. {ex}", LogType.ERROR, device.Id);
-                continue;
             }
             break;
         }

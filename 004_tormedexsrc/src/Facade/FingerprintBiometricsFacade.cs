@@ -179,6 +179,8 @@ namespace tormedex.src.Facade
                 else
                 {
                     persons = await _personService.GetPersonAsync(device.Id);
+                    // The server is asked for each person's fingerprints, not for the default type (faces).
+                    persons.ForEach(person => person.BiometricsType = BiometricsType.HikvisionD);
                 }
             }
             catch (Exception ex)
@@ -225,9 +227,9 @@ namespace tormedex.src.Facade
                             fingerprintsApi.RemoveAll(fingerprint =>
                                 templates.Any(template => template.Equals(fingerprint.Biometrics1)));
 
-                            // Slots 1 to 10 not yet used on the device. With device slots {1, 3},
-                            // freePositions is [2, 4, 5, 6, 7, 8, 9, 10].
-                            var freePositions = Enumerable.Range(1, 10).Except(fingerprintIds).ToList();
+                            // Slots 0 to 9 (the keys of GetFingerprintsAsync) not yet used on the
+                            // device. With keys {0, 2}, freePositions is [1, 3, 4, 5, 6, 7, 8, 9].
+                            var freePositions = Enumerable.Range(0, 10).Except(fingerprintIds).ToList();
                             // Also drops API templates whose slot number is already taken on the
                             // device. A template is skipped rather than moved to another slot.
                             var fingerprintApiFiltered = fingerprintsApi.Where(f => !fingerprintIds.Contains(f.BiometricsNumber)).ToList();
@@ -349,15 +351,15 @@ namespace tormedex.src.Facade
                     if (fingerprints.Count < 10)
                     {
                         var fingerprintIds = fingerprints.Keys.ToList();
-                        var freePositions = Enumerable.Range(1, 10).Except(fingerprintIds).ToList();
+                        var freePositions = Enumerable.Range(0, 10).Except(fingerprintIds).ToList();
                         // The lowest free slot receives the new capture. The count check above
-                        // guarantees that at least one slot in 1 to 10 is free, as long as the
-                        // device keys are within that range.
+                        // guarantees that at least one key in 0 to 9 is free; the device numbers
+                        // its fingers from 1, so key 0 is finger 1.
                         int fingerprintId = freePositions.First();
 
                         // The capture must finish before anything is posted, because its template
                         // goes into the same batch as the existing ones.
-                        var p = await _biometricController.GetFingerprintRemotelyAsync(device, fingerprintId);
+                        var p = await _biometricController.GetFingerprintRemotelyAsync(device, fingerprintId + 1);
 
                         freePositions.Remove(fingerprintId);
 

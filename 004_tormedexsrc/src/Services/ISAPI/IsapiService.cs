@@ -130,9 +130,9 @@ namespace tormedex.src.Services.ISAPI {
                     // Traz o conteúdo ao qual a requisição foi feita
                     if (contentType.Contains(ImageJpeg, StringComparison.OrdinalIgnoreCase) || contentType.Contains(MultipartFormData, StringComparison.OrdinalIgnoreCase) || typeof(Stream).IsAssignableFrom(typeof(T))) {
                         if(typeof(T) == typeof(MimeDataResponse)) {
-                            // Keeps the media type with the stream so the caller can tell a JPEG
-                            // from a multipart answer.
-                            var response = new MimeDataResponse { ContentType = contentType, Stream = await responseApi.Content.ReadAsStreamAsync() };
+                            // Keeps the whole content type (with a multipart boundary) with the
+                            // stream so the caller can tell a JPEG from a multipart answer and split it.
+                            var response = new MimeDataResponse { ContentType = responseApi.Content.Headers.ContentType!.ToString(), Stream = await responseApi.Content.ReadAsStreamAsync() };
                             if (response is not T typedResponse) {
                                 throw new InvalidResponseException();
                             } else {

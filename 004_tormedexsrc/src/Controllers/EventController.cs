@@ -391,6 +391,8 @@ namespace tormedex.src.Controllers
                         AccessType = accessStatus,
                         AccessStatusType = ISAPIEventTransaction.GetStatusByISAPIEvent(accessEvent.MinorEventType),
                         DeviceId = device.Id,
+                        // An empty plate, not NULL, lets the repository find an event saved before.
+                        LicensePlate = string.Empty,
                         UtcOffset = device.Timezone,
                         SynchronizationStatus = 0,
                         ErrorDescription = string.Empty

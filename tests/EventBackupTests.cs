@@ -1,0 +1,38 @@
+using Dapper;
+using Microsoft.Data.Sqlite;
+using security_gear_lib_api.src.Enumerators;
+using stubs.Device;
+using Xunit;
+
+namespace tests;
+
+[Collection("program")]
+public class EventBackupTests(ProgramFixture program)
+{
+    [Theory]
+    [InlineData(208, SystemModule.AkitaSoft, 7001)]
+    [InlineData(103, SystemModule.PontoSoft, 7101)]
+    public async Task The_device_events_from_the_date_are_saved_once_each_as_pending(int code, SystemModule module, int serial)
+    {
+        var today = DateTime.Today;
+        var device = program.Device(1);
+        lock (device.Sync)
+            device.Events.AddRange([
+                new AccessEvent { Minor = 75, Time = today.AddHours(8).ToString("s") + "-03:00", CardNo = "100100", EmployeeNoString = "1001", Name = "Ana Souza", SerialNo = serial },
+                new AccessEvent { Minor = 1, Time = today.AddHours(9).ToString("s") + "-03:00", CardNo = "100200", EmployeeNoString = "1002", Name = "Bruno Lima", SerialNo = serial + 1 },
+                new AccessEvent { Minor = 75, Time = today.AddDays(-3).ToString("s") + "-03:00", CardNo = "100300", EmployeeNoString = "1003", Name = "Carla Dias", SerialNo = serial + 2 }]);
+
+        Assert.Equal(3, (await program.Run(1, code, today.ToString("dd/MM/yyyy"), module)).StatusEnvio);
+        Assert.Equal(3, (await program.Run(1, code, today.ToString("dd/MM/yyyy"), module)).StatusEnvio);
+        var bad = await program.Run(1, code, today.ToString("yyyy-MM-dd"), module);
+
+        using var db = new SqliteConnection($"Data Source={Path.Combine(AppContext.BaseDirectory, "resources", "database", "HikvisionServiceDb.sqlite")}");
+        var saved = db.Query<(int Serial, int Person, int Status)>(
+            "SELECT cod_evento_equipamento, cod_pessoa, status_sincronizacao FROM EVENTOS WHERE cod_relogio = 1 AND cod_evento_equipamento IN @Serials",
+            new { Serials = new[] { serial, serial + 1, serial + 2 } }).ToList();
+        Assert.Equal([(serial, 1001), (serial + 1, 1002)], saved.Select(e => (e.Serial, e.Person)).Order());
+        // Pending as saved, unless the upload routine has sent them since.
+        Assert.All(saved, e => Assert.True(e.Status == 0 || program.Store.AccessRecords.Any(r => r.CodPessoa == e.Person)));
+        Assert.Equal((9, "Falha ao formatar a data parametrizada! Insira a data no formato \"dd/MM/yyyy\"!"), (bad.StatusEnvio, bad.DescrErro));
+    }
+}

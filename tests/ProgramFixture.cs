@@ -81,6 +81,9 @@ public sealed class ProgramFixture : IAsyncLifetime
             await Devices[id].StartAsync();
         }
 
+        // A new install: no database or event pictures left by an earlier run.
+        var resources = Path.Combine(AppContext.BaseDirectory, "resources");
+        if (Directory.Exists(resources)) Directory.Delete(resources, true);
         security_gear_lib_api.src.Helpers.IOProvider.ManagesResources();
         common_gear_lib_api.src.Helpers.IOProvider.ManagesResources();
         AppLogger.ConfigureLogger();

@@ -331,61 +331,65 @@ namespace telnodor.src.Controllers
         }
 
         /// <summary>
-        /// Starts one pass over Pending events and one over Inconsistency events in parallel and
-        /// returns at once without waiting; the caller must invoke it again for later passes.
+        /// Starts a loop over Pending events and one over Inconsistency events in parallel and
+        /// returns at once without waiting; each loop repeats its pass after its delay.
         /// </summary>
         public void TaskSynchronizeRegisters() 
         {
             // Inicia duas tarefas paralelas: uma para os registros pendentes (aguarda 10 segundos ao final) e outra para os registros com inconsistência (aguarda 5 minutos ao final)
             Task.Run(async () => 
             {
-                // The delay in finally runs after the pass even on error, holding this task open
+                // The delay in finally runs after each pass even on error, so the next pass starts
                 // 10 seconds after it ends.
                 Task pendingTask = Task.Run(async () => 
                 {
-                    try
+                    while (true)
                     {
-                        List<object>? registers = await PostAccessEvent(EventSynchronizationStatus.Pending);
+                        try
+                        {
+                            List<object>? registers = await PostAccessEvent(EventSynchronizationStatus.Pending);
 
-                        // Never null, because PostAccessEvent always returns a list, so the else
-                        // branch does not run.
-                        if(registers != null)
-                            AppLogger.SendLog(ClassName, registers.Count() > 0 ? $"{registers.Count()} registros de eventos 'Pending' foram sincronizados na API!" : $"Não há registros 'Pending' para sincronizar!", LogType.INFORMATION);
-                        else
-                            AppLogger.SendLog(ClassName, "A resposta da API para a sincronização de registros 'Pending' está nula ou inválida!", LogType.WARNING);
-                    }
-                    catch(Exception ex)
-                    {
-                        AppLogger.SendLog(ClassName, $"Exceção na rotina de processamento de registros 'Pending' na API! {ex}", LogType.ERROR);
-                    }
-                    finally
-                    {
-                        await Task.Delay(TimeSpan.FromSeconds(10));
+                            // Never null, because PostAccessEvent always returns a list, so the else
+                            // branch does not run.
+                            if(registers != null)
+                                AppLogger.SendLog(ClassName, registers.Count() > 0 ? $"{registers.Count()} registros de eventos 'Pending' foram sincronizados na API!" : $"Não há registros 'Pending' para sincronizar!", LogType.INFORMATION);
+                            else
+                                AppLogger.SendLog(ClassName, "A resposta da API para a sincronização de registros 'Pending' está nula ou inválida!", LogType.WARNING);
+                        }
+                        catch(Exception ex)
+                        {
+                            AppLogger.SendLog(ClassName, $"Exceção na rotina de processamento de registros 'Pending' na API! {ex}", LogType.ERROR);
+                        }
+                        finally
+                        {
+                            await Task.Delay(TimeSpan.FromSeconds(10));
+                        }
                     }
                 });
 
                 // Retries events left as Inconsistency; ApiError and Canceled events are not
-                // re-read by either pass. Its finally holds the task open 5 minutes.
+                // re-read by either pass. Its finally waits 5 minutes before the next pass.
                 Task errorTask = Task.Run(async () => 
                 {
-                    try
+                    while (true)
                     {
-                        List<object>? registers = await PostAccessEvent(EventSynchronizationStatus.InvalidData);
+                        try
+                        {
+                            List<object>? registers = await PostAccessEvent(EventSynchronizationStatus.InvalidData);
 
-                        if(registers != null)
-                            AppLogger.SendLog(ClassName, registers.Count() > 0 ? $"{registers.Count()} registros de eventos 'ApiError' foram sincronizados na API!" : $"Não há registros 'ApiError' para sincronizar!", LogType.INFORMATION);
-                        else
-                            AppLogger.SendLog(ClassName, "A resposta da API para a sincronização de registros 'ApiError' está nula ou inválida!", LogType.WARNING);
-                    }
-                    catch(Exception ex)
-                    {
-                        AppLogger.SendLog(ClassName, $"Exceção na rotina de processamento de registros 'ApiError' e 'PersonApiNotFound' na API! {ex}", LogType.ERROR);
-                    }
-                    finally
-                    {
-                        // Because WhenAny returns when the first task ends, this long delay does
-                        // not hold up the outer task once the pending pass has finished.
-                        await Task.Delay(TimeSpan.FromMinutes(5));
+                            if(registers != null)
+                                AppLogger.SendLog(ClassName, registers.Count() > 0 ? $"{registers.Count()} registros de eventos 'ApiError' foram sincronizados na API!" : $"Não há registros 'ApiError' para sincronizar!", LogType.INFORMATION);
+                            else
+                                AppLogger.SendLog(ClassName, "A resposta da API para a sincronização de registros 'ApiError' está nula ou inválida!", LogType.WARNING);
+                        }
+                        catch(Exception ex)
+                        {
+                            AppLogger.SendLog(ClassName, $"Exceção na rotina de processamento de registros 'ApiError' e 'PersonApiNotFound' na API! {ex}", LogType.ERROR);
+                        }
+                        finally
+                        {
+                            await Task.Delay(TimeSpan.FromMinutes(5));
+                        }
                     }
                 });
 

@@ -999,10 +999,9 @@ public class DeviceController
                 // All images in one post share this second-resolution stamp. The file names are
                 // told apart only by the fractional-second suffix taken at write time.
                 string dateNowForPictureName = DateTime.Now.ToString("s").Replace(":", "_");
-                // List.ForEach with an async lambda does not await the lambdas. Each image copy
-                // continues after its first await, so EventPicturesPath may still be incomplete
-                // when it is joined into an event below.
-                imgList.ForEach(async image =>
+                // Each image is copied before the next, so EventPicturesPath is complete when it
+                // is joined into an event below.
+                imgList.ForEach(image =>
                 {
                     using (var img = (MemoryStream)image)
                     {
@@ -1011,7 +1010,7 @@ public class DeviceController
                         var fullFileName = Path.Combine(britero.src.AppProperties.GlobalProperties.EventPicturesPath, $"picture_{dateNowForPictureName}_{dateNow}.jpg");
                         using (FileStream capturedVehicle = new FileStream(fullFileName, FileMode.OpenOrCreate, FileAccess.Write, FileShare.None)) //This will create file if not created and open at the same time
                         {
-                            await img.CopyToAsync(capturedVehicle);
+                            img.CopyTo(capturedVehicle);
                             EventPicturesPath.Add(fullFileName);
                         }
                     }

@@ -595,8 +595,8 @@ public class DeviceController
     }
 
     /// <summary>
-    /// An HTTP 200 reply means ConnectedWithEvent. A "deployExceedMax" reply means Disconnected,
-    /// any other non-200 reply means Connected, and exceptions mean Error.
+    /// An HTTP 200 reply means Online. A "deployExceedMax" reply means Offline, any other non-200
+    /// reply means Online too, and exceptions mean TurnedOff.
     /// </summary>
     private async Task<ConnectionDeviceStatus> AlertStream(Device device)
     {
@@ -1184,7 +1184,7 @@ public class DeviceController
     
     /// <summary>
     /// The loop runs every 5 minutes on the list passed in at startup. It syncs the clock on every
-    /// device, but re-reads and pushes details only for devices that are ConnectedWithEvent.
+    /// device, but re-reads and pushes details only for devices that are Online.
     /// </summary>
     private void RecurrentDeviceTasks(List<Device>? devices)
     {

@@ -90,7 +90,7 @@ namespace tormedex.src.StartApp {
                 serviceProvider.GetRequiredService<DeviceController>().ExecuteDeviceOperations();
 
                 // Only one synchronisation routine starts, chosen by the configured module: access
-                // events for ACCESS_CONTROL, register events for any other value.
+                // events for AkitaSoft, register events for any other value.
                 if (AppConfig.Instance.SystemModule == SystemModule.AkitaSoft)
                     serviceProvider.GetRequiredService<AccessEventController>().TaskSynchronizeRegisters();
                 else

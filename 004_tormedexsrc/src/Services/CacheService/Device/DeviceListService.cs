@@ -87,7 +87,7 @@ namespace tormedex.src.Services.CacheService.Device
                         string formattedIPAddress = Utils.IPAddressHelper.RemoveLeadingsZerosIPAddress(device.IPAddress);
 
                         // Checks run in this order: an empty formatted IP first, then a blank
-                        // OperationMode, but the mode is checked only in EMPLOYEE_PUNCH_CLOCK. An
+                        // OperationMode, but the mode is checked only in PontoSoft. An
                         // empty result means the device is kept.
                         string errorMessage = string.IsNullOrEmpty(formattedIPAddress)
                             ? $"O endereço IP informado para formatação é inválido! Revise o cadastro do equipamento {device.Id} na ASW0040 (Akita Soft)! O equipamento será removido da lista!"
@@ -107,8 +107,8 @@ namespace tormedex.src.Services.CacheService.Device
                         }
 
                         device.IPAddress = formattedIPAddress;
-                        // Unknown or blank mode letters map to INVALID instead of failing. Outside
-                        // punch-clock mode, a device can be kept with an INVALID operation mode.
+                        // Unknown or blank mode letters map to None instead of failing. Outside
+                        // punch-clock mode, a device can be kept with a None operation mode.
                         device.DeviceOperationMode = device.OperationMode switch
                         {
                             "L" => DeviceOperationType.Reader,

@@ -14,17 +14,20 @@ public class EventBackupTests(ProgramFixture program)
     [InlineData(103, SystemModule.PontoSoft, 7101)]
     public async Task The_device_events_from_the_date_are_saved_once_each_as_pending(int code, SystemModule module, int serial)
     {
-        var today = DateTime.Today;
+        // The device's clock is 3 hours behind UTC (fusoHorario -180); the backup starts at midnight
+        // of the given day there and ends now.
+        var now = DateTimeOffset.UtcNow.ToOffset(TimeSpan.FromHours(-3));
+        var since = now.AddDays(-1).ToString("dd/MM/yyyy");
         var device = program.Device(1);
         lock (device.Sync)
             device.Events.AddRange([
-                new AccessEvent { Minor = 75, Time = today.AddHours(8).ToString("s") + "-03:00", CardNo = "100100", EmployeeNoString = "1001", Name = "Ana Souza", SerialNo = serial },
-                new AccessEvent { Minor = 1, Time = today.AddHours(9).ToString("s") + "-03:00", CardNo = "100200", EmployeeNoString = "1002", Name = "Bruno Lima", SerialNo = serial + 1 },
-                new AccessEvent { Minor = 75, Time = today.AddDays(-3).ToString("s") + "-03:00", CardNo = "100300", EmployeeNoString = "1003", Name = "Carla Dias", SerialNo = serial + 2 }]);
+                new AccessEvent { Minor = 75, Time = now.AddHours(-2).ToString("yyyy-MM-ddTHH:mm:sszzz"), CardNo = "100100", EmployeeNoString = "1001", Name = "Ana Souza", SerialNo = serial },
+                new AccessEvent { Minor = 1, Time = now.AddHours(-1).ToString("yyyy-MM-ddTHH:mm:sszzz"), CardNo = "100200", EmployeeNoString = "1002", Name = "Bruno Lima", SerialNo = serial + 1 },
+                new AccessEvent { Minor = 75, Time = now.AddDays(-3).ToString("yyyy-MM-ddTHH:mm:sszzz"), CardNo = "100300", EmployeeNoString = "1003", Name = "Carla Dias", SerialNo = serial + 2 }]);
 
-        Assert.Equal(3, (await program.Run(1, code, today.ToString("dd/MM/yyyy"), module)).StatusEnvio);
-        Assert.Equal(3, (await program.Run(1, code, today.ToString("dd/MM/yyyy"), module)).StatusEnvio);
-        var bad = await program.Run(1, code, today.ToString("yyyy-MM-dd"), module);
+        Assert.Equal(3, (await program.Run(1, code, since, module)).StatusEnvio);
+        Assert.Equal(3, (await program.Run(1, code, since, module)).StatusEnvio);
+        var bad = await program.Run(1, code, now.ToString("yyyy-MM-dd"), module);
 
         using var db = new SqliteConnection($"Data Source={Path.Combine(AppContext.BaseDirectory, "resources", "database", "HikvisionServiceDb.sqlite")}");
         var saved = db.Query<(int Serial, int Person, int Status)>(

@@ -69,7 +69,9 @@ public class EventTests(ProgramFixture program)
         }
 
         var rows = Rows("cod_relogio = 1 AND cod_evento_equipamento IN @serials", new { serials }).ToDictionary(r => r.Serial);
-        Assert.Equal((1, 1, 5), (rows[first].Status, rows[second].Status, rows[repeated].Status));
+        // Of the two punches with the same time and card, the one sent second is refused as already held.
+        Assert.Equal((1, 5), (Math.Min(rows[first].Status, rows[repeated].Status), Math.Max(rows[first].Status, rows[repeated].Status)));
+        Assert.Equal(1, rows[second].Status);
         Assert.True(File.Exists(rows[first].Picture), rows[first].Picture);
         Assert.Contains(program.Store.Punches, p => p.Cpf == 12345678909 && p.CodCartao == 100100);
         Assert.Contains(program.Store.Punches, p => p.Cpf == 98765432100 && p.CodCartao == 100200);

@@ -1,3 +1,5 @@
+using System.Net.Http.Json;
+using System.Text.Json.Nodes;
 using Dapper;
 using Microsoft.Data.Sqlite;
 using security_gear_lib_api.src.Enumerators;
@@ -18,6 +20,14 @@ public class EventBackupTests(ProgramFixture program)
         // of the given day there and ends now.
         var now = DateTimeOffset.UtcNow.ToOffset(TimeSpan.FromHours(-3));
         var since = now.AddDays(-1).ToString("dd/MM/yyyy");
+        using var db = new SqliteConnection($"Data Source={Path.Combine(AppContext.BaseDirectory, "resources", "database", "HikvisionServiceDb.sqlite")}");
+        // An event the device posted live, saved before the backup that finds it again.
+        using var http = new HttpClient();
+        var posted = await http.PostAsJsonAsync(program.Devices[1].Urls.First() + "/stub/events",
+            new { kind = "access", minor = 75, cardNo = "100100", employeeNo = "1001", time = now.AddHours(-3).ToString("yyyy-MM-ddTHH:mm:sszzz") });
+        int live = (await posted.Content.ReadFromJsonAsync<JsonObject>())!["serialNo"]!.GetValue<int>();
+        int LiveRows() => db.ExecuteScalar<int>("SELECT COUNT(*) FROM EVENTOS WHERE cod_relogio = 1 AND cod_evento_equipamento = @live", new { live });
+        await ProgramFixture.WaitFor(() => LiveRows() == 1);
         var device = program.Device(1);
         lock (device.Sync)
             device.Events.AddRange([
@@ -29,7 +39,7 @@ public class EventBackupTests(ProgramFixture program)
         Assert.Equal(3, (await program.Run(1, code, since, module)).StatusEnvio);
         var bad = await program.Run(1, code, now.ToString("yyyy-MM-dd"), module);
 
-        using var db = new SqliteConnection($"Data Source={Path.Combine(AppContext.BaseDirectory, "resources", "database", "HikvisionServiceDb.sqlite")}");
+        Assert.Equal(1, LiveRows());
         var saved = db.Query<(int Serial, int Person, int Status)>(
             "SELECT cod_evento_equipamento, cod_pessoa, status_sincronizacao FROM EVENTOS WHERE cod_relogio = 1 AND cod_evento_equipamento IN @Serials",
             new { Serials = new[] { serial, serial + 1, serial + 2 } }).ToList();

@@ -113,7 +113,7 @@ namespace telnodor.src.Controllers
                                     };
 
                                     // Stays null if the call throws, which falls through to the
-                                    // Inconsistency branch below, so transport failures are
+                                    // InvalidData branch below, so transport failures are
                                     // retried.
                                     security_gear_lib_api.src.DTO.Generics.ApiResponse<VehicleAccessApi>? serviceCallback = null;
                                     try {
@@ -168,8 +168,8 @@ namespace telnodor.src.Controllers
                                             AppLogger.SendLog(ClassName, "Registro existente na API! Será cancelado no banco de dados local!", LogType.WARNING);
                                             // Marca o evento de registro de acesso como cancelado no banco de dados local
                                             pendingRegister.SynchronizationStatus = EventSynchronizationStatus.AlreadySynchronized;
-                                            // Canceled records a synchronization time like success
-                                            // does; the other failure statuses leave it unchanged.
+                                            // AlreadySynchronized records a synchronization time like
+                                            // success does; the other failure statuses leave it unchanged.
                                             pendingRegister.SynchronizationDateTime = DateTime.Now;
                                             // Overwrites the collected errors so the stored
                                             // description reflects the duplicate, not the API
@@ -193,7 +193,7 @@ namespace telnodor.src.Controllers
                                             pendingRegister.SynchronizationStatus = EventSynchronizationStatus.InvalidData;
                                         }
 
-                                        // Stored for every failure status, including Inconsistency
+                                        // Stored for every failure status, including InvalidData
                                         // retries.
                                         pendingRegister.ErrorDescription = errors;
                                     }
@@ -221,7 +221,7 @@ namespace telnodor.src.Controllers
                                     PersonId = pendingRegister.PersonId.Value
                                 };
 
-                                // Null after an exception, which leads to Inconsistency and a
+                                // Null after an exception, which leads to InvalidData and a
                                 // retry on the next error pass.
                                 security_gear_lib_api.src.DTO.Generics.ApiResponse<PersonAccess>? serviceCallback = null;
                                 try {
@@ -331,7 +331,7 @@ namespace telnodor.src.Controllers
         }
 
         /// <summary>
-        /// Starts a loop over Pending events and one over Inconsistency events in parallel and
+        /// Starts a loop over Pending events and one over InvalidData events in parallel and
         /// returns at once without waiting; each loop repeats its pass after its delay.
         /// </summary>
         public void TaskSynchronizeRegisters() 
@@ -367,8 +367,8 @@ namespace telnodor.src.Controllers
                     }
                 });
 
-                // Retries events left as Inconsistency; ApiError and Canceled events are not
-                // re-read by either pass. Its finally waits 5 minutes before the next pass.
+                // Retries events left as InvalidData; ApiError and AlreadySynchronized events are
+                // not re-read by either pass. Its finally waits 5 minutes before the next pass.
                 Task errorTask = Task.Run(async () => 
                 {
                     while (true)

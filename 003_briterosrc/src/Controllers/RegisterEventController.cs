@@ -242,15 +242,15 @@ public class RegisterEventController(
                                     {
                                         // Como os eventos são enviados na comunicação em lote a cada 10 segundos, existe a possibilidade dele apresentar esse erro caso no envio anterior não tenha retornado os logs na resposta e o registro tenha sido adicionado
                                         AppLogger.SendLog(ClassName, "Registro existente na API! Será cancelado no banco de dados local!", LogType.ERROR);
-                                        // Canceled is not one of the statuses either loop queries,
-                                        // so this event is not sent again.
+                                        // AlreadySynchronized is not one of the statuses either loop
+                                        // queries, so this event is not sent again.
                                         registrationEvent.SynchronizationStatus = EventSynchronizationStatus.AlreadySynchronized;
                                         registrationEvent.SynchronizationDateTime = DateTime.Now;
                                         errors = "Registro já sincronizado!";
                                     }
                                     else if (response?.Status == 422)
                                     {
-                                        // RuleBreak is not queried by either loop either. Rule
+                                        // InvalidData is not queried by either loop either. Rule
                                         // violations stay parked instead of being resent
                                         // unchanged.
                                         registrationEvent.SynchronizationStatus = EventSynchronizationStatus.InvalidData;

@@ -285,6 +285,7 @@ namespace tormedex.src.Controllers
                         EventDateTime = eventDateTime,
                         CardCode = cardCode,
                         EventPicturePath = alarmInfo.EventPicturesPath,
+                        LicensePlate = string.Empty,
                         AccessType = accessStatus,
                         FunctionType = deviceDefaultFunction,
                         AccessStatusType = accessStatusType,

@@ -66,7 +66,7 @@ namespace tormedex.src.StartApp {
                 // itself returns a host or throws.
                 if (Builder == null) {
                     string message = "Não foi possível construir/injetar as dependências do serviço! A aplicação será encerrada!";
-                    AppLogger.SendLog(ClassName, message, LogType.FATAL);
+                    AppLogger.SendLog(ClassName, message);
                     Console.WriteLine(message);
 
                     return;
@@ -101,7 +101,7 @@ namespace tormedex.src.StartApp {
                 Builder.Run();
             } catch (Exception e) {
                 Console.WriteLine($"Ocorreu uma exceção na inicialização das rotinas principais: {e.Message}");
-                AppLogger.SendLog(ClassName, $"Ocorreu uma exceção na inicialização das rotinas principais: {e.Message}", LogType.FATAL);
+                AppLogger.SendLog(ClassName, $"Ocorreu uma exceção na inicialização das rotinas principais: {e.Message}");
             }
         }
     }

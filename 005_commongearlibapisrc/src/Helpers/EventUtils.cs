@@ -8,7 +8,7 @@ public static class EventUtils
 {
     /// <summary>
     /// Returns "S" when the punch lies within the module's window of now, else "N"; the window is 4
-    /// minutes for PA4 and 1 minute otherwise.
+    /// minutes for PontoSoft and 1 minute otherwise.
     /// </summary>
     public static string IsOnlinePointRegister(DateTime registerDateTime)
     {

@@ -95,7 +95,7 @@ namespace tormedex.src.Mappings.Generics
         }
 
         /// <summary>
-        /// Only the "value" key is mapped, exposed under the name Cpf.
+        /// The "value" key is mapped as Cpf and the "name" key as PersonalName.
         /// </summary>
         public class PersonExtendData
         {

@@ -8,6 +8,11 @@ using Xunit;
 
 namespace tests;
 
+/// <summary>
+/// The processor looks its handlers up under the configured module, which the program's tests
+/// switch: these run in their collection, one at a time with them.
+/// </summary>
+[Collection("program")]
 public class CommandProcessorTests
 {
     private class OkHandler : ICommandHandler

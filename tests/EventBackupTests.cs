@@ -1,5 +1,3 @@
-using System.Net.Http.Json;
-using System.Text.Json.Nodes;
 using Dapper;
 using Microsoft.Data.Sqlite;
 using security_gear_lib_api.src.Enumerators;
@@ -22,10 +20,7 @@ public class EventBackupTests(ProgramFixture program)
         var since = now.AddDays(-1).ToString("dd/MM/yyyy");
         using var db = new SqliteConnection($"Data Source={Path.Combine(AppContext.BaseDirectory, "resources", "database", "HikvisionServiceDb.sqlite")}");
         // An event the device posted live, saved before the backup that finds it again.
-        using var http = new HttpClient();
-        var posted = await http.PostAsJsonAsync(program.Devices[1].Urls.First() + "/stub/events",
-            new { kind = "access", minor = 75, cardNo = "100100", employeeNo = "1001", time = now.AddHours(-3).ToString("yyyy-MM-ddTHH:mm:sszzz") });
-        int live = (await posted.Content.ReadFromJsonAsync<JsonObject>())!["serialNo"]!.GetValue<int>();
+        int live = await program.Post(1, new { kind = "access", minor = 75, cardNo = "100100", employeeNo = "1001", time = now.AddHours(-3).ToString("yyyy-MM-ddTHH:mm:sszzz") });
         int LiveRows() => db.ExecuteScalar<int>("SELECT COUNT(*) FROM EVENTOS WHERE cod_relogio = 1 AND cod_evento_equipamento = @live", new { live });
         await ProgramFixture.WaitFor(() => LiveRows() == 1);
         var device = program.Device(1);

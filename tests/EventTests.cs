@@ -35,24 +35,14 @@ public class EventTests(ProgramFixture program)
             .Select(r => new Row(r.Item1, r.Item2 ?? 0, r.Item3, r.Item4, r.Item5)).ToList();
     }
 
-    /// <summary>Makes the device stand-in post an event to the program's event server, from its own address.</summary>
-    private async Task<int> Post(int device, object trigger)
-    {
-        var app = program.Devices[device];
-        using var http = new HttpClient();
-        var answer = await http.PostAsJsonAsync(app.Urls.First() + "/stub/events", trigger);
-        Assert.Equal(200, (int)answer.StatusCode);
-        return (await answer.Content.ReadFromJsonAsync<System.Text.Json.Nodes.JsonObject>())!["serialNo"]!.GetValue<int>();
-    }
-
     [Fact]
     public async Task A_PontoSoft_punches_are_sent_with_the_person_cpf_and_a_repeated_one_ends_already_synchronized()
     {
         Assert.Equal(3, (await program.Run(1, 108, module: SystemModule.PontoSoft)).StatusEnvio);
         var time = DateTimeOffset.Now.AddMinutes(-30).ToString("s");
-        int first = await Post(1, new { kind = "access", minor = 75, cardNo = "100100", time });
-        int second = await Post(1, new { kind = "access", minor = 75, cardNo = "100200", time });
-        int repeated = await Post(1, new { kind = "access", minor = 75, cardNo = "100100", time });
+        int first = await program.Post(1, new { kind = "access", minor = 75, cardNo = "100100", time });
+        int second = await program.Post(1, new { kind = "access", minor = 75, cardNo = "100200", time });
+        int repeated = await program.Post(1, new { kind = "access", minor = 75, cardNo = "100100", time });
         int[] serials = [first, second, repeated];
         await ProgramFixture.WaitFor(() => Rows("cod_relogio = 1 AND cod_evento_equipamento IN @serials", new { serials }).Count == 3);
 
@@ -84,10 +74,10 @@ public class EventTests(ProgramFixture program)
         program.Services.CreateScope().ServiceProvider.GetRequiredService<AccessEventController>().TaskSynchronizeRegisters();
         await Task.Delay(1000); // its first pass has run: what comes now is sent by a later one.
         var time = DateTimeOffset.Now.AddMinutes(-20).ToString("s");
-        int ana = await Post(1, new { kind = "access", minor = 75, cardNo = "100100", time });
-        int bruno = await Post(1, new { kind = "access", minor = 1, cardNo = "100200", time });
-        await Post(2, new { kind = "vehicle", plate = "ABC1D23", time });
-        await Post(5, new { kind = "anpr", plate = "TST5A01", time });
+        int ana = await program.Post(1, new { kind = "access", minor = 75, cardNo = "100100", time });
+        int bruno = await program.Post(1, new { kind = "access", minor = 1, cardNo = "100200", time });
+        await program.Post(2, new { kind = "vehicle", plate = "ABC1D23", time });
+        await program.Post(5, new { kind = "anpr", plate = "TST5A01", time });
 
         await ProgramFixture.WaitFor(() => program.Store.VehicleAccessRecords.Count(v => v.PlacaVeiculo is "ABC1D23" or "TST5A01") == 2
                                         && Rows("cod_relogio = 1 AND cod_evento_equipamento IN @serials AND status_sincronizacao = 1", new { serials = new[] { ana, bruno } }).Count == 2, 40);
@@ -102,8 +92,8 @@ public class EventTests(ProgramFixture program)
         Assert.Equal(3, (await program.Run(1, 201)).StatusEnvio);
         var device = program.Device(1);
 
-        int granted = await Post(1, new { kind = "access", minor = 75, cardNo = "100100", remoteCheck = true });
-        int refused = await Post(1, new { kind = "access", minor = 75, cardNo = "100300", remoteCheck = true });
+        int granted = await program.Post(1, new { kind = "access", minor = 75, cardNo = "100100", remoteCheck = true });
+        int refused = await program.Post(1, new { kind = "access", minor = 75, cardNo = "100300", remoteCheck = true });
 
         await ProgramFixture.WaitFor(() => device.RemoteChecks.Any(r => r.SerialNo == refused) && device.RemoteChecks.Any(r => r.SerialNo == granted));
         Assert.Equal("success", device.RemoteChecks.Single(r => r.SerialNo == granted).CheckResult);
@@ -121,8 +111,8 @@ public class EventTests(ProgramFixture program)
             state.EventReceiver = program.Device(1).EventReceiver;
             using var http = new HttpClient();
             Assert.True((await http.PostAsJsonAsync(stranger.Urls.First() + "/stub/events", new { kind = "access", minor = 75, cardNo = "100100" })).IsSuccessStatusCode);
-            int old = await Post(1, new { kind = "access", minor = 75, cardNo = "100100", time = "2025-06-01T08:00:00-03:00" });
-            int now = await Post(1, new { kind = "access", minor = 75, cardNo = "100200" });
+            int old = await program.Post(1, new { kind = "access", minor = 75, cardNo = "100100", time = "2025-06-01T08:00:00-03:00" });
+            int now = await program.Post(1, new { kind = "access", minor = 75, cardNo = "100200" });
 
             await ProgramFixture.WaitFor(() => Rows("cod_relogio = 1 AND cod_evento_equipamento = @now", new { now }).Count == 1);
             Assert.Empty(Rows("cod_relogio = 1 AND cod_evento_equipamento = @old", new { old }));

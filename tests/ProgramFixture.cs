@@ -6,6 +6,7 @@ using security_gear_lib_api.src.Enumerators;
 using AppConfig = common_gear_lib_api.src.Config.AppConfig;
 using common_gear_lib_api.src.Infrastructure.Data;
 using common_gear_lib_api.src.Services.CacheService.Device;
+using System.Net.Http.Json;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
@@ -161,6 +162,15 @@ public sealed class ProgramFixture : IAsyncLifetime
     }
 
     private static readonly SemaphoreSlim Gate = new(1);
+
+    /// <summary>Makes the device stand-in post an event to the program's event server, from its own address.</summary>
+    public async Task<int> Post(int device, object trigger)
+    {
+        using var http = new HttpClient();
+        var answer = await http.PostAsJsonAsync(Devices[device].Urls.First() + "/stub/events", trigger);
+        Assert.Equal(200, (int)answer.StatusCode);
+        return (await answer.Content.ReadFromJsonAsync<System.Text.Json.Nodes.JsonObject>())!["serialNo"]!.GetValue<int>();
+    }
 
     /// <summary>
     /// What the program has logged so far (its log files, as the logger writes them).

@@ -36,22 +36,27 @@ public class EventTests(ProgramFixture program)
     }
 
     [Fact]
-    public async Task A_PontoSoft_punches_are_sent_with_the_person_cpf_and_a_repeated_one_ends_already_synchronized()
+    public async Task A_PontoSoft_punches_are_sent_with_the_person_cpf_and_a_resent_one_ends_already_synchronized()
     {
         Assert.Equal(3, (await program.Run(1, 108, module: SystemModule.PontoSoft)).StatusEnvio);
         var time = DateTimeOffset.Now.AddMinutes(-30).ToString("s");
         int first = await program.Post(1, new { kind = "access", minor = 75, cardNo = "100100", time });
         int second = await program.Post(1, new { kind = "access", minor = 75, cardNo = "100200", time });
-        int repeated = await program.Post(1, new { kind = "access", minor = 75, cardNo = "100100", time });
-        int[] serials = [first, second, repeated];
-        await ProgramFixture.WaitFor(() => Rows("cod_relogio = 1 AND cod_evento_equipamento IN @serials", new { serials }).Count == 3);
+        int[] serials = [first, second];
+        await ProgramFixture.WaitFor(() => Rows("cod_relogio = 1 AND cod_evento_equipamento IN @serials", new { serials }).Count == 2);
 
         AppConfig.Instance.SystemModule = SystemModule.PontoSoft;
         try
         {
-            // The pass of the PontoSoft routine over Pending events.
+            // The passes of the PontoSoft routine: over Pending events, then, as if the first
+            // punch's answer had been lost, over ApiError ones.
             var pass = typeof(RegisterEventController).GetMethod("PostAccessEvent", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!;
-            await (Task<List<object>?>)pass.Invoke(program.Services.GetRequiredService<RegisterEventController>(), [common_gear_lib_api.src.Enumerators.EventSynchronizationStatus.Pending])!;
+            var controller = program.Services.GetRequiredService<RegisterEventController>();
+            await (Task<List<object>?>)pass.Invoke(controller, [common_gear_lib_api.src.Enumerators.EventSynchronizationStatus.Pending])!;
+            Assert.Equal([1, 1], Rows("cod_relogio = 1 AND cod_evento_equipamento IN @serials", new { serials }).Select(r => r.Status));
+            using (var db = new SqliteConnection($"Data Source={Path.Combine(AppContext.BaseDirectory, "resources", "database", "HikvisionServiceDb.sqlite")}"))
+                db.Execute("UPDATE EVENTOS SET status_sincronizacao = 2 WHERE cod_relogio = 1 AND cod_evento_equipamento = @first", new { first });
+            await (Task<List<object>?>)pass.Invoke(controller, [common_gear_lib_api.src.Enumerators.EventSynchronizationStatus.ApiError])!;
         }
         finally
         {
@@ -59,11 +64,11 @@ public class EventTests(ProgramFixture program)
         }
 
         var rows = Rows("cod_relogio = 1 AND cod_evento_equipamento IN @serials", new { serials }).ToDictionary(r => r.Serial);
-        // Of the two punches with the same time and card, the one sent second is refused as already held.
-        Assert.Equal((1, 5), (Math.Min(rows[first].Status, rows[repeated].Status), Math.Max(rows[first].Status, rows[repeated].Status)));
+        // The resent punch carries the same uuid, so the server refuses it as already held.
+        Assert.Equal(5, rows[first].Status);
         Assert.Equal(1, rows[second].Status);
         Assert.True(File.Exists(rows[first].Picture), rows[first].Picture);
-        Assert.Contains(program.Store.Punches, p => p.Cpf == 12345678909 && p.CodCartao == 100100);
+        Assert.Single(program.Store.Punches, p => p.Cpf == 12345678909 && p.CodCartao == 100100);
         Assert.Contains(program.Store.Punches, p => p.Cpf == 98765432100 && p.CodCartao == 100200);
     }
 

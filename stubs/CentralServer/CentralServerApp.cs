@@ -240,10 +240,9 @@ public static class CentralServerApp
             Keep(ctx, store, store.AccessRecords, access, (a, b) =>
                 a.CodRelogio == b.CodRelogio && a.DataAcesso == b.DataAcesso && a.CodCartao == b.CodCartao && a.CodPessoa == b.CodPessoa));
 
-        // The program draws a new uuid on every try, so a punch is known by device, cpf and time.
+        // A punch is known by its uuid.
         app.MapPost("/v1/registro", (HttpContext ctx, Register punch) =>
-            Keep(ctx, store, store.Punches, punch, (a, b) =>
-                a.CodRelogio == b.CodRelogio && a.Cpf == b.Cpf && a.HoraMarcacao == b.HoraMarcacao));
+            Keep(ctx, store, store.Punches, punch, (a, b) => a.Uuid == b.Uuid));
 
         // Remote validation: granted (1) when the card belongs to a held person of that device on an unblocked lane.
         app.MapPost("/v1/validacao", (AccessValidation request) =>

@@ -105,8 +105,9 @@ namespace security_gear_lib_api.src.Api
             var responseApi = await _httpClient.SendAsync(httpRequest) ?? throw new Exception(genericMessage);
             var responseJson = await responseApi.Content.ReadAsStringAsync();
 
-            // An empty body is an error even when the status code is a success.
-            if (string.IsNullOrEmpty(responseJson))
+            // An empty body is an error even when the status code is a success; a 401 is still
+            // renewed below.
+            if (string.IsNullOrEmpty(responseJson) && responseApi.StatusCode != HttpStatusCode.Unauthorized)
                 throw new Exception(genericMessage);
 
             // Any reply other than 401 clears the shared count, so only consecutive refusals add
@@ -132,7 +133,9 @@ namespace security_gear_lib_api.src.Api
                 }
                 else
                 {
-                    // Reached after repeated 401 replies; the token is not renewed again here.
+                    // Reached after repeated 401 replies; the count starts again, so a later call
+                    // renews the token once more.
+                    RecursiveRetries = 0;
                     throw new Exception("Foram realizadas várias tentativas de autenticação na API mas sem sucesso! Verifique as credenciais da API (Login e senha da API) e tente novamente mais tarde!");
                 }
             }

@@ -58,8 +58,9 @@ namespace security_gear_lib_api.src.Compatibility
         /// </summary>
         private static bool IsVersionGreaterOrEqual(Version currentVersion, Version minimumVersion)
         {
-            // Version compares missing parts as lower, so 1.6 is below 1.6.0.
-            return currentVersion >= minimumVersion;
+            // Version compares missing parts as lower, so a missing build counts as 0 and 1.6
+            // equals 1.6.0.
+            return new Version(currentVersion.Major, currentVersion.Minor, Math.Max(currentVersion.Build, 0)) >= minimumVersion;
         }
     }
 }

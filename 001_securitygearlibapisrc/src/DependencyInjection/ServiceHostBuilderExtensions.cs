@@ -27,8 +27,8 @@ namespace security_gear_lib_api.src.DependencyInjection
                 services.AddScoped<ConfigService>();
                 services.AddHttpClient();
 
-                // A singleton that takes a scoped AuthenticationService keeps that one instance
-                // for the life of the app, so every request shares its token.
+                // The singleton takes the singleton AuthenticationService, so every request shares
+                // its token.
                 services.AddSingleton<IServiceApi>(provider =>
                 {
                     var factory = provider.GetRequiredService<IHttpClientFactory>();
@@ -40,7 +40,7 @@ namespace security_gear_lib_api.src.DependencyInjection
                     return new ServiceApi(authenticationApi, httpClient);
                 });
 
-                services.AddScoped<AuthenticationService>();
+                services.AddSingleton<AuthenticationService>();
                 services.AddScoped<ApiInfoService>();
                 services.AddScoped<ApiHealthService>();
                 services.AddScoped<DailyRoutineTask>();

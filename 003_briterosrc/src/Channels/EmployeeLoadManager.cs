@@ -113,14 +113,14 @@ public class EmployeeLoadManager
                 // channel does not fail while the writer is open.
                 if (finalLoadsToProcess.Count > 0)
                     EmployeeLoadChannel.Writer.TryWrite((device.Id, finalLoadsToProcess));
-
-                var delay = Math.Max(AppConfig.CommandProcessingDelay, 5);
-                await Task.Delay(TimeSpan.FromSeconds(delay), cancellationToken);
             }
             catch (Exception ex)
             {
                 AppLogger.SendLog(ClassName, $"Exceção na rotina de obtenção de cargas de colaboradores da API! {ex}", LogType.ERROR);
             }
+
+            var delay = Math.Max(AppConfig.CommandProcessingDelay, 5);
+            await Task.Delay(TimeSpan.FromSeconds(delay), cancellationToken);
         }
     }
     

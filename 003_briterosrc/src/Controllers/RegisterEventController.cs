@@ -9,6 +9,8 @@ using security_gear_lib_api.src.Logging;
 using britero.src.DTO;
 using britero.src.Services.Employee;
 using britero.src.Services.Register;
+using System.Security.Cryptography;
+using System.Text;
 
 namespace britero.src.Controllers;
 
@@ -176,15 +178,15 @@ public class RegisterEventController(
                             }
                             else
                             {
-                                // A new Uuid is generated on every attempt, including retries of
-                                // ApiError events.
+                                // The Uuid is drawn from the event itself, so a retry of an ApiError
+                                // event sends the same one and the API can answer 208.
                                 Register register = new Register
                                 {
                                     DeviceId = registrationEvent.DeviceId,
                                     Cpf = registrationId.Value,
                                     OnlineRegister = isOnlineRegister == "S",
                                     Timezone = registrationEvent.UtcOffset ?? 0,
-                                    Uuid = Guid.NewGuid().ToString(),
+                                    Uuid = new Guid(MD5.HashData(Encoding.UTF8.GetBytes($"{registrationEvent.DeviceId}|{registrationEvent.DeviceEventId}|{registrationEvent.PersonId}|{registrationEvent.EventDateTime:O}"))).ToString(),
                                     DateTimeRegister = registrationEvent.EventDateTime.DateTime,
                                     CardCode = registrationEvent.CardCode ?? 0
                                 };

@@ -64,10 +64,10 @@ namespace tormedex.src.Controllers
                 var existingCards = await GetCardsAsync(device, cardsApiList);
                 var cardsByPerson = await GetCardsByPersonAsync(device, personId);
 
-                // Compares only the first entry of each dictionary, so it depends on enumeration
-                // order; when true, every card of the person is replaced rather than diffed.
+                // Compares every card of both dictionaries, whatever their order; when they differ,
+                // every card of the person is replaced rather than diffed.
                 var cardsChanged = cardsByPerson.Count != 0 && cardsApiList.Count != 0
-                    && (cardsApiList.First().Key != cardsByPerson.First().Key || cardsApiList.First().Value != cardsByPerson.First().Value);
+                    && (cardsApiList.Count != cardsByPerson.Count || cardsApiList.Any(card => !cardsByPerson.TryGetValue(card.Key, out var type) || type != card.Value));
 
                 // Step Two - Remove all cards associated to the person
                 List<string> cardsRemove;
@@ -143,8 +143,8 @@ namespace tormedex.src.Controllers
                                 ShouldDeleteCard = false
                             }
                         };
-                        // Status is overwritten per card, so the result reflects the last card
-                        // sent plus any accumulated error text.
+                        // Status is overwritten per card; any card's error marks the result as
+                        // an error below.
                         status = await hg.PutCardAsync(device, cardAdd);
 
                         if (status != null)
@@ -169,12 +169,16 @@ namespace tormedex.src.Controllers
                     {
                         const string TAG = ClassName;
                         AppLogger.SendLog(TAG, $"Exceção ao adicionar o cartão {cardCode} ao cadastro da pessoa {personId} no equipamento. {ex}", security_gear_lib_api.src.Enumerators.LogType.ERROR, 0);
+                        cardErrors.AppendLine($"{cardCode} - {ex.Message}");
                     }
                 }
                 // Se variável 'cardErrors' tiver qualquer bytes, foi encontrato algum cartão que deu erro na hora do envio
                 // É atribuído mensagem de erro a variável que vai ser devolvida na requisição com os erros que aconteceram
-                if (cardErrors.Length > 0 && status != null)
+                if (cardErrors.Length > 0)
                 {
+                    status ??= new GenericResponseJson();
+                    status.Status = (int)RequestStatus.ERROR;
+                    status.StatusMessage = nameof(RequestStatus.ERROR);
                     status.ErrorMessage = $"Cartões com erros: {cardErrors}";
                     AppLogger.SendLog(ClassName, status.ErrorMessage, security_gear_lib_api.src.Enumerators.LogType.ERROR, device.Id);
                 }

@@ -44,8 +44,10 @@ public class AppConfig
     private static AppConfig? _instance = null;
 
     // -> Propriedade pública para acessar a instância única
-    public static AppConfig Instance =>
-        _instance ??= new AppConfig();
+    public static AppConfig Instance
+    {
+        get { lock (_lock) return _instance ??= new AppConfig(); }
+    }
 
     /// <summary>
     /// Atualiza as configurações da aplicação com os novos valores atualizados.

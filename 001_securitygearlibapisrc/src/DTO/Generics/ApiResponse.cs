@@ -12,7 +12,7 @@ namespace security_gear_lib_api.src.DTO.Generics
         /// Número total de itens disponíveis
         /// </summary>
         [JsonProperty("total")]
-        public int Total { get; }
+        public int Total { get; set; }
 
         /// <summary>
         /// Mensagem de retorno da API, referente à resposta processada

@@ -4,6 +4,8 @@ using security_gear_lib_api.src.Helpers;
 using System.Net.Http.Headers;
 using System.Text;
 using security_gear_lib_api.src.Service.FileEncryption;
+using security_gear_lib_api.src.Enumerators;
+using security_gear_lib_api.src.Logging;
 
 namespace security_gear_lib_api.src.Services.Authentication;
 
@@ -41,7 +43,17 @@ public class AuthenticationService
       {
         TokenControlStated = true;
         AuthenticateAsync().Wait();
-        TokenRefreshTimer = new Timer(RefreshTokenCallback, null, TimeSpan.FromMinutes(TimeTokenExpire), TimeSpan.FromMilliseconds(-1));
+        TokenRefreshTimer = new Timer(state =>
+        {
+          try
+          {
+            RefreshTokenCallback(state);
+          }
+          catch (Exception ex)
+          {
+            AppLogger.SendLog(nameof(AuthenticationService), $"Exceção ao renovar o token de autenticação na API! {ex}", LogType.ERROR);
+          }
+        }, null, TimeSpan.FromMinutes(TimeTokenExpire), TimeSpan.FromMilliseconds(-1));
       }
     }
     catch (Exception ex)
@@ -53,8 +65,14 @@ public class AuthenticationService
 
   private void RefreshTokenCallback(object? state)
   {
-    AuthenticateAsync().Wait();
-    TokenRefreshTimer?.Change(TimeSpan.FromMinutes(TimeTokenExpire), TimeSpan.FromMilliseconds(-1));
+    try
+    {
+      AuthenticateAsync().Wait();
+    }
+    finally
+    {
+      TokenRefreshTimer?.Change(TimeSpan.FromMinutes(TimeTokenExpire), TimeSpan.FromMilliseconds(-1));
+    }
   }
 
   private async Task AuthenticateAsync()

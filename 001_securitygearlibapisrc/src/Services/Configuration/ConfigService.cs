@@ -141,7 +141,7 @@ public class ConfigService
       }
       catch (Exception ex)
       {
-        throw new Exception($"Exceção ao atualizar as configurações do {AppName}: " + ex.Message);
+        AppLogger.SendLog(ClassName, $"Exceção ao atualizar as configurações do {AppName}: " + ex.Message, LogType.ERROR);
       }
       await Task.Delay(Interval, cancellationToken);
     }

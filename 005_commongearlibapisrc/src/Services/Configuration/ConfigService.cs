@@ -98,9 +98,8 @@ public class ConfigService
             }
             catch (Exception ex)
             {
-                // Any failed reload ends monitoring for good, because the exception leaves the
-                // loop.
-                throw new Exception($"Exceção ao atualizar as configurações do \"{AppName}\": {ex.Message}");
+                // A failed reload is logged and tried again at the next interval.
+                AppLogger.SendLog(ClassName, $"Exceção ao atualizar as configurações do \"{AppName}\": {ex.Message}", LogType.ERROR);
             }
 
             // Cancelling during the wait makes Task.Delay throw TaskCanceledException, which also

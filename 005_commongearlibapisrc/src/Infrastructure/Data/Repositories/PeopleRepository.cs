@@ -16,15 +16,11 @@ namespace common_gear_lib_api.src.Infrastructure.Data.Repositories
 
         public async Task AddAsync(People entity)
         {
-            // Duplicate check matches id and name; with no wildcards in Name, LIKE acts as a
-            // case-insensitive equality for ASCII text.
+            // Duplicate check matches the id, the primary key: a stored person is kept as it is.
             People? existingPerson = await DbConnection.QueryFirstOrDefaultAsync<People>(
                 @"SELECT * FROM Pessoas   
-         WHERE cod_pessoa = @PersonId   
-         AND nome_pessoa LIKE @Name", entity);
+         WHERE cod_pessoa = @PersonId", entity);
 
-            // When the id exists with another name, the insert still runs and the primary key
-            // makes it fail.
             if (existingPerson == null)
             {
                 string sql = @"INSERT INTO Pessoas   

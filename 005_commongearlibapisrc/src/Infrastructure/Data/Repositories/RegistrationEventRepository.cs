@@ -19,14 +19,14 @@ namespace common_gear_lib_api.src.Infrastructure.Data.Repositories
 
         public async Task AddAsync(RegistrationEvent entity)
         {
-            // With SQL "=", any NULL parameter (such as a missing plate or person) never matches,
-            // so such events are always inserted again.
+            // SQL "IS" also matches two NULLs (such as a missing plate or person), so such events
+            // are found too.
             RegistrationEvent? existingEvent = await DbConnection.QueryFirstOrDefaultAsync<RegistrationEvent>(
           @"SELECT * FROM Eventos 
-          WHERE cod_evento_equipamento = @DeviceEventId 
+          WHERE cod_evento_equipamento IS @DeviceEventId 
           AND cod_relogio = @DeviceId 
-          AND cod_pessoa = @PersonId 
-          AND placa = @LicensePlate 
+          AND cod_pessoa IS @PersonId 
+          AND placa IS @LicensePlate 
           AND hora_evento = @EventDateTime", entity);
 
             if (existingEvent == null)

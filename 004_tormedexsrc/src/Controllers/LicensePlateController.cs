@@ -70,7 +70,7 @@ namespace tormedex.src.Controllers
 
                 // This is logged when the plate is queued, before the device has accepted it.
                 // Success or failure is logged per batch below.
-                SendLog(ClassName, $"Placa {licensePlate.LicensePlate} adicionada à lista de inclusão!", LogType.INFORMATION, 0);
+                SendLog(ClassName, $"Placa {licensePlate.LicensePlate} adicionada à lista de inclusão!", LogType.INFORMATION, device.Id);
             }
 
             // Sends the plates in batches of at most amountMaxLicensePlates (15), in input order.
@@ -113,8 +113,8 @@ namespace tormedex.src.Controllers
             var licensePlatesRemove = new RemoveLicensePlateRequest();
             var model = device.DeviceDetails?.Model;
 
-            // This exits early only when both the model and the list are missing. A known model
-            // with no plates and removeAll false still sends a delete request with no Ids.
+            // This exits early with an error only when both the model and the list are missing. A
+            // known model with no plates and removeAll false returns below without a request.
             if(string.IsNullOrWhiteSpace(model) && (licensePlates == null || licensePlates.Count == 0))
             {
                 var message = "Não foi possível identificar qual o modelo da câmera LPR e não há placas na lista de exclusão, portanto nenhuma exclusão de placas será efetivada!";
@@ -174,6 +174,8 @@ namespace tormedex.src.Controllers
                     SendLog(ClassName, $"A placa {plate.LicensePlate} será excluída! (Adicionada à lista de exclusão)", LogType.INFORMATION, device.Id);
                 });
             }
+            else if (!removeAll)
+                return error;
 
             var result = await _licensePlateService.DeleteLicensePlateAsync(device, licensePlatesRemove);
 

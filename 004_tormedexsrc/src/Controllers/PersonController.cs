@@ -191,7 +191,9 @@ public class PersonController(IPersonService personService, CardController cardC
       
       foreach (var personId in listIdPeople)
       {
-         var personIdInt = int.Parse(personId);
+         // A record entered on the device menu may carry a non-numeric id; it is still deleted,
+         // and any error for it is reported under id 0.
+         int.TryParse(personId, out var personIdInt);
          try
          {
             request.RemovePersonInfo.PersonIdList = [new PersonIdItem { PersonId = personId }];
@@ -359,10 +361,11 @@ public class PersonController(IPersonService personService, CardController cardC
          catch (Exception e)
          {
             AppLogger.SendLog(ClassName, $"Exceção ao obter os cadastros das pessoas do dispositivo! {e}", LogType.FATAL, device.Id);
+            throw;
          }
          
-         // A page with no results or a thrown exception ends the loop. Pages already read are kept
-         // and returned.
+         // A page with no results ends the loop. Pages already read are kept and returned; a thrown
+         // exception is passed on to the caller instead.
          break;
       }
       

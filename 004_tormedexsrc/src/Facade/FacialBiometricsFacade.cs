@@ -97,7 +97,7 @@ namespace tormedex.src.Facade
                     }
                 }
             }
-            else
+            else if (string.IsNullOrEmpty(errorMessage))
             {
                 errorMessage = $"Nenhuma face encontrada no dispositivo!";
             }

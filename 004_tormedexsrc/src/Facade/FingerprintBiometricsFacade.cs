@@ -279,7 +279,8 @@ namespace tormedex.src.Facade
 
             string ids = String.Join(", ", errors.Select(x => x));
             string generalMessage = "Erro ao processar o envio de biometrias digitais para o dispositivo!";
-            string message = $"Falha {(persons.Count > errors.Count ? "parcial" : "total")} no envio das digitais para o dispositivo, das pessoas: [{ids}]";
+            // A person can appear once per rejected template, so each person is counted once.
+            string message = $"Falha {(persons.Count > errors.Distinct().Count() ? "parcial" : "total")} no envio das digitais para o dispositivo, das pessoas: [{ids}]";
             AppLogger.SendLog(ClassName, generalMessage + " - " + message, LogType.ERROR, 0);
             return CommandProcessingResult.Fail(generalMessage, message);
         }

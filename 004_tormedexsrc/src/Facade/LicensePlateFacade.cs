@@ -63,9 +63,9 @@ namespace tormedex.src.Facade
                     {
                         //Código abaixo exclui uma placa caso tenha duas ou mais placas com o mesmo número
                         var removeItem = sameLicensePlate.LastOrDefault() ?? sameLicensePlate.FirstOrDefault();
-                        // Only entries matching both the plate and the tag of the last match are
-                        // removed.
-                        licensePlateApi.RemoveAll(p => p.LicensePlate.Equals(removeItem?.LicensePlate) && p.Tag == removeItem.Tag);
+                        // Only that one entry is removed, so one copy of the plate stays in the
+                        // list even when the copies share the same tag.
+                        licensePlateApi.Remove(removeItem);
                         AppLogger.SendLog(ClassName, "A placa " + licensePlateRegex + " será removida da lista pois há dois ou mais cadastro para a mesma placa!", LogType.WARNING, device.Id);
 
                         sameLicensePlate.Clear();

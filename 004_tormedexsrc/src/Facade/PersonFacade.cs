@@ -161,9 +161,8 @@ public class PersonFacade : ICommandHandler, IEmployeeLoadHandler
             if (peopleApi.Count > 0)
             {
                 var syncPersonError = await _personController.SynchronizePerson(hikDevice, peopleApi);
-                // This dereferences syncPersonError.Errors before the null check below, so a null
-                // result throws and is reported through the outer catch.
-                var peopleWithoutError = peopleApi.Where(person => !syncPersonError.Errors.Any(personError => personError.PersonId == person.PersonId)).ToList();
+                // A null result or a null error list counts as no person failing.
+                var peopleWithoutError = peopleApi.Where(person => !(syncPersonError?.Errors?.Any(personError => personError.PersonId == person.PersonId) ?? false)).ToList();
                 
                 if (syncPersonError != null && syncPersonError.Errors != null && syncPersonError.Errors.Count > 0)
                 {
@@ -341,11 +340,16 @@ public class PersonFacade : ICommandHandler, IEmployeeLoadHandler
 
                     foreach (GetPersonDetail item in peopleDevice)
                     {
+                        // A record whose id is not a number (entered on the device menu) has no
+                        // person in the system to report to, so it is skipped.
+                        if (!int.TryParse(item.PersonId, out var itemPersonId))
+                            continue;
+
                         listPeople.People.Add
                         (
                             new People
                             {
-                                PersonId = int.Parse(item.PersonId), HasFacialBiometrics = item.AmountFaces > 0 ? "S" : "N",
+                                PersonId = itemPersonId, HasFacialBiometrics = item.AmountFaces > 0 ? "S" : "N",
                                 HasFingerprintBiometrics = item.AmountFingerprints > 0 ? "S" : "N"
                             }
                         );

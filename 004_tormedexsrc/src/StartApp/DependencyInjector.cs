@@ -76,9 +76,9 @@ namespace tormedex.src.StartApp {
                     services.AddScoped<common_gear_lib_api.src.Services.Command.ICommandHandler, DeviceFacade>();
                     services.AddScoped<common_gear_lib_api.src.Services.Command.ICommandHandler, AccessEventFacade>();
 
-                    // Built once, on the first resolution. The handler instances it holds are
-                    // reused for every command afterwards.
-                    services.AddSingleton<Dictionary<(SystemModule, int), common_gear_lib_api.src.Services.Command.ICommandHandler>>(provider =>
+                    // Built once per scope, from that scope's handler instances, so it has the
+                    // same lifetime as the scoped facades it holds.
+                    services.AddScoped<Dictionary<(SystemModule, int), common_gear_lib_api.src.Services.Command.ICommandHandler>>(provider =>
                     {
                         var mappings = CommandHandlerRegistry.GetMappings();
                         var result = new Dictionary<(SystemModule, int), common_gear_lib_api.src.Services.Command.ICommandHandler>();

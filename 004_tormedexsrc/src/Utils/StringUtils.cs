@@ -17,7 +17,7 @@ public class StringUtils {
     public static string BuildErrors(Dictionary<string, List<int>>? errorsByMessage, int charLimit = 500) {
         var resultado = new StringBuilder();
 
-        foreach (var par in errorsByMessage) {
+        foreach (var par in errorsByMessage ?? new Dictionary<string, List<int>>()) {
             string linha = $"{par.Key}: ids {string.Join(", ", par.Value)}";
 
             // The 3 reserves room for " | " even on the first line. The " | ..." marker is added

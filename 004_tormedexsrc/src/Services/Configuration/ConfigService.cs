@@ -31,8 +31,8 @@ namespace tormedex.src.Services.Configuration
                 LoadSettingsFromFile();
                 CancellationTokenSource = new CancellationTokenSource();
 
-                // The loop runs unawaited, so an exception thrown inside it ends the reloading
-                // quietly instead of reaching Start.
+                // The loop runs unawaited; a failed reload is logged inside it and does not reach
+                // Start.
                 Task.Run(async () => await SettingsFileMonitorAsync(CancellationTokenSource.Token));
             }
             catch (Exception ex)
@@ -94,9 +94,8 @@ namespace tormedex.src.Services.Configuration
                 }
                 catch (Exception ex)
                 {
-                    // Any failed reload rethrows out of the loop, so one bad read stops all later
-                    // reloads.
-                    throw new Exception($"Exceção ao atualizar as configurações do \"{AppName}\": {ex.Message}");
+                    // A failed reload is logged and the loop goes on, so the next reload can succeed.
+                    AppLogger.SendLog(ClassName, $"Exceção ao atualizar as configurações do \"{AppName}\": {ex.Message}", LogType.ERROR);
                 }
 
                 // Aguarda 20 minutos antes da próxima execução.

@@ -124,9 +124,7 @@ namespace tormedex.src.Services.Device
         public async Task<AttendanceMode?> GetAttendanceCapabilitiesAsync(Device device)
         {
             string url = UrlMaker.BuildUrl(device, "/ISAPI/AccessControl/keyCfg/attendance/capabilities?format=json");
-            // Sent as dynamic and returned as AttendanceMode, so the conversion happens at run
-            // time and can throw if the reply does not fit that type.
-            return await _isapiService.SendAsync<dynamic?>(device, HttpMethod.Get, url);
+            return await _isapiService.SendAsync<AttendanceMode?>(device, HttpMethod.Get, url);
         }
 
         /// <summary>

@@ -101,8 +101,10 @@ namespace tormedex.src.Services.ISAPI {
                 // Fazendo a implementação da autenticação mediante o usuário e senha do dispositivo Hikvision
                 var myCredentialCache = new CredentialCache {{ new Uri(endpoint), "Digest", new NetworkCredential(device.Login, device.Password) }};
                 // The Digest credential is keyed on the full request URI. Each call builds its own
-                // client and handler, so no connection or auth state is shared between calls.
-                var httpClient = new HttpClient(new HttpClientHandler { Credentials = myCredentialCache });
+                // client and handler, so no connection or auth state is shared between calls, and
+                // disposes them on return. The response body is already buffered by then, so a
+                // returned stream stays readable.
+                using var httpClient = new HttpClient(new HttpClientHandler { Credentials = myCredentialCache });
 
                 // Instanciando o objeto de HttpMethod que será utilizado para comunicar com os dispositivos Hikvision
                 var httpRequestMessage = new HttpRequestMessage { Method = httpMethod, RequestUri = new Uri(endpoint), Content = httpContent };
@@ -190,9 +192,8 @@ namespace tormedex.src.Services.ISAPI {
                 // answer.
                 throw new DeviceConnectionException("ConnectionError: Dispositivo inacessível ou não responde.");
             }
-            catch (HttpRequestException ex) when (ex.InnerException is TimeoutException) {
-                // Only a timeout carried as the inner exception of HttpRequestException ends up
-                // here.
+            catch (TaskCanceledException ex) when (ex.InnerException is TimeoutException) {
+                // HttpClient reports its own timeout as a cancellation carrying a TimeoutException.
                 throw new DeviceConnectionException("ConnectionError: Timeout - O dispositivo não respondeu em tempo hábil.");
             }
             catch (Exception e) {

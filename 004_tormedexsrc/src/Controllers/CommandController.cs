@@ -32,16 +32,16 @@ public class CommandController(ICommandService commandService, IEmployeeService 
         {
             devices = deviceCache.GetDevices();
 
-            // The token only stops a task that has not yet started; the hooks themselves return
-            // after subscribing, and the running handlers observe cancellation through the
-            // processor calls.
-            Task.Run(() => CommandHook(devices), CancellationTokenSource.Token);
+            // The hooks run here, so an exception while starting them reaches the catch below;
+            // they return after subscribing, and the running handlers observe cancellation
+            // through the processor calls.
+            CommandHook(devices);
             
             // Staff loads are fed only when the people module is configured; otherwise only
             // commands run.
             if (AppConfig.Instance.SystemModule == SystemModule.PontoSoft)
             {
-                Task.Run(() => EmployeeChargeHook(devices), CancellationTokenSource.Token);
+                EmployeeChargeHook(devices);
             }
         }
         catch (Exception exception)

@@ -140,7 +140,17 @@ public class DeviceController
                                             // Configurar os modos Attendance
                                             if (AppConfig.SystemModule == SystemModule.PontoSoft)
                                             {
-                                                await ConfigureDeviceAttendance(device);
+                                                try
+                                                {
+                                                    await ConfigureDeviceAttendance(device);
+                                                }
+                                                catch
+                                                {
+                                                    // A failed attendance setup leaves the device Offline, so the next pass logs
+                                                    // in and configures it again.
+                                                    device.ConnectionStatus = ConnectionDeviceStatus.Offline;
+                                                    throw;
+                                                }
                                             }
                                         }
                                         else

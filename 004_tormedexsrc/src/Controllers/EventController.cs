@@ -98,12 +98,15 @@ namespace tormedex.src.Controllers
                     // the same format or the parked entry will never be found.
                     alarmInfo.DateTime = eventDateTime.DateTime.ToString("yyyy-MM-ddTHH:mm");
                     alarmInfo.AccessStatus = validationResponse?.AccessStatus.ToString();
-                    // The card code is normalised here so a null value does not break the equality
-                    // match in SaveEventRegistration.
+                    // The card code is normalised to "" here and in the lookup in
+                    // SaveEventRegistration, so a null value does not break the equality match.
                     alarmInfo.AccessController.CardCode = !string.IsNullOrEmpty(alarmInfo.AccessController.CardCode) ? alarmInfo.AccessController.CardCode : "";
-                    // The list is static and shared by all instances, and this Add is not guarded
-                    // by the _lock field; an entry is removed only when a matching save finds it.
-                    InvalidAccess.Add(alarmInfo);
+                    // The list is static and shared by all instances, so this Add is guarded by
+                    // the _lock field; an entry is removed only when a matching save finds it.
+                    lock (_lock)
+                    {
+                        InvalidAccess.Add(alarmInfo);
+                    }
                 }
 
                 // The terminal is always answered, whether the access was accepted or rejected, so
@@ -224,11 +227,14 @@ namespace tormedex.src.Controllers
                     // parked, so the two match on person, card, minute and device IP.
                     string dateComparer = eventDateTime.DateTime.ToString("yyyy-MM-ddTHH:mm");
 
-                    invalidAccessValidation = InvalidAccess.Find(invalidAccess =>
-                                                invalidAccess.AccessController.PersonId == alarmInfo.AccessController.PersonId &&
-                                                invalidAccess.AccessController.CardCode == alarmInfo.AccessController.CardCode &&
-                                                invalidAccess.DateTime.Equals(dateComparer) &&
-                                                invalidAccess.IPAddress == device.IPAddress);
+                    lock (_lock)
+                    {
+                        invalidAccessValidation = InvalidAccess.Find(invalidAccess =>
+                                                    invalidAccess.AccessController.PersonId == alarmInfo.AccessController.PersonId &&
+                                                    invalidAccess.AccessController.CardCode == (alarmInfo.AccessController.CardCode ?? "") &&
+                                                    invalidAccess.DateTime.Equals(dateComparer) &&
+                                                    invalidAccess.IPAddress == device.IPAddress);
+                    }
 
                     // A match means the event was already rejected by the validation service, so
                     // that stored status takes priority, and the entry is removed so it is used
@@ -237,7 +243,10 @@ namespace tormedex.src.Controllers
                     {
                         // remover o evento inválido da lista de eventos inválidos
                         accessStatusType = invalidAccessValidation.AccessStatus;
-                        InvalidAccess.Remove(invalidAccessValidation);
+                        lock (_lock)
+                        {
+                            InvalidAccess.Remove(invalidAccessValidation);
+                        }
                     }
                     else
                     {
@@ -299,9 +308,9 @@ namespace tormedex.src.Controllers
 
                 if (eventPayload != null)
                 {
-                    // This call is not awaited, so an exception it raises later is not caught by
-                    // the handler below.
-                    _registrationEvent.SaveEventRegisterDatabase(eventPayload);
+                    // The call is awaited, so an exception it raises is caught by the handler
+                    // below.
+                    await _registrationEvent.SaveEventRegisterDatabase(eventPayload);
                     return;
                 }
 

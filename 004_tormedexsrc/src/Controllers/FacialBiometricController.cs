@@ -199,7 +199,7 @@ public class FacialBiometricController
                 {
                     // Each image is downloaded separately from the URL the device listed. A
                     // failure here is logged and skips only this face.
-                    Stream faceImage = await hx.GetFaceFromUrlAsync(device, face.UrlFaceImage);
+                    using Stream faceImage = await hx.GetFaceFromUrlAsync(device, face.UrlFaceImage);
                     if (faceImage != null)
                     {
                         MemoryStream ms = new MemoryStream();
@@ -291,6 +291,7 @@ public class FacialBiometricController
         }
         else
         {
+            using (mimeFace.Stream)
             using (MemoryStream memoryStream = new MemoryStream())
             {
                 await mimeFace.Stream.CopyToAsync(memoryStream);
@@ -380,9 +381,9 @@ public class FacialBiometricController
                                         }
                                     }
 
-                                    // The scan resumes after the boundary that closed the current
-                                    // section.
-                                    boundaryIndex = MultipartDataHelper.FindBoundary(modifieredPayload, boundaryBytes, nextBoundaryIndex + boundaryBytes.Length);
+                                    // The boundary that closed the current section opens the next
+                                    // one; after the last boundary the scan ends.
+                                    boundaryIndex = nextBoundaryIndex;
                                 }
                             }
                         }

@@ -34,12 +34,11 @@ namespace tormedex.src.Controllers
         public async Task<List<ErrorCommandItem>> AddFingerprintsAsync(Device device, List<BiometricCommandResponse> fingerprints, bool shouldDelete = false)
         {
             List<ErrorCommandItem> errors = [];
-            // Each BiometricsNumber is shifted by one for the pre-delete list, with no cap at 10,
-            // so a number of 10 asks the device to delete slot 11 even though the send loop stores
-            // it in slot 10.
+            // Each BiometricsNumber is shifted by one for the pre-delete list, capped at 10 the
+            // same way as in the send loop, so the slot deleted is the slot then stored.
             List<int> fingersId = fingerprints.Select(finger =>
             {
-                return finger.BiometricsNumber + 1;
+                return finger.BiometricsNumber + 1 <= 10 ? finger.BiometricsNumber + 1 : finger.BiometricsNumber;
             }).ToList();
 
             if (shouldDelete) // Remove as biometrias para sobrescrever
@@ -92,10 +91,9 @@ namespace tormedex.src.Controllers
                     if (response == null)
                     {
                         string exceptionMessage = "Falha genérica ao enviar as digitais para o dispositivo! A resposta do dispositivo está nula ou inválida!";
-                        // The person id is already known here, but this item reports 0 instead.
                         errors.Add(new ErrorCommandItem()
                         {
-                            PersonId = 0,
+                            PersonId = Int32.Parse(personId),
                             ErrorMessageCode = $"Falha no envio de digitais",
                             ExceptionMessage = exceptionMessage,
                         });
@@ -239,9 +237,7 @@ namespace tormedex.src.Controllers
                             else if (response.Status != 1 || !response.SubStatusMessage.Equals("ok", StringComparison.OrdinalIgnoreCase))
                             {
                                 AppLogger.SendLog(ClassName, $"Ocorreu um erro ao remover a(s) digital(ais) da pessoa {person.PersonId}. Status: {response.Status}|Message: {response.StatusMessage}|StatusMessage: {response.SubStatusMessage}", LogType.ERROR, device.Id);
-                                // A rejected delete is recorded with PersonId 0, so the caller
-                                // cannot tell which person failed.
-                                errors.Add(new ErrorCommandItem { PersonId = 0, ErrorMessageCode = response.StatusMessage, ExceptionMessage = response.SubStatusMessage });
+                                errors.Add(new ErrorCommandItem { PersonId = Int32.Parse(person.PersonId), ErrorMessageCode = response.StatusMessage, ExceptionMessage = response.SubStatusMessage });
                             }
                             else
                             {
@@ -254,9 +250,10 @@ namespace tormedex.src.Controllers
                         }
                         catch (Exception exception)
                         {
-                            // Per-person exceptions are only logged and add no error item, so the
-                            // returned list can be empty even when deletes failed.
+                            // Per-person exceptions are logged and reported as an error item for
+                            // that person; an id that does not parse is reported as 0.
                             AppLogger.SendLog(ClassName, $"Exceção ao tentar remover as digitais da pessoa {person.PersonId}! {exception}", LogType.FATAL, device.Id);
+                            errors.Add(new ErrorCommandItem { PersonId = int.TryParse(person.PersonId, out int failedPersonId) ? failedPersonId : 0, ErrorMessageCode = $"Exceção ao remover as digitais da pessoa {person.PersonId}", ExceptionMessage = exception.Message });
                         }
                     }
                 }
@@ -283,7 +280,7 @@ namespace tormedex.src.Controllers
 
             AddFingerprintRemotelyRequest request = new AddFingerprintRemotelyRequest { FingerprintId = fingerprintId };
 
-            Stream? responseStream = await fingerprintBiometricsService.CaptureFingerprintRemotelyAsync(device, request);
+            using Stream? responseStream = await fingerprintBiometricsService.CaptureFingerprintRemotelyAsync(device, request);
             if (responseStream == null)
             {
                 AppLogger.SendLog(ClassName, exceptionMessage, LogType.ERROR, device.Id);

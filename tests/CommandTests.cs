@@ -48,12 +48,17 @@ public class CommandTests(ProgramFixture program)
         lock (device.Sync) device.People.Keys.ToList().ForEach(device.RemovePerson);
         await program.Run(1, module == SystemModule.AkitaSoft ? 201 : 108, module: module);
         int lists = program.Store.PeopleLists.Count;
+        // A record entered on the device's menu, under an id that is not a number.
+        lock (device.Sync) device.People["ABC"] = new System.Text.Json.Nodes.JsonObject { ["employeeNo"] = "ABC", ["name"] = "Cadastro no menu" };
 
         var command = await program.Run(1, code, module: module);
+        lock (device.Sync) device.RemovePerson("ABC");
 
         Assert.True(command.StatusEnvio == 3, command.DescrErro + " " + command.DescrRetorno);
         var reported = program.Store.PeopleLists.Skip(lists).Single();
         Assert.Equal([1001, 1002, 1003], reported.Pessoas!.Select(p => p.CodPessoa).Order());
+        // A device that can't be read fails the search instead of answering an empty list.
+        await Assert.ThrowsAnyAsync<Exception>(() => program.Services.GetRequiredService<tormedex.src.Controllers.PersonController>().GetPerson(program.ProgramDevice(3)));
     }
 
     [Fact]

@@ -14,7 +14,10 @@ public class PlateTests(ProgramFixture program)
         lock (program.Store.Sync)
             for (int i = program.Store.Vehicles.Count(v => v.CodRelogio == deviceId); i < 18; i++)
                 program.Store.Vehicles.Add(new Vehicle($"TST{deviceId}A{i:D2}", $"40{deviceId}{i:D4}", deviceId));
-        var server = program.Store.Vehicles.Where(v => v.CodRelogio == deviceId).ToList();
+        // The server holds one plate twice, with the same tag: the device gets it once.
+        lock (program.Store.Sync)
+            program.Store.Vehicles.Add(program.Store.Vehicles.Last(v => v.CodRelogio == deviceId) with { });
+        var server = program.Store.Vehicles.Where(v => v.CodRelogio == deviceId).Distinct().ToList();
         var device = program.Device(deviceId);
         lock (device.Sync)
         {

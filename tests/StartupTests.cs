@@ -1,6 +1,11 @@
 using common_gear_lib_api.src.Exceptions;
 using common_gear_lib_api.src.Services.Device;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Hosting;
+using security_gear_lib_api.src.DependencyInjection;
+using common_gear_lib_api.src.HostBuilder;
+using telnodor.src.HostBuilder;
+using britero.src.HostBuilder;
 using security_gear_lib_api.src.Services.ApiInfo;
 using security_gear_lib_api.src.Tasks;
 using Xunit;
@@ -35,6 +40,18 @@ public class StartupTests(ProgramFixture program)
         Assert.Equal(program.Store.ApiInfo.Nome, answer!.ApiName);
         Assert.Equal(tokens + 1, program.Store.IssuedTokens.Count);
         Assert.Equal(calls + 1, program.Store.ApiInfoCalls);
+    }
+
+    [Fact]
+    public void The_program_services_resolve_with_scope_validation_on()
+    {
+        using var host = tormedex.src.StartApp.DependencyInjector.CreateHostBuilder()
+            .SecurityLibInjections().CommonLibInjections().PelneniaLibInjections().PontoLibInjections()
+            .UseDefaultServiceProvider(options => options.ValidateScopes = true)
+            .Build();
+        using var scope = host.Services.CreateScope();
+
+        Assert.NotNull(scope.ServiceProvider.GetRequiredService<common_gear_lib_api.src.Services.Command.CommandProcessor>());
     }
 
     [Fact]

@@ -14,12 +14,12 @@ public class AppLogger
   {
     // Converts deviceCode to string and left-pads it with zeros to 4 digits
     string deviceIdInfo = deviceCode > 0 ? $"[{deviceCode.ToString().PadLeft(4, '0')}] - " : string.Empty;
-    var userInteface = AppConfig.Instance.LogType;
+    var configuredLogType = AppConfig.Instance.LogType;
 
     switch (typeLog)
     {
       case LogType.DEBUG:
-        if( userInteface == LogType.DEBUG)
+        if( configuredLogType == LogType.DEBUG)
           Log.Debug($"{className} - {deviceIdInfo} {logMessage}");
         break;
 
@@ -39,7 +39,7 @@ public class AppLogger
         Log.Fatal($"{className} -  {deviceIdInfo}  {logMessage}");
         break;
       case LogType.DEV:
-        if( userInteface == LogType.DEV)
+        if( configuredLogType == LogType.DEV)
           Log.Debug($"{className} - Uso exclusivo do Desenvolvedor - {deviceIdInfo} {logMessage}");
         break;
 

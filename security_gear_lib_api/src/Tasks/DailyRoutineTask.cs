@@ -25,14 +25,14 @@ public class DailyRoutineTask
     // Ao iniciar a task, é realizado primeiro uma verificação
     // de informações de configuração diárias, para que caso haja divergência com o servidor,
     // a função responsável possa ser invocada
-    CleanOldLogsAsync();
+    CleanOldLogs();
     await UpdateApiInfoAsync();
 
     CancellationTokenSource = new CancellationTokenSource();
     while (!CancellationTokenSource.IsCancellationRequested)
     {
       await Task.Delay(Interval, CancellationTokenSource.Token);
-      CleanOldLogsAsync();
+      CleanOldLogs();
       await UpdateApiInfoAsync();
     }
   }
@@ -53,17 +53,17 @@ public class DailyRoutineTask
   {
     try
     {
-      var diffs = await ApiInfoService.GetApiInfoAsync();
+      var apiInfo = await ApiInfoService.GetApiInfoAsync();
 
-      if (diffs == null || string.IsNullOrEmpty(diffs.ApiName) || string.IsNullOrEmpty(diffs.ApiVersion))
+      if (apiInfo == null || string.IsNullOrEmpty(apiInfo.ApiName) || string.IsNullOrEmpty(apiInfo.ApiVersion))
       {
         AppLogger.SendLog(ClassName, "Os detalhes da API são inválidos e não será possível atualizar a config!", Enumerators.LogType.WARNING);
         return;
       }
 
       var config = Config.AppConfig.Instance;
-      config.ApiName = diffs.ApiName;
-      config.ApiVersion = diffs.ApiVersion;
+      config.ApiName = apiInfo.ApiName;
+      config.ApiVersion = apiInfo.ApiVersion;
 
       ConfigService.UpdateConfigFile(config);
     }
@@ -73,7 +73,7 @@ public class DailyRoutineTask
     }
   }
 
-  private static void CleanOldLogsAsync()
+  private static void CleanOldLogs()
   {
     string logDirectory = AppProperties.PathProvider.LogDirectoryPath;
     if (!Directory.Exists(logDirectory))

@@ -15,7 +15,7 @@ public class AuthenticationService
   private readonly HttpClient HttpClient;
   public string? ApiToken { get; private set; }
   private readonly int TimeTokenExpire = 29;
-  private bool TokenControlStated = false;
+  private bool TokenControlStarted = false;
 
   public AuthenticationService(HttpClient httpClient)
   {
@@ -39,9 +39,9 @@ public class AuthenticationService
   {
     try
     {
-      if (!TokenControlStated)
+      if (!TokenControlStarted)
       {
-        TokenControlStated = true;
+        TokenControlStarted = true;
         AuthenticateAsync().Wait();
         TokenRefreshTimer = new Timer(state =>
         {

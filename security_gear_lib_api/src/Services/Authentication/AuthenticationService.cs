@@ -84,10 +84,10 @@ public class AuthenticationService
       string completeUrl = UrlMaker.BuildUrl("/v1/autenticacao");
 
       var body = new { email = config.Login, senha = password };
-      dynamic requestAuth = JsonConvert.SerializeObject(body);
+      string requestAuth = JsonConvert.SerializeObject(body);
 
 
-      var content = new StringContent((string)requestAuth, Encoding.UTF8, "application/json");
+      var content = new StringContent(requestAuth, Encoding.UTF8, "application/json");
       content.Headers.ContentType = new MediaTypeHeaderValue("application/json");
 
       var apiResponse = await HttpClient.PostAsync(completeUrl, content);

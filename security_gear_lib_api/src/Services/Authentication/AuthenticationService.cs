@@ -53,7 +53,7 @@ public class AuthenticationService
           {
             AppLogger.SendLog(nameof(AuthenticationService), $"Exceção ao renovar o token de autenticação na API! {ex}", LogType.ERROR);
           }
-        }, null, TimeSpan.FromMinutes(TimeTokenExpire), TimeSpan.FromMilliseconds(-1));
+        }, null, TimeSpan.FromMinutes(TimeTokenExpire), Timeout.InfiniteTimeSpan);
       }
     }
     catch (Exception ex)
@@ -71,7 +71,7 @@ public class AuthenticationService
     }
     finally
     {
-      TokenRefreshTimer?.Change(TimeSpan.FromMinutes(TimeTokenExpire), TimeSpan.FromMilliseconds(-1));
+      TokenRefreshTimer?.Change(TimeSpan.FromMinutes(TimeTokenExpire), Timeout.InfiniteTimeSpan);
     }
   }
 

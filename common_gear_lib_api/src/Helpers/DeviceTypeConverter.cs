@@ -14,8 +14,7 @@ internal class DeviceTypeConverter : JsonConverter<DeviceType?>
         // Any other token kind, or text that is not an integer, yields null instead of throwing.
         if (reader.TokenType == JsonToken.String)
         {
-            var text = reader.Value!.ToString();
-            if (int.TryParse(text, out var number))
+            if (int.TryParse(reader.Value!.ToString(), out var number))
                 return (DeviceType)Enum.ToObject(typeof(DeviceType), number);
         }
         return null;

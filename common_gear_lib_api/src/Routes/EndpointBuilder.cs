@@ -29,8 +29,7 @@ namespace common_gear_lib_api.src.Routes
 
             // PathAndQuery escapes the path, e.g. Build("/v1/pessoa", {{"id", 5}}) yields
             // "/v1/pessoa?id=5".
-            string endpointPathAndQuery = uriBuilder.Uri.PathAndQuery;
-            return endpointPathAndQuery;
+            return uriBuilder.Uri.PathAndQuery;
         }
 
         /// <summary>

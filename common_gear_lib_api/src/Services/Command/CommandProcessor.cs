@@ -33,9 +33,7 @@ public class CommandProcessor(ICommandHandlerFactory handlerFactory)
         {
             // Validation can set the command's Status and ErrorDescription as a side effect, even
             // when the failure result is returned here.
-            var validParameter = ParameterValidator(command) != CommandStatus.CompletedError;
-
-            if (validParameter) return await handler.HandleCommandAsync(command, device, cancellationToken);
+            if (ParameterValidator(command) != CommandStatus.CompletedError) return await handler.HandleCommandAsync(command, device, cancellationToken);
 
             return CommandProcessingResult.Fail($"O parâmetro {command.Parameter} é inválido para o comando {command.DeviceCommandType}");
         }

@@ -91,7 +91,7 @@ public static class PersonDataMapper
             {
                 Type = c.CardOrigin!,
                 IsQrCode = false
-            }); ;
+            });
 
         return new PersonData
         {

@@ -28,14 +28,14 @@ public class CommandManager
     private static AppConfig AppConfig = AppConfig.Instance;
 
     // -> CANAL PRINCIPAL: Fila única para TODOS os dispositivos
-    private readonly Channel<(int deviceId, List<Command> command)> CommandChannel;
+    private readonly Channel<(int deviceId, List<Command> commands)> CommandChannel;
 
     // -> BUFFER POR DEVICE: Rastreia comandos já enfileirados para evitar duplicatas
     // -> Estrutura: deviceId -> { commandId -> Command }
     private readonly ConcurrentDictionary<int, ConcurrentDictionary<long, Command>> CommandBuffers;
 
     // -> Sinaliza a parada das rotinas de coleta e distribuição de comandos
-    private readonly CancellationTokenSource CancellationToken;
+    private readonly CancellationTokenSource CancellationTokenSource;
     
     #region CommandService
 
@@ -44,9 +44,9 @@ public class CommandManager
         _commandService = commandService;
         // Unbounded, so TryWrite never fails for lack of room; backlog is held down only by the
         // per-device buffer.
-        CommandChannel = Channel.CreateUnbounded<(int deviceId, List<Command> command)>();
+        CommandChannel = Channel.CreateUnbounded<(int deviceId, List<Command> commands)>();
         CommandBuffers = new ConcurrentDictionary<int, ConcurrentDictionary<long, Command>>();
-        CancellationToken = new CancellationTokenSource();
+        CancellationTokenSource = new CancellationTokenSource();
     }
 
     #endregion
@@ -66,7 +66,7 @@ public class CommandManager
     /// 1. PollAllCommandsAsync: Para cada device, coleta comandos periodicamente, bufferiza e enfileira
     /// 2. DispatchCommandsAsync: Lê canal e dispara eventos OnNewCommandAvailable para serem processados
     /// 
-    /// Ambos rodam até CancellationToken ser acionado.
+    /// Ambos rodam até CancellationTokenSource ser acionado.
     /// </summary>
     public void Start(IEnumerable<DeviceCommon> devices)
     {
@@ -76,10 +76,10 @@ public class CommandManager
 
         // -> TAREFA 1: Para cada device, rodo a coleta de comandos
         foreach (var device in devices)
-            Task.Run(() => PollAllCommandsAsync(device, CancellationToken.Token));
+            Task.Run(() => PollAllCommandsAsync(device, CancellationTokenSource.Token));
 
         // -> TAREFA 2: Leitura do canal e disparar eventos para consumidores
-        Task.Run(() => DispatchCommandsAsync(CancellationToken.Token));
+        Task.Run(() => DispatchCommandsAsync(CancellationTokenSource.Token));
     }
 
     /// <summary>
@@ -90,7 +90,7 @@ public class CommandManager
     public void Stop()
     {
         // Cancels pollers and the dispatcher together; already dispatched handlers still run.
-        CancellationToken.Cancel();
+        CancellationTokenSource.Cancel();
     }
 
     /// <summary>
@@ -205,13 +205,13 @@ public class CommandManager
     private async Task DispatchCommandsAsync(CancellationToken cancellationToken)
     {
         // -> Estratégia eficiente: lê todos os comandos disponíveis sem bloquear
-        await foreach (var (deviceId, command) in CommandChannel.Reader.ReadAllAsync(cancellationToken))
+        await foreach (var (deviceId, commands) in CommandChannel.Reader.ReadAllAsync(cancellationToken))
         {
             // Without a subscriber the batch is dropped, yet its ids stay in the buffer and are
             // not polled again.
             if (OnNewCommandAvailable != null)
                 // -> Fire and forget mantém o canal fluindo sem blocking
-                _ = Task.Run(() => OnNewCommandAvailable(deviceId, command), cancellationToken);
+                _ = Task.Run(() => OnNewCommandAvailable(deviceId, commands), cancellationToken);
         }
     }
 

@@ -8,9 +8,9 @@ namespace common_gear_lib_api.src.Infrastructure.Data.Repositories
     /// <summary>
     /// Each instance uses the injected connection for its lifetime.
     /// </summary>
-    public class PeopleRepository(IDbConnection DbConnection) : IRepository<People>
+    public class PeopleRepository(IDbConnection dbConnection) : IRepository<People>
     {
-        private IDbConnection DbConnection { get; } = DbConnection;
+        private IDbConnection DbConnection { get; } = dbConnection;
 
         #region Métodos públicos
 

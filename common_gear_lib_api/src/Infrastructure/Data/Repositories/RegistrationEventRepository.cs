@@ -10,9 +10,9 @@ namespace common_gear_lib_api.src.Infrastructure.Data.Repositories
     /// <summary>
     /// Stores and cleans up clock events in EVENTOS.
     /// </summary>
-    public class RegistrationEventRepository(IDbConnection DbConnection) : IRepository<RegistrationEvent>
+    public class RegistrationEventRepository(IDbConnection dbConnection) : IRepository<RegistrationEvent>
     {
-        private IDbConnection DbConnection { get; } = DbConnection;
+        private IDbConnection DbConnection { get; } = dbConnection;
         private const string ClassName = nameof(RegistrationEventRepository);
 
         #region Métodos públicos

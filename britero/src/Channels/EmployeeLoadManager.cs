@@ -99,7 +99,7 @@ public class EmployeeLoadManager
                     // The add factory runs only when the Sequence is absent, so only unseen loads
                     // reach the batch. ConcurrentDictionary may call the factory more than once
                     // under a race, so this relies on one poller per device.
-                    var returnedLoad = deviceBuffer.AddOrUpdate(
+                    deviceBuffer.AddOrUpdate(
                         load.Sequence, 
                         key => 
                         {
@@ -144,8 +144,7 @@ public class EmployeeLoadManager
         {
             // The Sequence is released before the server update, so if the update fails the load
             // can be fetched and dispatched again.
-            var cache = EmployeeLoadBuffers;
-            if (cache.TryGetValue(deviceId, out var buffer))
+            if (EmployeeLoadBuffers.TryGetValue(deviceId, out var buffer))
                 buffer.TryRemove(employee.Sequence, out _);
         
             // Descriptions over 500 characters are cut to 497 plus "...", which is exactly 500.
@@ -170,8 +169,7 @@ public class EmployeeLoadManager
     {
         try
         {
-            var cache = EmployeeLoadBuffers;
-            if (cache.TryGetValue(deviceId, out var buffer))
+            if (EmployeeLoadBuffers.TryGetValue(deviceId, out var buffer))
                 buffer.TryRemove(employee.Sequence, out _);
         
             if (employee.ReturnDescription?.Length > 500)
@@ -197,8 +195,7 @@ public class EmployeeLoadManager
     /// </summary>
     public void UnbindLoadDeviceOffline(int deviceId, EmployeeLoad employee)
     {
-        var cache = EmployeeLoadBuffers;
-        if (cache.TryGetValue(deviceId, out var buffer))
+        if (EmployeeLoadBuffers.TryGetValue(deviceId, out var buffer))
             buffer.TryRemove(employee.Sequence, out _);
     }
     

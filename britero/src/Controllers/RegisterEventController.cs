@@ -111,10 +111,9 @@ public class RegisterEventController(
             IEnumerable<RegistrationEvent>? registerEvents = await registrationEventRepository.GetPendingAsync(accessStatus);
             if (registerEvents != null && registerEvents.Any())
             {
-                int serverCode = AppConfig.Instance.ServerId;
                 // A zero server id aborts the whole batch before any event is touched. The events
                 // keep their status and are picked up again on the next cycle.
-                if (serverCode == 0)
+                if (AppConfig.Instance.ServerId == 0)
                     throw new Exception("O Código do Servidor é inválido!");
 
                 int sequence = 1;
@@ -197,7 +196,7 @@ public class RegisterEventController(
                                     // An exception here leaves response null. The event then takes
                                     // the generic ApiError path below instead of aborting the
                                     // batch.
-                                    response = await registerService.PostRegisterAsync(register!);
+                                    response = await registerService.PostRegisterAsync(register);
                                 }
                                 catch (Exception ex)
                                 {
@@ -284,8 +283,7 @@ public class RegisterEventController(
                         {
                             // An exception for one event is logged and the loop continues with the
                             // next one. That event's status is left unchanged.
-                            string error = $"Ocorreu uma exceção ao enviar o registro de acesso à API! {ex}";
-                            AppLogger.SendLog(ClassName, error, LogType.ERROR);
+                            AppLogger.SendLog(ClassName, $"Ocorreu uma exceção ao enviar o registro de acesso à API! {ex}", LogType.ERROR);
                         }
                     }
                 }
@@ -297,8 +295,7 @@ public class RegisterEventController(
         {
             // A failure while reading the pending events ends this pass. The events are read again
             // on the next cycle.
-            string error = $"Ocorreu uma exceção ao buscar os registros de eventos do banco de dados local! {ex}";
-            AppLogger.SendLog(ClassName, error, LogType.ERROR);
+            AppLogger.SendLog(ClassName, $"Ocorreu uma exceção ao buscar os registros de eventos do banco de dados local! {ex}", LogType.ERROR);
         }
 
         return logs;

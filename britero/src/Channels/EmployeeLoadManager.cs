@@ -76,8 +76,8 @@ public class EmployeeLoadManager
                 // 60.
                 if(processingLoads.Count > 0) employeeLoads.AddRange(processingLoads.Take(30));
                 
-                var pendingLoad = await EmployeeService.GetEmployeeLoadAsync(device.Id, (int)EmployeeLoadStatus.Pending);
-                if(pendingLoad.Count > 0) employeeLoads.AddRange(pendingLoad.Take(30));
+                var pendingLoads = await EmployeeService.GetEmployeeLoadAsync(device.Id, (int)EmployeeLoadStatus.Pending);
+                if(pendingLoads.Count > 0) employeeLoads.AddRange(pendingLoads.Take(30));
                 
                 // Processing loads come before pending ones; within each, operation "E" comes
                 // first, then "I", then any other.

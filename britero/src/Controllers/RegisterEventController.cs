@@ -136,39 +136,39 @@ public class RegisterEventController(
 
                         try
                         {
-                            long? registrationId;
+                            long? cpf;
                             try
                             {
                                 // A failed or missing local lookup is treated as "no CPF" so the
                                 // employee service is tried as a fallback rather than failing the
                                 // event.
                                 People? people = await peopleRepository.GetByIdAsync(registrationEvent.PersonId.Value);
-                                registrationId = people?.Cpf;
+                                cpf = people?.Cpf;
                             }
                             catch
                             {
-                                registrationId = null;
+                                cpf = null;
                             }
 
-                            if (registrationId == null || registrationId.Value <= 0)
+                            if (cpf == null || cpf.Value <= 0)
                             {
                                 try
                                 {
                                     List<Employee>? employees = await employeeService.GetEmployeeAsync(registrationEvent.PersonId.Value);
                                     // Takes the first employee with a positive Cpf. Entries that
                                     // are null or have Cpf of zero or less are ignored.
-                                    registrationId = employees?
+                                    cpf = employees?
                                         .FirstOrDefault(e => e != null && e.Cpf > 0)?.Cpf;
                                 }
                                 catch
                                 {
-                                    registrationId = null;
+                                    cpf = null;
                                 }
                             }
 
                             // Neither source gave a usable CPF. The event goes to ApiError and is
                             // retried every 5 minutes.
-                            if (registrationId == null || registrationId.Value <= 0)
+                            if (cpf == null || cpf.Value <= 0)
                             {
                                 registrationEvent.SynchronizationStatus = EventSynchronizationStatus.ApiError;
                                 registrationEvent.ErrorDescription = "O CPF da pessoa é inválido!";
@@ -182,7 +182,7 @@ public class RegisterEventController(
                                 Register register = new Register
                                 {
                                     DeviceId = registrationEvent.DeviceId,
-                                    Cpf = registrationId.Value,
+                                    Cpf = cpf.Value,
                                     OnlineRegister = isOnlineRegister == "S",
                                     Timezone = registrationEvent.UtcOffset ?? 0,
                                     Uuid = new Guid(MD5.HashData(Encoding.UTF8.GetBytes($"{registrationEvent.DeviceId}|{registrationEvent.DeviceEventId}|{registrationEvent.PersonId}|{registrationEvent.EventDateTime:O}"))).ToString(),

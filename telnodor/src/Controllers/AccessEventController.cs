@@ -25,11 +25,11 @@ namespace telnodor.src.Controllers
 
         public AccessEventController(IRepository<RegistrationEvent> registrationEventRepository
             ,IPersonAccessService personAccessService
-            ,IVehicleAccessService accessService)
+            ,IVehicleAccessService vehicleAccessService)
         {
             this.registrationEventRepository = registrationEventRepository;
             this.personAccessService = personAccessService;
-            this.vehicleAccessService = accessService;
+            this.vehicleAccessService = vehicleAccessService;
         }
 
         /// <summary>
@@ -37,13 +37,13 @@ namespace telnodor.src.Controllers
         /// the API echoed back on success. Failures on a single event are logged and never stop the
         /// loop; a failure to read events returns an empty list.
         /// </summary>
-        private async Task<List<object>> PostAccessEvent(EventSynchronizationStatus accessStatus)
+        private async Task<List<object>> PostAccessEvent(EventSynchronizationStatus synchronizationStatus)
         {
             List<object> listRegisters = new List<object>();
 
             try 
             {
-                IEnumerable<RegistrationEvent>? pendingEvents = await this.registrationEventRepository.GetPendingAsync(accessStatus);
+                IEnumerable<RegistrationEvent>? pendingEvents = await this.registrationEventRepository.GetPendingAsync(synchronizationStatus);
                 if(pendingEvents != null && pendingEvents.Any()) 
                 {
                     // Read only when there is work, so a missing configuration does not block an
@@ -115,9 +115,9 @@ namespace telnodor.src.Controllers
                                     // Stays null if the call throws, which falls through to the
                                     // InvalidData branch below, so transport failures are
                                     // retried.
-                                    security_gear_lib_api.src.DTO.Generics.ApiResponse<VehicleAccessApi>? serviceCallback = null;
+                                    security_gear_lib_api.src.DTO.Generics.ApiResponse<VehicleAccessApi>? apiResponse = null;
                                     try {
-                                        serviceCallback = await vehicleAccessService.PostVehicleAccessAsync(eventRegister);
+                                        apiResponse = await vehicleAccessService.PostVehicleAccessAsync(eventRegister);
                                     }   
                                     catch(Exception ex) {
                                         // Message: Foi lançada uma exceção ao sincronizar o acesso veicular 1525. {ex.ToString()}
@@ -126,13 +126,13 @@ namespace telnodor.src.Controllers
 
                                     // Only a non-null response flagged Success marks the event
                                     // Synchronized; an empty Data still counts as success.
-                                    if(serviceCallback != null && serviceCallback.Success)
+                                    if(apiResponse != null && apiResponse.Success)
                                     {
                                         // Message: Sucesso na sincronização do registro {0}
                                         AppLogger.SendLog(ClassName, $"Sucesso na sincronização do registro {pendingRegister.Id}", LogType.INFORMATION, pendingRegister.DeviceId);
 
-                                        if(serviceCallback != null && serviceCallback.Data != null)
-                                            listRegisters.AddRange(serviceCallback.Data);
+                                        if(apiResponse != null && apiResponse.Data != null)
+                                            listRegisters.AddRange(apiResponse.Data);
                                         else
                                             AppLogger.SendLog(ClassName, $"A resposta da API é nula, inválida ou não há registros no retorno.", LogType.WARNING);
                                         
@@ -146,23 +146,23 @@ namespace telnodor.src.Controllers
                                         string errors = "";
                                         // Builds one line per API error, e.g. "Required - name -
                                         // plate. ". A null Args prints as an empty list.
-                                        serviceCallback?.Errors?.ForEach(error => {
+                                        apiResponse?.Errors?.ForEach(error => {
                                             errors += $"{error.Message} - {string.Join(", ", error.Args ?? new List<string>())} - {error.Field}. ";
                                         });
 
                                         // Falls back to the response message, then to a fixed
                                         // text, so ErrorDescription is never blank.
                                         if(string.IsNullOrWhiteSpace(errors))
-                                            errors = !string.IsNullOrEmpty(serviceCallback?.Message) ? serviceCallback.Message : "Sem detalhes do erro";
+                                            errors = !string.IsNullOrEmpty(apiResponse?.Message) ? apiResponse.Message : "Sem detalhes do erro";
 
                                         // Message: A API rejeitou a inclusão do registro de evento 1525, do veículo ABC1D45. Status: 400 - Motivo
                                         AppLogger.SendLog(ClassName, $"A API rejeitou a inclusão do registro de evento {pendingRegister.Id} {(!string.IsNullOrEmpty(pendingRegister.LicensePlate) ? ", do veículo " + pendingRegister.LicensePlate + "." : ".")} " + 
-                                            $"Status: {serviceCallback?.Status} - {serviceCallback?.Message} | {serviceCallback?.ErrorPath}. " +
+                                            $"Status: {apiResponse?.Status} - {apiResponse?.Message} | {apiResponse?.ErrorPath}. " +
                                         $"{System.Environment.NewLine}Detalhes: {errors}", LogType.WARNING);
 
                                         // Caso o retorno da API seja constraint violation - Já existe o registro com esse NSR, deve marcar o evento como cancelado
                                         // para sair da lista de eventos Pending e Error
-                                        if(serviceCallback?.Status == 208) 
+                                        if(apiResponse?.Status == 208) 
                                         {
                                             // Message: Registro existente na API! Será cancelado no banco de dados local!
                                             AppLogger.SendLog(ClassName, "Registro existente na API! Será cancelado no banco de dados local!", LogType.WARNING);
@@ -176,13 +176,13 @@ namespace telnodor.src.Controllers
                                             // text.
                                             errors = "Registro já sincronizado!";
                                         }
-                                        else if(serviceCallback?.Status == 422)
+                                        else if(apiResponse?.Status == 422)
                                         {
                                             // Motivo: Unprocessable Entity. Existe um registro de acesso anterior nessa Pessoa com horario anterior. É uma falha do dispositivo.
                                             // Marca o evento de registro de acesso como API Error para sair da rotina de pendentes
                                             pendingRegister.SynchronizationStatus = EventSynchronizationStatus.ApiError;
                                         }
-                                        else if(!string.IsNullOrEmpty(serviceCallback?.Message) && serviceCallback.Status == 400) 
+                                        else if(!string.IsNullOrEmpty(apiResponse?.Message) && apiResponse.Status == 400) 
                                         {
                                             // Marca o evento de registro de acesso como API Error para sair da rotina de pendentes
                                             pendingRegister.SynchronizationStatus = EventSynchronizationStatus.ApiError;
@@ -223,9 +223,9 @@ namespace telnodor.src.Controllers
 
                                 // Null after an exception, which leads to InvalidData and a
                                 // retry on the next error pass.
-                                security_gear_lib_api.src.DTO.Generics.ApiResponse<PersonAccess>? serviceCallback = null;
+                                security_gear_lib_api.src.DTO.Generics.ApiResponse<PersonAccess>? apiResponse = null;
                                 try {
-                                    serviceCallback = await personAccessService.PostPersonAccessAsync(eventRegister);
+                                    apiResponse = await personAccessService.PostPersonAccessAsync(eventRegister);
                                 }
                                 catch(Exception ex)
                                 {
@@ -235,13 +235,13 @@ namespace telnodor.src.Controllers
 
                                 // Same outcome rules as the vehicle path: 208 cancels, 422 and a
                                 // 400 with a message mark ApiError, anything else is retried.
-                                if(serviceCallback != null && serviceCallback.Success)
+                                if(apiResponse != null && apiResponse.Success)
                                 {
                                     // Message: Sucesso na sincronização do registro {0}
                                     AppLogger.SendLog(ClassName, $"Sucesso na sincronização do registro {pendingRegister.Id}", LogType.INFORMATION, pendingRegister.DeviceId);
 
-                                    if(serviceCallback != null && serviceCallback.Data != null)
-                                        listRegisters.AddRange(serviceCallback.Data);
+                                    if(apiResponse != null && apiResponse.Data != null)
+                                        listRegisters.AddRange(apiResponse.Data);
                                     else
                                         AppLogger.SendLog(ClassName, $"A resposta da API é nula, inválida ou não há registros no retorno.", LogType.WARNING);
                                     
@@ -253,21 +253,21 @@ namespace telnodor.src.Controllers
                                 {
                                     // Caso ocorra erro
                                     string errors = "";
-                                    serviceCallback?.Errors?.ForEach(error => {
+                                    apiResponse?.Errors?.ForEach(error => {
                                         errors += $"{error.Message} - {string.Join(", ", error.Args ?? new List<string>())} - {error.Field}. ";
                                     });
 
                                     if(string.IsNullOrWhiteSpace(errors))
-                                        errors = !string.IsNullOrEmpty(serviceCallback?.Message) ? serviceCallback.Message : "Sem detalhes do erro";
+                                        errors = !string.IsNullOrEmpty(apiResponse?.Message) ? apiResponse.Message : "Sem detalhes do erro";
 
                                     // Message: A API rejeitou a inclusão do registro de evento 1525 {(personEventEntity.PersonId > 0 ? $", da pessoa {personEventEntity.PersonId}." : ".")} Status: 400 - Motivo
                                     AppLogger.SendLog(ClassName, $"A API rejeitou a inclusão do registro de evento {pendingRegister.Id} {(pendingRegister.PersonId.GetValueOrDefault() > 0 ? $", da pessoa {pendingRegister.PersonId}." : ".")} " + 
-                                        $"Status: {serviceCallback?.Status} - {serviceCallback?.Message} | {serviceCallback?.ErrorPath}. " +
+                                        $"Status: {apiResponse?.Status} - {apiResponse?.Message} | {apiResponse?.ErrorPath}. " +
                                         $"{System.Environment.NewLine}Detalhes: {errors}", LogType.WARNING);
 
                                     // Caso o retorno da API seja constraint violation - Já existe o registro com esse NSR, deve marcar o evento como cancelado
                                     // para sair da lista de eventos Pending e Error
-                                    if(serviceCallback?.Status == 208) 
+                                    if(apiResponse?.Status == 208) 
                                     {
                                         // Message: Registro existente na API! Será cancelado no banco de dados local!
                                         AppLogger.SendLog(ClassName, "Registro existente na API! Será cancelado no banco de dados local!", LogType.WARNING);
@@ -276,13 +276,13 @@ namespace telnodor.src.Controllers
                                         pendingRegister.SynchronizationDateTime = DateTime.Now;
                                         errors = "Registro já sincronizado!";
                                     }
-                                    else if(serviceCallback?.Status == 422)
+                                    else if(apiResponse?.Status == 422)
                                     {
                                         // Motivo: Unprocessable Entity. Existe um registro de acesso anterior nessa Pessoa com horario anterior. É uma falha do dispositivo.
                                         // Marca o evento de registro de acesso como API Error para sair da rotina de pendentes
                                         pendingRegister.SynchronizationStatus = EventSynchronizationStatus.ApiError;
                                     }
-                                    else if(!string.IsNullOrEmpty(serviceCallback?.Message) && serviceCallback.Status == 400) 
+                                    else if(!string.IsNullOrEmpty(apiResponse?.Message) && apiResponse.Status == 400) 
                                     {
                                         // Marca o evento de registro de acesso como API Error para sair da rotina de pendentes
                                         pendingRegister.SynchronizationStatus = EventSynchronizationStatus.ApiError;

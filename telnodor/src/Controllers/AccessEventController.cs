@@ -307,10 +307,9 @@ namespace telnodor.src.Controllers
                         } 
                         catch (Exception ex) {
                             // Message: Ocorreu uma exceção ao enviar o registro de acesso à API! {ex}
-                            string message = $"Ocorreu uma exceção ao enviar o registro de acesso à API! {ex.ToString()}";
                             // Catches per event so one bad record does not stop the rest of the
                             // list.
-                            AppLogger.SendLog(ClassName, message, LogType.ERROR);
+                            AppLogger.SendLog(ClassName, $"Ocorreu uma exceção ao enviar o registro de acesso à API! {ex.ToString()}", LogType.ERROR);
                         }
                     }
                 } else {
@@ -321,8 +320,7 @@ namespace telnodor.src.Controllers
             catch (Exception ex) 
             {
                 // Message: Ocorreu uma exceção ao buscar os registros de eventos do banco de dados local! {ex}
-                string message = $"Ocorreu uma exceção ao buscar os registros de eventos do banco de dados local! {ex.ToString()}";
-                AppLogger.SendLog(ClassName, message, LogType.ERROR);
+                AppLogger.SendLog(ClassName, $"Ocorreu uma exceção ao buscar os registros de eventos do banco de dados local! {ex.ToString()}", LogType.ERROR);
             }
 
             // Holds only the Data items from successful responses; its count is what the caller

@@ -313,7 +313,7 @@ namespace telnodor.src.Controllers
                         }
                     }
                 } else {
-                    // Logged as Success because an empty queue is the normal idle state.
+                    // Logged as information because an empty queue is the normal idle state.
                     AppLogger.SendLog(ClassName, "Não há registros de autenticação pendentes de processamento!", LogType.INFORMATION);
                 }
             } 

@@ -456,7 +456,7 @@ namespace tormedex.src.Facade
 
                 // Each group of command type codes maps to one operation. Codes 108 and 201 also
                 // change how the add operation behaves.
-                var result = command.DeviceCommandType switch
+                return command.DeviceCommandType switch
                 {
                     1 or 3 or 110 => await GetFingerprintDevice(deviceRequest, command.Parameter),// Obtem digital da pessoa
                     11 or 13 or 108 or 111 or 201 => await AddFingerprintDevice(deviceRequest, command), // Adiciona digital da pessoa
@@ -464,8 +464,6 @@ namespace tormedex.src.Facade
                     134 or 221 => await GetFingerprintRemotelyDevice(deviceRequest, command.Parameter), // Cadastra remotamente a digital da pessoa
                     _ => CommandProcessingResult.Fail($"Comando {command.DeviceCommandType} inválido no contexto de gerenciamento de biometria digital"),
                 };
-
-                return result;
             }
             catch (Exception ex)
             {

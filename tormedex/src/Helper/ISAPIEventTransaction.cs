@@ -59,11 +59,9 @@ public class ISAPIEventTransaction
     /// </summary>
     public static string GetStatusByISAPIEvent(int minorEventType)
     {
-        string isStatus = string.Empty;
-
         // The enum constants cover more codes than the lists in this class, so an implemented code
         // can still map to empty.
-        isStatus = minorEventType switch
+        return minorEventType switch
         {
             (int)Enums.EventTransaction.INVALID_PASSWORD_ENTER or (int)Enums.EventTransaction.INVALID_QRCODE_ENTER => "1",
             (int)Enums.EventTransaction.AUTHENTICATION_FAILED_WITHOUT_CLOSING_ACCESS => "6",
@@ -77,10 +75,8 @@ public class ISAPIEventTransaction
             (int)Enums.EventTransaction.BY_FORCING_THE_DOOR_OPEN => "54",
             (int)Enums.EventTransaction.CLOSE_DOOR_BECAUSE_OPEN_TIMEOUT => "55",
             (int)Enums.EventTransaction.DOOR_OPENED => "61",
-            _ => isStatus
+            _ => string.Empty
         };
-
-        return isStatus;
     }
 
     /// <summary>

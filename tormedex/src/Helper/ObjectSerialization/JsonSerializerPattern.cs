@@ -17,12 +17,10 @@ public class JsonSerializerPattern : ISerializer
             Formatting = Formatting.Indented
         };
 
-        var content = new StringContent(
+        return new StringContent(
             JsonConvert.SerializeObject(obj, settings))
         {
             Headers = { ContentType = new MediaTypeHeaderValue("application/json") }
         };
-
-        return content;
     }
 }

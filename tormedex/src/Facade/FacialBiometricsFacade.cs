@@ -1,3 +1,4 @@
+using common_gear_lib_api.src.Enumerators;
 using common_gear_lib_api.src.Models;
 using common_gear_lib_api.src.Services.BiometricCommand;
 using common_gear_lib_api.src.Services.Command;
@@ -268,10 +269,10 @@ namespace tormedex.src.Facade
                 // here fails without touching the device.
                 return command.DeviceCommandType switch
                 {
-                    130 or 210 => await GetFaceDevice(m_device, command.Parameter),
-                    108 or 131 or 201 or 211 => await AddFaceDevice(m_device, command.Parameter),
-                    132 or 212 => await RemoveFaceDevice(m_device, command.Parameter),
-                    133 or 220 => await GetFaceRemotelyDevice(m_device, command.Parameter),
+                    130 or (int)DeviceCommandType.GetFaceDevice => await GetFaceDevice(m_device, command.Parameter),
+                    108 or 131 or (int)DeviceCommandType.SynchronizePerson or (int)DeviceCommandType.AddFaceDevice => await AddFaceDevice(m_device, command.Parameter),
+                    132 or (int)DeviceCommandType.RemoveFaceDevice => await RemoveFaceDevice(m_device, command.Parameter),
+                    133 or (int)DeviceCommandType.CaptureFaceRemotely => await GetFaceRemotelyDevice(m_device, command.Parameter),
                     _ => CommandProcessingResult.Fail($"Comando {command.DeviceCommandType} inválido no contexto de gerenciamento de biometria facial"),
                 };
             }

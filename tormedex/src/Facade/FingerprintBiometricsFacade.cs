@@ -206,7 +206,7 @@ namespace tormedex.src.Facade
                         // For these two command types the API set is pushed as a whole, with the
                         // flag set to true. It is sent only when the API holds more fingerprints
                         // than the device, so a device with an equal or larger set is left alone.
-                        if (command.DeviceCommandType == 108 || command.DeviceCommandType == 201)
+                        if (command.DeviceCommandType == 108 || command.DeviceCommandType == (int)DeviceCommandType.SynchronizePerson)
                         {
                             // The comparison is by count only. For example, 4 in the API against 3
                             // on the device sends all 4, while 3 against 3 sends nothing.
@@ -458,10 +458,10 @@ namespace tormedex.src.Facade
                 // change how the add operation behaves.
                 return command.DeviceCommandType switch
                 {
-                    1 or 3 or 110 => await GetFingerprintDevice(deviceRequest, command.Parameter),// Obtem digital da pessoa
-                    11 or 13 or 108 or 111 or 201 => await AddFingerprintDevice(deviceRequest, command), // Adiciona digital da pessoa
-                    21 or 23 or 112 => await RemoveFingerprintDevice(deviceRequest, command.Parameter), // Remove digital da pessoa
-                    134 or 221 => await GetFingerprintRemotelyDevice(deviceRequest, command.Parameter), // Cadastra remotamente a digital da pessoa
+                    (int)DeviceCommandType.GetSingleFingerprint or (int)DeviceCommandType.GetAllFingerprint or (int)DeviceCommandType.CopyFingerprint => await GetFingerprintDevice(deviceRequest, command.Parameter),// Obtem digital da pessoa
+                    (int)DeviceCommandType.AddSingleFingerprint or (int)DeviceCommandType.AddAllFingerprint or 108 or (int)DeviceCommandType.AddFingerprint or (int)DeviceCommandType.SynchronizePerson => await AddFingerprintDevice(deviceRequest, command), // Adiciona digital da pessoa
+                    (int)DeviceCommandType.RemoveSingleFingerprint or (int)DeviceCommandType.RemoveAllFingerprint or (int)DeviceCommandType.RemoveFingerprint => await RemoveFingerprintDevice(deviceRequest, command.Parameter), // Remove digital da pessoa
+                    134 or (int)DeviceCommandType.CaptureFingerprintRemotely => await GetFingerprintRemotelyDevice(deviceRequest, command.Parameter), // Cadastra remotamente a digital da pessoa
                     _ => CommandProcessingResult.Fail($"Comando {command.DeviceCommandType} inválido no contexto de gerenciamento de biometria digital"),
                 };
             }

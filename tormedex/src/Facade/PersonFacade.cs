@@ -55,8 +55,8 @@ public class PersonFacade : ICommandHandler, IEmployeeLoadHandler
         {
             return command.DeviceCommandType switch
             {
-                113 or 213 => await VerifyPerson(command, device),
-                108 or 201 => await AddPerson(command, device, cancellationToken),
+                113 or (int)DeviceCommandType.CheckUserInformation => await VerifyPerson(command, device),
+                108 or (int)DeviceCommandType.SynchronizePerson => await AddPerson(command, device, cancellationToken),
                 _ => CommandProcessingResult.Fail("Comando não reconhecido: " + command.DeviceCommandType),
             };
         }
@@ -79,7 +79,7 @@ public class PersonFacade : ICommandHandler, IEmployeeLoadHandler
             {
                 Parameter = employee.PersonId.ToString(),
                 DeviceId = device.Id,
-                DeviceCommandType = 201,
+                DeviceCommandType = (int)DeviceCommandType.SynchronizePerson,
                 Status = CommandStatus.Pending
             };
 

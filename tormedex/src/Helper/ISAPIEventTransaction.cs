@@ -7,16 +7,16 @@ public class ISAPIEventTransaction
     /// </summary>
     public static bool IsAccessEvent(int minorEventType)
     {
-        if (minorEventType == 75 ||
-            minorEventType == 76 ||
-            minorEventType == 1 ||
+        if (minorEventType == (int)Enums.EventTransaction.BY_BIOMETRIC ||
+            minorEventType == (int)Enums.EventTransaction.AUTHENTICATION_FAILED_WITHOUT_CLOSING_ACCESS ||
+            minorEventType == (int)Enums.EventTransaction.BY_AUTHORIZED ||
             minorEventType == 40 ||
             minorEventType == 41 ||
             minorEventType == 38 ||
             minorEventType == 39 ||
-            minorEventType == 9 ||
-            minorEventType == 153 ||
-            minorEventType == 181)
+            minorEventType == (int)Enums.EventTransaction.INVALID_PASSWORD_ENTER ||
+            minorEventType == (int)Enums.EventTransaction.TAMPER_DETECTED ||
+            minorEventType == (int)Enums.EventTransaction.INVALID_QRCODE_ENTER)
         {
             return true;
         }
@@ -29,23 +29,23 @@ public class ISAPIEventTransaction
     /// </summary>
     public static bool IsImplementedEvents(int minorEventType)
     {
-        if (minorEventType == 75 ||
-            minorEventType == 76 ||
-            minorEventType == 1 ||
+        if (minorEventType == (int)Enums.EventTransaction.BY_BIOMETRIC ||
+            minorEventType == (int)Enums.EventTransaction.AUTHENTICATION_FAILED_WITHOUT_CLOSING_ACCESS ||
+            minorEventType == (int)Enums.EventTransaction.BY_AUTHORIZED ||
             minorEventType == 40 ||
             minorEventType == 41 ||
             minorEventType == 38 ||
             minorEventType == 39 ||
-            minorEventType == 9 ||
-            minorEventType == 29 ||
-            minorEventType == 30 ||
-            minorEventType == 153 ||
-            minorEventType == 181 ||
-            minorEventType == 23 ||
-            minorEventType == 25 ||
-            minorEventType == 26 ||
-            minorEventType == 27 ||
-            minorEventType == 28)
+            minorEventType == (int)Enums.EventTransaction.INVALID_PASSWORD_ENTER ||
+            minorEventType == (int)Enums.EventTransaction.LOCKED_STATE ||
+            minorEventType == (int)Enums.EventTransaction.LOCKED_STATE_AUTOMATICALLY_CLEARED ||
+            minorEventType == (int)Enums.EventTransaction.TAMPER_DETECTED ||
+            minorEventType == (int)Enums.EventTransaction.INVALID_QRCODE_ENTER ||
+            minorEventType == (int)Enums.EventTransaction.DOOR_OPENED ||
+            minorEventType == (int)Enums.EventTransaction.BY_FORCING_THE_DOOR_OPEN ||
+            minorEventType == (int)Enums.EventTransaction.CLOSE_DOOR_BECAUSE_OPEN_TIMEOUT ||
+            minorEventType == (int)Enums.EventTransaction.ALARM_TRIGGERED ||
+            minorEventType == (int)Enums.EventTransaction.ALARM_DISABLED)
         {
             return true;
         }
@@ -86,23 +86,23 @@ public class ISAPIEventTransaction
     {
         return
         [
-            75,
-            76,
-            1,
+            (int)Enums.EventTransaction.BY_BIOMETRIC,
+            (int)Enums.EventTransaction.AUTHENTICATION_FAILED_WITHOUT_CLOSING_ACCESS,
+            (int)Enums.EventTransaction.BY_AUTHORIZED,
             40,
             41,
             38,
             39,
-            9,
-            29,
-            30,
-            153,
-            181,
-            23,
-            25,
-            26,
-            27,
-            28
+            (int)Enums.EventTransaction.INVALID_PASSWORD_ENTER,
+            (int)Enums.EventTransaction.LOCKED_STATE,
+            (int)Enums.EventTransaction.LOCKED_STATE_AUTOMATICALLY_CLEARED,
+            (int)Enums.EventTransaction.TAMPER_DETECTED,
+            (int)Enums.EventTransaction.INVALID_QRCODE_ENTER,
+            (int)Enums.EventTransaction.DOOR_OPENED,
+            (int)Enums.EventTransaction.BY_FORCING_THE_DOOR_OPEN,
+            (int)Enums.EventTransaction.CLOSE_DOOR_BECAUSE_OPEN_TIMEOUT,
+            (int)Enums.EventTransaction.ALARM_TRIGGERED,
+            (int)Enums.EventTransaction.ALARM_DISABLED
         ];
     }
 }

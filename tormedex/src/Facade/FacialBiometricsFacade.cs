@@ -244,9 +244,9 @@ namespace tormedex.src.Facade
                 // This is a direct cast, so a DeviceCommon that is not a Device throws
                 // InvalidCastException, which is handled by the outer catch. The null check below
                 // only catches a null argument.
-                var m_device = (Device)device;
+                var hikDevice = (Device)device;
 
-                if (m_device == null)
+                if (hikDevice == null)
                 {
                     string message = "A referência do dispositivo é inválida!";
 
@@ -254,7 +254,7 @@ namespace tormedex.src.Facade
 
                     return CommandProcessingResult.Fail(message);
                 }
-                else if (m_device.CanHandleFacialCommands != "S")
+                else if (hikDevice.CanHandleFacialCommands != "S")
                 {
                     string message = "O dispositivo não permite processar comandos biométricos faciais";
                     string detail = @$"O cadastro do dispositivo 
@@ -269,10 +269,10 @@ namespace tormedex.src.Facade
                 // here fails without touching the device.
                 return command.DeviceCommandType switch
                 {
-                    130 or (int)DeviceCommandType.GetFaceDevice => await GetFaceDevice(m_device, command.Parameter),
-                    108 or 131 or (int)DeviceCommandType.SynchronizePerson or (int)DeviceCommandType.AddFaceDevice => await AddFaceDevice(m_device, command.Parameter),
-                    132 or (int)DeviceCommandType.RemoveFaceDevice => await RemoveFaceDevice(m_device, command.Parameter),
-                    133 or (int)DeviceCommandType.CaptureFaceRemotely => await GetFaceRemotelyDevice(m_device, command.Parameter),
+                    130 or (int)DeviceCommandType.GetFaceDevice => await GetFaceDevice(hikDevice, command.Parameter),
+                    108 or 131 or (int)DeviceCommandType.SynchronizePerson or (int)DeviceCommandType.AddFaceDevice => await AddFaceDevice(hikDevice, command.Parameter),
+                    132 or (int)DeviceCommandType.RemoveFaceDevice => await RemoveFaceDevice(hikDevice, command.Parameter),
+                    133 or (int)DeviceCommandType.CaptureFaceRemotely => await GetFaceRemotelyDevice(hikDevice, command.Parameter),
                     _ => CommandProcessingResult.Fail($"Comando {command.DeviceCommandType} inválido no contexto de gerenciamento de biometria facial"),
                 };
             }

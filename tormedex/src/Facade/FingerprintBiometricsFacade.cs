@@ -360,7 +360,7 @@ namespace tormedex.src.Facade
 
                         // The capture must finish before anything is posted, because its template
                         // goes into the same batch as the existing ones.
-                        var p = await _biometricController.GetFingerprintRemotelyAsync(device, fingerprintId + 1);
+                        var capturedTemplate = await _biometricController.GetFingerprintRemotelyAsync(device, fingerprintId + 1);
 
                         freePositions.Remove(fingerprintId);
 
@@ -391,7 +391,7 @@ namespace tormedex.src.Facade
                         postData.Templates.Add(new BiometricsCommandBatch.Template
                         {
                             BiometricsNumber = fingerprintId,
-                            Biometrics1 = p
+                            Biometrics1 = capturedTemplate
                         });
 
                         dynamic result = await _biometricsService.PostBiometricsCommandBatchAsync(postData);

@@ -24,14 +24,14 @@ namespace tormedex.src.Facade
     public class LicensePlateFacade : ICommandHandler
     {
         private readonly IVehicleService _vehicleService;
-        private readonly LicensePlateController _licensePlateDevice;
+        private readonly LicensePlateController _licensePlateController;
 
         private const string ClassName = "LicensePlateFacade";
 
-        public LicensePlateFacade(IVehicleService vehicleService, LicensePlateController licensePlateDevice)
+        public LicensePlateFacade(IVehicleService vehicleService, LicensePlateController licensePlateController)
         {
             _vehicleService = vehicleService;
-            _licensePlateDevice = licensePlateDevice;
+            _licensePlateController = licensePlateController;
         }
 
         private async Task<CommandProcessingResult> SynchronizeLicensePlates(Device device, string? licensePlate = null)
@@ -52,13 +52,13 @@ namespace tormedex.src.Facade
                     // which the regex then strips. For example, "ÁBC-1234" becomes "ABC1234".
                     // Letters, digits and spaces are kept.
                     var licensePlateNormalized = plate.LicensePlate.Normalize(System.Text.NormalizationForm.FormD);
-                    string licensePlateRegex = System.Text.RegularExpressions.Regex.Replace(licensePlateNormalized, @"[^a-zA-Z0-9 ]", "");
-                    plate.LicensePlate = licensePlateRegex;
+                    string cleanedLicensePlate = System.Text.RegularExpressions.Regex.Replace(licensePlateNormalized, @"[^a-zA-Z0-9 ]", "");
+                    plate.LicensePlate = cleanedLicensePlate;
 
                     // Duplicates are checked against the already cleaned plate, so "ABC-1234" and
                     // "ABC1234" count as the same plate. The ToDictionary calls below throw on a
                     // repeated plate, so duplicates must be gone before them.
-                    var sameLicensePlate = licensePlateApi.FindAll(p => p.LicensePlate.Equals(licensePlateRegex));
+                    var sameLicensePlate = licensePlateApi.FindAll(p => p.LicensePlate.Equals(cleanedLicensePlate));
                     if (sameLicensePlate != null && sameLicensePlate.Count > 1)
                     {
                         //Código abaixo exclui uma placa caso tenha duas ou mais placas com o mesmo número
@@ -66,7 +66,7 @@ namespace tormedex.src.Facade
                         // Only that one entry is removed, so one copy of the plate stays in the
                         // list even when the copies share the same tag.
                         licensePlateApi.Remove(removeItem);
-                        AppLogger.SendLog(ClassName, "A placa " + licensePlateRegex + " será removida da lista pois há dois ou mais cadastro para a mesma placa!", LogType.WARNING, device.Id);
+                        AppLogger.SendLog(ClassName, "A placa " + cleanedLicensePlate + " será removida da lista pois há dois ou mais cadastro para a mesma placa!", LogType.WARNING, device.Id);
 
                         sameLicensePlate.Clear();
                     }
@@ -78,7 +78,7 @@ namespace tormedex.src.Facade
                 });
 
                 //##### Carrega as placas do dispositivo #####//
-                List<LicensePlateApi> licensePlatesFromDevice = await _licensePlateDevice.GetLicensePlate(device, licensePlate);
+                List<LicensePlateApi> licensePlatesFromDevice = await _licensePlateController.GetLicensePlate(device, licensePlate);
 
                 //##### Pega apenas as placas diferentes do webservice -> Placas a serem removidas #####//
                 Dictionary<string, string> apiPlateTags = licensePlateApi.ToDictionary(plateApi => plateApi.LicensePlate, plateApi => plateApi.Tag);
@@ -100,7 +100,7 @@ namespace tormedex.src.Facade
                 // device before its new entry goes in.
                 if (licensePlatesToRemove.Count > 0)
                 {
-                    List<ErrorCommandItem>? removeErrors = await _licensePlateDevice.RemoveLicensePlate(device, licensePlatesToRemove, false);
+                    List<ErrorCommandItem>? removeErrors = await _licensePlateController.RemoveLicensePlate(device, licensePlatesToRemove, false);
                     // The remove call may return null, so it is checked before iterating.
                     if (removeErrors != null && removeErrors.Count > 0)
                     {
@@ -114,7 +114,7 @@ namespace tormedex.src.Facade
 
                 if (newLicensePlates.Count > 0)
                 {
-                    var addErrors = await _licensePlateDevice.AddLicensePlate(device, newLicensePlates);
+                    var addErrors = await _licensePlateController.AddLicensePlate(device, newLicensePlates);
                     addErrors.ForEach(error =>
                     {
                         AppLogger.SendLog(ClassName, $"{error.ErrorMessageCode} - {error.ExceptionMessage} - Pessoa: {error.PersonId}", LogType.ERROR, device.Id);
@@ -154,7 +154,7 @@ namespace tormedex.src.Facade
                 // every plate.
                 List<LicensePlateApi>? licensePlateList = isRemoveAll ? null : new List<LicensePlateApi>(1) { new LicensePlateApi { LicensePlate = licensePlate ?? string.Empty } };
 
-                List<ErrorCommandItem>? errors = await _licensePlateDevice.RemoveLicensePlate(device, licensePlateList, isRemoveAll);
+                List<ErrorCommandItem>? errors = await _licensePlateController.RemoveLicensePlate(device, licensePlateList, isRemoveAll);
 
                 if (errors == null || errors.Count == 0)
                     return CommandProcessingResult.Ok();

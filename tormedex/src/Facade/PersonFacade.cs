@@ -265,8 +265,8 @@ public class PersonFacade : ICommandHandler, IEmployeeLoadHandler
         {
             var hikDevice = (Device)device;
             var peopleDevice = await _personController.GetPerson(hikDevice, command.Parameter);
-            var person = !string.IsNullOrEmpty(command.Parameter) ? int.Parse(command.Parameter) : 0;
-            var peopleApi = await _personService.GetPersonAsync(hikDevice.Id, person);
+            var personId = !string.IsNullOrEmpty(command.Parameter) ? int.Parse(command.Parameter) : 0;
+            var peopleApi = await _personService.GetPersonAsync(hikDevice.Id, personId);
 
             if (peopleDevice != null && peopleDevice.Count > 0 && peopleApi != null && peopleApi.Count > 0)
             {
@@ -314,16 +314,16 @@ public class PersonFacade : ICommandHandler, IEmployeeLoadHandler
                 List<People> peopleUpdated;
                 
                 // CASO TENHA PASSADO O PERSONID, VERIFICA E SINCRONIZA EXCLUSIVAMENTE ESSE CADASTRO
-                if (person > 0)
+                if (personId > 0)
                 {
-                    var personSelected = peopleDevice.FirstOrDefault(p => p.PersonId.Equals(person.ToString()));
+                    var personSelected = peopleDevice.FirstOrDefault(p => p.PersonId.Equals(personId.ToString()));
                     if (personSelected != null)
                     {
                         listPeople.People = new List<People>(1)
                         {
                             new People
                             {
-                                PersonId = person,
+                                PersonId = personId,
                                 HasFacialBiometrics = personSelected.AmountFaces > 0 ? "S" : "N",
                                 HasFingerprintBiometrics = personSelected.AmountFingerprints > 0 ? "S" : "N"
                             }
@@ -332,7 +332,7 @@ public class PersonFacade : ICommandHandler, IEmployeeLoadHandler
                         peopleUpdated = await this._peopleDeviceService.PostListPeopleAsync(listPeople);
                     }
                     else
-                        return CommandProcessingResult.Fail($"O cadastro da pessoa {person} não foi encontrado no dispositivo!");
+                        return CommandProcessingResult.Fail($"O cadastro da pessoa {personId} não foi encontrado no dispositivo!");
                 }
                 else
                 {

@@ -13,7 +13,7 @@ public static class CommandHandlerRegistry
     /// all of them. An unlisted pair has no entry, so lookups on it fail or find nothing. Adding a
     /// duplicate key throws when the dictionary is built.
     /// </summary>
-    public static Dictionary<(SystemModule SystemModule, int Distributor), Type> GetMappings() =>
+    public static Dictionary<(SystemModule SystemModule, int CommandCode), Type> GetMappings() =>
         new()
         {
             { (SystemModule.AkitaSoft, (int)DeviceCommandType.GetSingleFingerprint), typeof(FingerprintBiometricsFacade) },

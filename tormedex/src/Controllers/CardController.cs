@@ -18,11 +18,11 @@ namespace tormedex.src.Controllers
     /// </summary>
     public class CardController
     {
-        private ICardService hg;
+        private ICardService _cardService;
         private const string ClassName = "CardController";
         public CardController(ICardService cardService)
         {
-            hg = cardService;
+            _cardService = cardService;
         }        
 
         #region Card Methods
@@ -145,7 +145,7 @@ namespace tormedex.src.Controllers
                         };
                         // Status is overwritten per card; any card's error marks the result as
                         // an error below.
-                        status = await hg.PutCardAsync(device, cardAdd);
+                        status = await _cardService.PutCardAsync(device, cardAdd);
 
                         if (status != null)
                         {
@@ -205,14 +205,14 @@ namespace tormedex.src.Controllers
         {
             try
             {
-                var fistPerson = personCardList.FirstOrDefault();
-                var personId = fistPerson.Key;
-                var cardPersonList = fistPerson.Value;
+                var firstPerson = personCardList.FirstOrDefault();
+                var personId = firstPerson.Key;
+                var cardPersonList = firstPerson.Value;
 
                 var cardRemove = new RemoveCardRequest();
                 cardRemove.DeleteCard.CardList = cardPersonList.Select(cardCode => new CardRequest.CardListItem() { CardCode = cardCode }).ToList();
 
-                return await hg.DeleteCardAsync(device, cardRemove);
+                return await _cardService.DeleteCardAsync(device, cardRemove);
             }
             catch (Exception ex)
             {
@@ -254,7 +254,7 @@ namespace tormedex.src.Controllers
                     }                    
                     // A null response throws here and is caught below, returning whatever pages
                     // were already read.
-                    var cardResult = (await hg.GetCardAsync(device, getCardRequest)).ResultSearch;
+                    var cardResult = (await _cardService.GetCardAsync(device, getCardRequest)).ResultSearch;
 
                     if (cardResult != null && cardResult.AmountResults > 0)
                     {

@@ -41,7 +41,7 @@ public class CommandController(ICommandService commandService, IEmployeeService 
             // commands run.
             if (AppConfig.Instance.SystemModule == SystemModule.PontoSoft)
             {
-                EmployeeChargeHook(devices);
+                EmployeeLoadHook(devices);
             }
         }
         catch (Exception exception)
@@ -143,7 +143,7 @@ public class CommandController(ICommandService commandService, IEmployeeService 
         commandManager.Start(listDevices);
     }
 
-    private void EmployeeChargeHook(List<Device> devices)
+    private void EmployeeLoadHook(List<Device> devices)
     {
         var listDevices = devices.Cast<DeviceCommon>().ToList();
 

@@ -1000,7 +1000,7 @@ public class DeviceController
     {
         try
         {
-            List<string> EventPicturesPath = new List<string>();
+            List<string> eventPicturesPath = new List<string>();
 
             // Images are written to disk before any JSON or XML event is handled, so the events
             // from this post can reference the saved file paths.
@@ -1009,7 +1009,7 @@ public class DeviceController
                 // All images in one post share this second-resolution stamp. The file names are
                 // told apart only by the fractional-second suffix taken at write time.
                 string dateNowForPictureName = DateTime.Now.ToString("s").Replace(":", "_");
-                // Each image is copied before the next, so EventPicturesPath is complete when it
+                // Each image is copied before the next, so eventPicturesPath is complete when it
                 // is joined into an event below.
                 imgList.ForEach(image =>
                 {
@@ -1021,7 +1021,7 @@ public class DeviceController
                         using (FileStream capturedVehicle = new FileStream(fullFileName, FileMode.OpenOrCreate, FileAccess.Write, FileShare.None)) //This will create file if not created and open at the same time
                         {
                             img.CopyTo(capturedVehicle);
-                            EventPicturesPath.Add(fullFileName);
+                            eventPicturesPath.Add(fullFileName);
                         }
                     }
                 });
@@ -1034,10 +1034,10 @@ public class DeviceController
                 // *********************************************** //
                 if (p.Key == PayloadType.JSON)
                 {
-                    foreach (string mj in p.Value)
+                    foreach (string content in p.Value)
                     {
                         // Transforma o JSON com a informação do evento para uma linguagem JSON programavel
-                        dynamic payloadJson = JsonConvert.DeserializeObject(mj);
+                        dynamic payloadJson = JsonConvert.DeserializeObject(content);
 
                         // Verifica se é JSON diferente de nulo
                         if (payloadJson != null && payloadJson?.ipAddress != null)
@@ -1064,7 +1064,7 @@ public class DeviceController
                                     // Para o evento dos demais modelos (AccessControlEventResponse)
                                     if (device.DeviceOperationMode == DeviceOperationType.LprVehicle && isDSTCG405Eevent)
                                     {
-                                        VehicleAccessEventResponse? vehicularEvent = JsonConvert.DeserializeObject<VehicleAccessEventResponse>(mj);
+                                        VehicleAccessEventResponse? vehicularEvent = JsonConvert.DeserializeObject<VehicleAccessEventResponse>(content);
                                         if (vehicularEvent != null)
                                         {
                                             await _eventController.SaveEventRegistration(device, vehicularEvent);
@@ -1072,7 +1072,7 @@ public class DeviceController
                                     }
                                     else
                                     {
-                                        AccessControlEventResponse? accessControlEvent = JsonConvert.DeserializeObject<AccessControlEventResponse>(mj);
+                                        AccessControlEventResponse? accessControlEvent = JsonConvert.DeserializeObject<AccessControlEventResponse>(content);
                                         if (accessControlEvent != null && accessControlEvent.AccessController != null)
                                         {
                                             // Verifica se realmente é o evento de acesso e se está com os dados corretos
@@ -1092,7 +1092,7 @@ public class DeviceController
                                             {
                                                 if (ISAPIEventTransaction.IsImplementedEvents(accessControlEvent.AccessController.MinorEventType))
                                                 {
-                                                    accessControlEvent.EventPicturesPath = string.Join(Environment.NewLine, EventPicturesPath);
+                                                    accessControlEvent.EventPicturesPath = string.Join(Environment.NewLine, eventPicturesPath);
                                                     await _eventController.SaveEventRegistration(device, accessControlEvent);
                                                 }
                                             }
@@ -1121,12 +1121,12 @@ public class DeviceController
                 // *********************************************** //
                 else if (p.Key == PayloadType.XML)
                 {
-                    foreach (string mj in p.Value)
+                    foreach (string content in p.Value)
                     {
                         var xmlDoc = new System.Xml.XmlDocument();
                         // LoadXml throws on malformed XML, and the outer catch then abandons the
                         // remaining parts of this payload.
-                        xmlDoc.LoadXml(mj);
+                        xmlDoc.LoadXml(content);
                         var ipAddressNode = xmlDoc.SelectSingleNode("//ipAddress");
                         string? ipAddress = ipAddressNode?.InnerText;
 
@@ -1143,24 +1143,24 @@ public class DeviceController
                                 if (device.DeviceDetails?.Model == "iDS-2CD7A46G0/P-IZHS")
                                 {
                                     XmlSerializer serializer = new XmlSerializer(typeof(AccessEventANPRResponse));
-                                    using (StringReader reader = new StringReader(mj))
+                                    using (StringReader reader = new StringReader(content))
                                     {
                                         try
                                         {
-                                            AccessEventANPRResponse? afEventResult = (AccessEventANPRResponse?)serializer.Deserialize(reader);
-                                            if (afEventResult != null)
+                                            AccessEventANPRResponse? anprEvent = (AccessEventANPRResponse?)serializer.Deserialize(reader);
+                                            if (anprEvent != null)
                                             {
-                                                afEventResult.EventPicturesPath = string.Join(Environment.NewLine, EventPicturesPath);
+                                                anprEvent.EventPicturesPath = string.Join(Environment.NewLine, eventPicturesPath);
                                                 // An ANPR event without an access time or a plate is
                                                 // skipped, and the continue moves on to the next XML
                                                 // part.
-                                                if (string.IsNullOrEmpty(afEventResult.AccessDateTime) || string.IsNullOrEmpty(afEventResult.ANPR?.LicensePlate))
+                                                if (string.IsNullOrEmpty(anprEvent.AccessDateTime) || string.IsNullOrEmpty(anprEvent.ANPR?.LicensePlate))
                                                 {
-                                                    AppLogger.SendLog(ClassName, $"O evento recebido ({afEventResult.ANPR?.LicensePlate}) - parece não ser evento de acesso ou não possui as informações (data/hora, placa, etc) necessárias para validação do acesso!", LogType.INFORMATION);
+                                                    AppLogger.SendLog(ClassName, $"O evento recebido ({anprEvent.ANPR?.LicensePlate}) - parece não ser evento de acesso ou não possui as informações (data/hora, placa, etc) necessárias para validação do acesso!", LogType.INFORMATION);
                                                     continue;
                                                 }
 
-                                                await _eventController.SaveEventRegistration(device, afEventResult);
+                                                await _eventController.SaveEventRegistration(device, anprEvent);
                                             }
                                         }
                                         catch (Exception innerException)

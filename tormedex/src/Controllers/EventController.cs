@@ -84,14 +84,14 @@ namespace tormedex.src.Controllers
                 AppLogger.SendLog(ClassName, $"Status validação: {validationResponse?.AccessStatus} - {validationMessage}. ID do evento no dispositivo: {accessController.EventId}", LogType.DEBUG, device.Id);
 
                 // The flag is true whenever the returned status is anything other than 1,
-                // including a null response; despite its name, a true value marks the access as
-                // rejected and is reported to the terminal as "failed".
-                bool accessSuccess = validationResponse?.AccessStatus != 1;
+                // including a null response; a true value marks the access as rejected and is
+                // reported to the terminal as "failed".
+                bool accessDenied = validationResponse?.AccessStatus != 1;
 
                 // A rejected access is parked in the shared InvalidAccess list so the later save
                 // of the same event can reuse the status returned by the validation service
                 // instead of deriving one from the terminal's event code.
-                if (accessSuccess)
+                if (accessDenied)
                 {
                     // The parked copy keeps its time only to the minute, in the "yyyy-MM-ddTHH:mm"
                     // form that SaveEventRegistration builds for its lookup; both sides must use
@@ -116,7 +116,7 @@ namespace tormedex.src.Controllers
                     {
                         AccessEvent = new RemoteCheckRequest.AccessValidation()
                         {
-                            AccessSuccess = accessSuccess ? "failed" : "success",
+                            AccessSuccess = accessDenied ? "failed" : "success",
                             EventId = accessController.EventId,
                             Message = validationMessage
                         }
@@ -337,14 +337,14 @@ namespace tormedex.src.Controllers
             {
                 // The date must be exactly "dd/MM/yyyy" with invariant culture; for example
                 // "05/03/2024" is read as 5 March.
-                var isValidStartDateTimeStr = DateTime.TryParseExact(
+                var isValidStartDateTime = DateTime.TryParseExact(
                     startDateFilter,
                     "dd/MM/yyyy",
                     CultureInfo.InvariantCulture,
                     DateTimeStyles.None,
-                    out DateTime startDateTimeStr);
+                    out DateTime startDateTime);
 
-                if (!isValidStartDateTimeStr)
+                if (!isValidStartDateTime)
                 {
                     AppLogger.SendLog(ClassName, $"Não foi possível formatar a data \"{startDateFilter}\" para o formato esperado \"dd/MM/yyyy\", pois provavelmente o formato de data do computador está diferente!", LogType.WARNING);
                     return CommandProcessingResult.Fail("Falha ao formatar a data parametrizada! Insira a data no formato \"dd/MM/yyyy\"!", "Erro ao formatar a data!");
@@ -353,12 +353,12 @@ namespace tormedex.src.Controllers
                 // The timezone is read as minutes from UTC, and a missing value gives UTC. For
                 // example, a timezone of -180 turns midnight on the start date into
                 // "…T00:00:00-03:00".
-                DateTimeOffset startDateTimeStrOffset = new DateTimeOffset(startDateTimeStr, TimeSpan.FromMinutes(device.Timezone.GetValueOrDefault()));
-                var startDateFilterStr = startDateTimeStrOffset.ToString("yyyy-MM-ddTHH:mm:sszzz");
+                DateTimeOffset startDateTimeOffset = new DateTimeOffset(startDateTime, TimeSpan.FromMinutes(device.Timezone.GetValueOrDefault()));
+                var startDateFilterStr = startDateTimeOffset.ToString("yyyy-MM-ddTHH:mm:sszzz");
                 // The end bound uses the host's local offset, not the device timezone.
-                var endtDateFilterStr = DateTimeOffset.Now.ToString("yyyy-MM-ddTHH:mm:sszzz");
+                var endDateFilterStr = DateTimeOffset.Now.ToString("yyyy-MM-ddTHH:mm:sszzz");
 
-                accessEvents = await AccessEventPagination(device, startDateFilterStr, endtDateFilterStr);
+                accessEvents = await AccessEventPagination(device, startDateFilterStr, endDateFilterStr);
             }
             catch (Exception e)
             {
@@ -429,7 +429,7 @@ namespace tormedex.src.Controllers
         /// Queries each valid minor event type separately and pages through the results. A failure
         /// on one type is logged, and the events gathered so far are kept.
         /// </summary>
-        private async Task<List<AccessEvent.AccessEventList>> AccessEventPagination(Device device, string startDateFilter, string endtDateFilter)
+        private async Task<List<AccessEvent.AccessEventList>> AccessEventPagination(Device device, string startDateFilter, string endDateFilter)
         {
             List<AccessEvent.AccessEventList> accessEvents = new();
             var accessEventList = ISAPIEventTransaction.GetValidAccessEvent();
@@ -456,7 +456,7 @@ namespace tormedex.src.Controllers
                                 MajorEventType = 5,
                                 MinorEventType = eventType,
                                 StartDateFilter = startDateFilter,
-                                EndDateFilter = endtDateFilter
+                                EndDateFilter = endDateFilter
                             }
                         };
 

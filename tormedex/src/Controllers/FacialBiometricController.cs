@@ -23,11 +23,11 @@ namespace tormedex.src.Controllers;
 /// </summary>
 public class FacialBiometricController
 {
-    private IFacialBiometricsService hx;
+    private IFacialBiometricsService _biometricsService;
     private const string ClassName = "FacialBiometricController";
     public FacialBiometricController(IFacialBiometricsService biometricsService)
     {
-        hx = biometricsService;
+        _biometricsService = biometricsService;
     }
 
     /// <summary>
@@ -72,7 +72,7 @@ public class FacialBiometricController
                       imageBytes }
                 };
 
-                GenericResponseJson status = await hx.PutFaceAsync(device, imageObject);
+                GenericResponseJson status = await _biometricsService.PutFaceAsync(device, imageObject);
                 // A null reply is only logged. It is not added to messageByError, so it is not
                 // counted in the error totals below.
                 if (status == null)
@@ -157,7 +157,7 @@ public class FacialBiometricController
                     PersonId = personId,
                 };
 
-                var response = await hx.GetFacesAsync(device, request);
+                var response = await _biometricsService.GetFacesAsync(device, request);
                 // A null reply, an empty page or a failing one ends the paging through the break
                 // below. The faces gathered so far are still returned.
                 if (response != null && response.AmountResults > 0)
@@ -199,7 +199,7 @@ public class FacialBiometricController
                 {
                     // Each image is downloaded separately from the URL the device listed. A
                     // failure here is logged and skips only this face.
-                    using Stream faceImage = await hx.GetFaceFromUrlAsync(device, face.UrlFaceImage);
+                    using Stream faceImage = await _biometricsService.GetFaceFromUrlAsync(device, face.UrlFaceImage);
                     if (faceImage != null)
                     {
                         MemoryStream ms = new MemoryStream();
@@ -252,7 +252,7 @@ public class FacialBiometricController
                 });
             });
 
-            GenericResponseJson response = await hx.DeleteFaceAsync(device, request);
+            GenericResponseJson response = await _biometricsService.DeleteFaceAsync(device, request);
 
             // Success needs both Status 1 and SubStatus "ok", the same rule used when adding
             // faces.
@@ -282,7 +282,7 @@ public class FacialBiometricController
     public async Task<string> GetFaceRemotelyAsync(Device device)
     {
         string exceptionMessage = "Resposta nula ou inválida do dispositivo durante a captura da face remotamente!";
-        MimeDataResponse mimeFace = await hx.CaptureFaceRemotely(device, new AddFaceRemotelyRequest());
+        MimeDataResponse mimeFace = await _biometricsService.CaptureFaceRemotely(device, new AddFaceRemotelyRequest());
         // Without a stream and a content type there is nothing to parse. Execution then falls
         // through to the throw at the end of the method.
         if (mimeFace == null || mimeFace.Stream == null || string.IsNullOrWhiteSpace(mimeFace.ContentType))
@@ -337,22 +337,22 @@ public class FacialBiometricController
                             {
                                 // The whole buffered reply is read into one array so that
                                 // boundaries can be located by byte offset.
-                                byte[] modifieredPayload = binaryReader.ReadBytes((int)memoryStream.Length);
+                                byte[] payloadBytes = binaryReader.ReadBytes((int)memoryStream.Length);
 
-                                int boundaryIndex = MultipartDataHelper.FindBoundary(modifieredPayload, boundaryBytes, 0);
+                                int boundaryIndex = MultipartDataHelper.FindBoundary(payloadBytes, boundaryBytes, 0);
 
                                 while (boundaryIndex != -1)
                                 {
                                     // A section begins right after the boundary bytes and ends
                                     // where the next boundary starts.
                                     int sectionStart = boundaryIndex + boundaryBytes.Length;
-                                    int nextBoundaryIndex = MultipartDataHelper.FindBoundary(modifieredPayload, boundaryBytes, sectionStart);
+                                    int nextBoundaryIndex = MultipartDataHelper.FindBoundary(payloadBytes, boundaryBytes, sectionStart);
 
                                     if (nextBoundaryIndex != -1)
                                     {
                                         // Only the bytes between the two boundaries are taken,
                                         // which are the section headers plus the body.
-                                        byte[] sectionBytes = modifieredPayload.Skip(sectionStart).Take(nextBoundaryIndex - sectionStart).ToArray();
+                                        byte[] sectionBytes = payloadBytes.Skip(sectionStart).Take(nextBoundaryIndex - sectionStart).ToArray();
                                         string sectionString = Encoding.UTF8.GetString(sectionBytes);
                                         if (sectionString.Contains("image/jpeg"))
                                         {
@@ -408,9 +408,9 @@ public class FacialBiometricController
 
                         // For the other models the standard multipart reader splits the parts,
                         // using the boundary from the header.
-                        var reader2 = new MultipartReader(boundary, memoryStream);
+                        var multipartReader = new MultipartReader(boundary, memoryStream);
                         MultipartSection section;
-                        while ((section = await reader2.ReadNextSectionAsync()) != null)
+                        while ((section = await multipartReader.ReadNextSectionAsync()) != null)
                         {
                             try
                             {

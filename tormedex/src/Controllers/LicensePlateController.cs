@@ -219,15 +219,15 @@ namespace tormedex.src.Controllers
                         // is parsed into its own type.
                         if(model.Equals("DS-TCG405-E") || model.Equals("DS-TCG406-E"))
                         {
-                            var getLisencePlateResponse = await _licensePlateService.GetLicensePlateAsync<GetLicensePlateResponse>(device, licensePlateRequest);
+                            var getLicensePlateResponse = await _licensePlateService.GetLicensePlateAsync<GetLicensePlateResponse>(device, licensePlateRequest);
 
-                            if(getLisencePlateResponse != null && getLisencePlateResponse.LicensePlateInfoList != null && getLisencePlateResponse.LicensePlateInfoList.AmountResults > 0)
+                            if(getLicensePlateResponse != null && getLicensePlateResponse.LicensePlateInfoList != null && getLicensePlateResponse.LicensePlateInfoList.AmountResults > 0)
                             {
-                                counter = getLisencePlateResponse.LicensePlateInfoList.TotalResults;
-                                paginationIndex += getLisencePlateResponse.LicensePlateInfoList.AmountResults;
+                                counter = getLicensePlateResponse.LicensePlateInfoList.TotalResults;
+                                paginationIndex += getLicensePlateResponse.LicensePlateInfoList.AmountResults;
                                 searchId++;
 
-                                foreach (var item in getLisencePlateResponse.LicensePlateInfoList.LicensePlateInfo)
+                                foreach (var item in getLicensePlateResponse.LicensePlateInfoList.LicensePlateInfo)
                                 {
                                     listLicensePlate.Add(new LicensePlateApi
                                     {
@@ -249,15 +249,15 @@ namespace tormedex.src.Controllers
                         }
                         else
                         {
-                            var getLisencePlateResponse = await _licensePlateService.GetLicensePlateAsync<GetLicensePlateANPRResponse>(device, licensePlateRequest);
+                            var getLicensePlateResponse = await _licensePlateService.GetLicensePlateAsync<GetLicensePlateANPRResponse>(device, licensePlateRequest);
 
-                            if (getLisencePlateResponse != null && getLisencePlateResponse.AmountResults > 0)
+                            if (getLicensePlateResponse != null && getLicensePlateResponse.AmountResults > 0)
                             {
-                                counter = getLisencePlateResponse.TotalResults;
-                                paginationIndex += getLisencePlateResponse.AmountResults;
+                                counter = getLicensePlateResponse.TotalResults;
+                                paginationIndex += getLicensePlateResponse.AmountResults;
                                 searchId++;
 
-                                foreach (var item in getLisencePlateResponse.LicensePlateInfoList)
+                                foreach (var item in getLicensePlateResponse.LicensePlateInfoList)
                                 {
                                     listLicensePlate.Add(new LicensePlateApi
                                     {

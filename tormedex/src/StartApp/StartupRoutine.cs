@@ -26,7 +26,7 @@ namespace tormedex.src.StartApp {
     /// </summary>
     public class StartupRoutine {
         private const string ClassName = "StartupRoutine";
-        private IHost Builder;
+        private IHost AppHost;
 
         /// <summary>
         /// Método responsável pelas rotinas de inicialização/criação do serviço
@@ -43,7 +43,7 @@ namespace tormedex.src.StartApp {
             }
 
             // Faz a Injeção de Dependências e contrução do Host em memória
-            IHost builder = DependencyInjector.CreateHostBuilder()
+            IHost host = DependencyInjector.CreateHostBuilder()
             .SecurityLibInjections()
             .CommonLibInjections()
             .PelneniaLibInjections()
@@ -52,7 +52,7 @@ namespace tormedex.src.StartApp {
 
             // The chained library injections must all be applied before Build, because the
             // container can't be changed afterwards.
-            Builder = builder;
+            AppHost = host;
 
             Start();
         }
@@ -62,9 +62,9 @@ namespace tormedex.src.StartApp {
         /// </summary>
         public void Start() {
             try {
-                // Covers Start being called directly before Initialize has set Builder. Build
+                // Covers Start being called directly before Initialize has set AppHost. Build
                 // itself returns a host or throws.
-                if (Builder == null) {
+                if (AppHost == null) {
                     string message = "Não foi possível construir/injetar as dependências do serviço! A aplicação será encerrada!";
                     AppLogger.SendLog(ClassName, message);
                     Console.WriteLine(message);
@@ -74,7 +74,7 @@ namespace tormedex.src.StartApp {
 
                 // One scope serves every startup routine, so the scoped services resolved here
                 // share instances and stay alive while the host runs.
-                var serviceProvider = Builder.Services.CreateScope().ServiceProvider;
+                var serviceProvider = AppHost.Services.CreateScope().ServiceProvider;
 
                 // This service's configuration starts first, then the library configurations. The
                 // database is ensured before commands and device operations begin.
@@ -98,7 +98,7 @@ namespace tormedex.src.StartApp {
 
                 // Blocks until the host shuts down, so Initialize, and Main's loop after it, wait
                 // here. Any exception above is logged with its message only, and Start returns.
-                Builder.Run();
+                AppHost.Run();
             } catch (Exception e) {
                 Console.WriteLine($"Ocorreu uma exceção na inicialização das rotinas principais: {e.Message}");
                 AppLogger.SendLog(ClassName, $"Ocorreu uma exceção na inicialização das rotinas principais: {e.Message}");

@@ -116,8 +116,7 @@ namespace tormedex.src.Controllers
                     }
                     else
                     {
-                        const string TAG = ClassName;
-                        AppLogger.SendLog(TAG, $"Não foi possível remover do dispositivo a lista de cartões da pessoa {personId}. {responseJson?.Status} - {responseJson?.SubStatusMessage}", security_gear_lib_api.src.Enumerators.LogType.WARNING, device.Id);
+                        AppLogger.SendLog(ClassName, $"Não foi possível remover do dispositivo a lista de cartões da pessoa {personId}. {responseJson?.Status} - {responseJson?.SubStatusMessage}", security_gear_lib_api.src.Enumerators.LogType.WARNING, device.Id);
                         return responseJson;
                     }
                 }
@@ -167,8 +166,7 @@ namespace tormedex.src.Controllers
                     }
                     catch (Exception ex)
                     {
-                        const string TAG = ClassName;
-                        AppLogger.SendLog(TAG, $"Exceção ao adicionar o cartão {cardCode} ao cadastro da pessoa {personId} no equipamento. {ex}", security_gear_lib_api.src.Enumerators.LogType.ERROR, 0);
+                        AppLogger.SendLog(ClassName, $"Exceção ao adicionar o cartão {cardCode} ao cadastro da pessoa {personId} no equipamento. {ex}", security_gear_lib_api.src.Enumerators.LogType.ERROR, 0);
                         cardErrors.AppendLine($"{cardCode} - {ex.Message}");
                     }
                 }
@@ -185,9 +183,8 @@ namespace tormedex.src.Controllers
             }
             catch (Exception ex)
             {
-                const string TAG = ClassName;
                 var errorMessage = $"Exceção ao tentar remover/adicionar os cartões! {ex}";
-                AppLogger.SendLog(TAG, errorMessage, security_gear_lib_api.src.Enumerators.LogType.ERROR, 0);
+                AppLogger.SendLog(ClassName, errorMessage, security_gear_lib_api.src.Enumerators.LogType.ERROR, 0);
                 // Exceptions before any response still return a non-null ERROR result.
                 if (status == null)
                     status = new GenericResponseJson();
@@ -216,8 +213,7 @@ namespace tormedex.src.Controllers
             }
             catch (Exception ex)
             {
-                const string TAG = ClassName;
-                AppLogger.SendLog(TAG, $"Exceção ao remover os cartões! {ex}", security_gear_lib_api.src.Enumerators.LogType.ERROR, device.Id);
+                AppLogger.SendLog(ClassName, $"Exceção ao remover os cartões! {ex}", security_gear_lib_api.src.Enumerators.LogType.ERROR, device.Id);
                 return null;
             }
         }
@@ -271,13 +267,11 @@ namespace tormedex.src.Controllers
                             cardList.Add(cardDetails.CardCode, cardDetails.CardType);
                         }
 
-                        const string TAG = ClassName;
-                        AppLogger.SendLog(TAG, $"Total de {totalResults} cartões para essa consulta e {paginationIndex} nessa paginação", security_gear_lib_api.src.Enumerators.LogType.DEBUG, device.Id);
+                        AppLogger.SendLog(ClassName, $"Total de {totalResults} cartões para essa consulta e {paginationIndex} nessa paginação", security_gear_lib_api.src.Enumerators.LogType.DEBUG, device.Id);
                     }
                     else
                     {
-                        const string TAG = ClassName;
-                        AppLogger.SendLog(TAG, $"Não há cartões no equipamento de acordo com a busca configurada!", security_gear_lib_api.src.Enumerators.LogType.DEBUG, device.Id);
+                        AppLogger.SendLog(ClassName, $"Não há cartões no equipamento de acordo com a busca configurada!", security_gear_lib_api.src.Enumerators.LogType.DEBUG, device.Id);
                         // An empty page ends the loop, so a shrinking total cannot cause an
                         // endless request cycle.
                         break;
@@ -286,8 +280,7 @@ namespace tormedex.src.Controllers
             }
             catch (Exception ex)
             {
-                const string TAG = ClassName;
-                AppLogger.SendLog(TAG, $"Exceção ao obter os cartões cadastrados no dispositivo! {ex}", security_gear_lib_api.src.Enumerators.LogType.ERROR, device.Id);
+                AppLogger.SendLog(ClassName, $"Exceção ao obter os cartões cadastrados no dispositivo! {ex}", security_gear_lib_api.src.Enumerators.LogType.ERROR, device.Id);
             }
 
             return cardList;

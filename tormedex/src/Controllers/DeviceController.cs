@@ -102,8 +102,7 @@ public class DeviceController
                                 //Sanitização
                                 if (string.IsNullOrWhiteSpace(device.IPAddress) || string.IsNullOrWhiteSpace(device.Login) || string.IsNullOrWhiteSpace(device.Password))
                                 {
-                                    var text = $"O dispositivo {device.Id} será removido da lista de gerenciamento pois algum dado cadastral [IP: {device.IPAddress}|Login:{device.Login}|Senha:{(string.IsNullOrWhiteSpace(device.Password) ? "" : "***")}] está nulo ou incorreto!";
-                                    AppLogger.SendLog(ClassName, text, LogType.FATAL, device.Id);
+                                    AppLogger.SendLog(ClassName, $"O dispositivo {device.Id} será removido da lista de gerenciamento pois algum dado cadastral [IP: {device.IPAddress}|Login:{device.Login}|Senha:{(string.IsNullOrWhiteSpace(device.Password) ? "" : "***")}] está nulo ou incorreto!", LogType.FATAL, device.Id);
                                     listDevice.Remove(device);
                                     continue;
                                 }
@@ -261,7 +260,6 @@ public class DeviceController
                                           $"Build: {deviceInfo.BuildVersion} | " +
                                           $"Salva Imagem Real Cadastro: {accessConfig?.AccessConfig?.SaveRegistrationImage}", LogType.INFORMATION, device.Id);
 
-                bool saveRegistrationImage = accessConfig?.AccessConfig?.SaveRegistrationImage ?? false;
                 device.DeviceDetails = new common_gear_lib_api.src.DTO.Responses.DeviceDetails()
                 {
                     FirmwareVersion = deviceInfo.FirmwareVersion,
@@ -269,7 +267,7 @@ public class DeviceController
                     BuildVersion = deviceInfo.BuildVersion,
                     Model = deviceInfo.Model,
                     SerialNumber = deviceInfo.SerialNumber,
-                    SaveRegistrationImage = saveRegistrationImage
+                    SaveRegistrationImage = accessConfig?.AccessConfig?.SaveRegistrationImage ?? false
                 };
             }
             else
@@ -787,7 +785,7 @@ public class DeviceController
                                         // not caught by the catch below.
                                         _ = Task.Run(async () =>
                                         {
-                                            string? boundary = MultipartDataHelper.GetBoundary(contentType.ToString());
+                                            string? boundary = MultipartDataHelper.GetBoundary(contentType);
                                             if (!string.IsNullOrWhiteSpace(boundary))
                                             {
                                                 // Filtro que ignora eventos anteriores à data de implantação do serviço

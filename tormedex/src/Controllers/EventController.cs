@@ -66,7 +66,7 @@ namespace tormedex.src.Controllers
                 // Without a configured direction, the access is treated as an entry ("E").
                 string accessStatus = !string.IsNullOrEmpty(device.AccessDirection) ? device.AccessDirection : "E";
 
-                var accessValidationService = _accessValidationService.PostAccessValidationAsync(new AccessValidation()
+                AccessValidationApiResponse validationResponse = await _accessValidationService.PostAccessValidationAsync(new AccessValidation()
                 {
                     DeviceId = device.Id,
                     AccessDateTime = accessDateTime,
@@ -74,8 +74,6 @@ namespace tormedex.src.Controllers
                     CardCode = cardCode,
                     Sequence = 1
                 });
-
-                AccessValidationApiResponse validationResponse = await accessValidationService;
 
                 // Runs of whitespace are collapsed so the message goes back to the terminal on a
                 // single line; a null message is replaced with a fixed text.
@@ -111,7 +109,7 @@ namespace tormedex.src.Controllers
 
                 // The terminal is always answered, whether the access was accepted or rejected, so
                 // it can finish the passage.
-                var remoteValidationEvent = _accessEventService.DeviceAccesEventCallbackAsync(device,
+                await _accessEventService.DeviceAccesEventCallbackAsync(device,
                     new RemoteCheckRequest()
                     {
                         AccessEvent = new RemoteCheckRequest.AccessValidation()
@@ -121,8 +119,6 @@ namespace tormedex.src.Controllers
                             Message = validationMessage
                         }
                     });
-
-                await remoteValidationEvent;
             }
             catch (Exception e)
             {
@@ -418,7 +414,7 @@ namespace tormedex.src.Controllers
             if (!eventIdsWithError.Any() && string.IsNullOrEmpty(exceptionMessage) && string.IsNullOrEmpty(errorMessage))
                 return CommandProcessingResult.Ok();
 
-            var idEvents = string.Join(", ", eventIdsWithError.Select(x => x));
+            var idEvents = string.Join(", ", eventIdsWithError);
             // This suffix is appended to every failure, even when the event ID list is empty.
             exceptionMessage += $"\"\n\" Exceção ao salvar os registros no banco de dados do serviço: [{idEvents}].";
             AppLogger.SendLog(ClassName, exceptionMessage, LogType.ERROR);

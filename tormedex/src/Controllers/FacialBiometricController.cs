@@ -77,8 +77,7 @@ public class FacialBiometricController
                 // counted in the error totals below.
                 if (status == null)
                 {
-                    string log = $"A resposta da ISAPI está nula e provavelmente a face da pessoa {personId} não foi carregada!";
-                    AppLogger.SendLog(ClassName, log, LogType.ERROR, device.Id);
+                    AppLogger.SendLog(ClassName, $"A resposta da ISAPI está nula e provavelmente a face da pessoa {personId} não foi carregada!", LogType.ERROR, device.Id);
                     continue;
                 }
                 else if (!status.SubStatusMessage.Equals("ok", StringComparison.OrdinalIgnoreCase) || status.Status != 1)

@@ -53,7 +53,7 @@ namespace tormedex.src.Controllers
                     // The errors returned by the removal are discarded, so a failed pre-delete
                     // does not stop the sends. A resend of an existing finger can then come back
                     // as the ReaderStatus 5 duplicate case.
-                    await RemoveFingerprintsAsync(device, [new GetPersonDetail() { PersonId = ((int)personId).ToString() }], fingersId);
+                    await RemoveFingerprintsAsync(device, [new GetPersonDetail() { PersonId = personId.ToString() }], fingersId);
                 }
             }
 

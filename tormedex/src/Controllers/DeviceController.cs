@@ -404,7 +404,7 @@ public class DeviceController
             var response = await _HikvisionService.ConfigureEventServerAsync(device, configRequest);
 
             // Only a Status of 1 counts as success. Any other reply, or a null one, returns false.
-            if (response is { Status: 1 }) return true;
+            if (response is { Status: (int)RequestStatus.OK }) return true;
         }
         catch (Exception ex)
         {
@@ -437,7 +437,7 @@ public class DeviceController
 
         // Success requires both Status 1 and a sub-status of "ok". SubStatusMessage is
         // dereferenced without a null check.
-        if (response == null || response.Status != 1 || !response.SubStatusMessage.Equals("ok", StringComparison.OrdinalIgnoreCase))
+        if (response == null || response.Status != (int)RequestStatus.OK || !response.SubStatusMessage.Equals("ok", StringComparison.OrdinalIgnoreCase))
         {
             AppLogger.SendLog(ClassName, $"Falha ao habilitar Attendance. Status: {response?.Status}|subStatus: {response?.SubStatusMessage}|", LogType.WARNING);
             return false;
@@ -549,7 +549,7 @@ public class DeviceController
             accessConfig.AccessConfig.RemoteCheckEnabled = remoteCheck;
 
             var result = await _HikvisionService.PutAccessControlSettingsAsync(device, accessConfig);
-            if (result is { Status: 1 })
+            if (result is { Status: (int)RequestStatus.OK })
             {
                 AppLogger.SendLog(ClassName, $"A Validação Remota foi {(remoteCheck ? "ativada" : "desativada")} com sucesso no dispositivo", LogType.INFORMATION, device.Id);
 
@@ -584,7 +584,7 @@ public class DeviceController
         try
         {
             var resultRemoteCheck = await _HikvisionService.PutRemoteCheckSettingsAsync(device, remoteCheckSettings);
-            if (resultRemoteCheck != null && resultRemoteCheck.Status == 1)
+            if (resultRemoteCheck != null && resultRemoteCheck.Status == (int)RequestStatus.OK)
             {
                 AppLogger.SendLog(ClassName, $"A Validação Remota foi ativada com sucesso no dispositivo, com timeout de validação de {AppConfig.EventServerTimeout}", LogType.INFORMATION, device.Id);
             }
@@ -674,7 +674,7 @@ public class DeviceController
         try
         {
             var response = await _HikvisionService.TimeSyncAsync(device, requestBody);
-            if (response is { Status: 1 })
+            if (response is { Status: (int)RequestStatus.OK })
             {
                 AppLogger.SendLog(ClassName, $"Data/hora atualizados com sucesso!", LogType.INFORMATION, device.Id);
                 return CommandProcessingResult.Ok();

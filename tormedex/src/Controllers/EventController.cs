@@ -3,6 +3,7 @@ using telnodor.src.DTO.Requests;
 using telnodor.src.Services.AccessValidation;
 using telnodor.src.Services.ChangeArea;
 using common_gear_lib_api.src.Controllers;
+using common_gear_lib_api.src.Enumerators;
 using tormedex.src.DTO;
 using tormedex.src.Enumerators;
 using tormedex.src.Helper;
@@ -157,7 +158,7 @@ namespace tormedex.src.Controllers
                         DeviceId = device.Id,
                         AccessSectorId = device.AccessSector,
                         UtcOffset = device.Timezone,
-                        SynchronizationStatus = 0,
+                        SynchronizationStatus = EventSynchronizationStatus.Pending,
                         ErrorDescription = string.Empty
                     };
                 }
@@ -187,7 +188,7 @@ namespace tormedex.src.Controllers
                         DeviceId = device.Id,
                         AccessSectorId = device.AccessSector,
                         UtcOffset = device.Timezone,
-                        SynchronizationStatus = 0,
+                        SynchronizationStatus = EventSynchronizationStatus.Pending,
                         ErrorDescription = string.Empty
                     };
                 }
@@ -297,7 +298,7 @@ namespace tormedex.src.Controllers
                         DeviceId = device.Id,
                         AccessSectorId = device.AccessSector,
                         UtcOffset = device.Timezone,
-                        SynchronizationStatus = 0,
+                        SynchronizationStatus = EventSynchronizationStatus.Pending,
                         ErrorDescription = string.Empty
                     };
                 }
@@ -400,7 +401,7 @@ namespace tormedex.src.Controllers
                         // An empty plate, not NULL, lets the repository find an event saved before.
                         LicensePlate = string.Empty,
                         UtcOffset = device.Timezone,
-                        SynchronizationStatus = 0,
+                        SynchronizationStatus = EventSynchronizationStatus.Pending,
                         ErrorDescription = string.Empty
                     });
                 }

@@ -1,6 +1,7 @@
 using common_gear_lib_api.src.DTO.Responses.BiometricCommand;
 using common_gear_lib_api.src.Models;
 using tormedex.src.DTO;
+using tormedex.src.Enumerators;
 using tormedex.src.Exceptions;
 using tormedex.src.Helper;
 using tormedex.src.Helper.ObjectSerialization;
@@ -80,7 +81,7 @@ public class FacialBiometricController
                     AppLogger.SendLog(ClassName, $"A resposta da ISAPI está nula e provavelmente a face da pessoa {personId} não foi carregada!", LogType.ERROR, device.Id);
                     continue;
                 }
-                else if (!status.SubStatusMessage.Equals("ok", StringComparison.OrdinalIgnoreCase) || status.Status != 1)
+                else if (!status.SubStatusMessage.Equals("ok", StringComparison.OrdinalIgnoreCase) || status.Status != (int)RequestStatus.OK)
                 {
                     // Aqui só ajustará a mensagem de ERRO caso o sistema consiga identificar o SubStatus recebido
                     var entryFound = defaultMessageError.FirstOrDefault(entry => status.SubStatusMessage.Contains(entry.Key, StringComparison.OrdinalIgnoreCase));
@@ -255,7 +256,7 @@ public class FacialBiometricController
 
             // Success needs both Status 1 and SubStatus "ok", the same rule used when adding
             // faces.
-            if (response.Status == 1 && response.SubStatusMessage.Equals("ok", StringComparison.OrdinalIgnoreCase))
+            if (response.Status == (int)RequestStatus.OK && response.SubStatusMessage.Equals("ok", StringComparison.OrdinalIgnoreCase))
             {
                 AppLogger.SendLog(ClassName, $"Sucesso na exclusão da(s) {listPeople.Count} face(s) do dispositivo.", LogType.INFORMATION, device.Id);
                 return CommandProcessingResult.Ok();

@@ -2,6 +2,7 @@ namespace tormedex.src.Controllers
 {
     using common_gear_lib_api.src.Templates;
     using tormedex.src.DTO;
+    using tormedex.src.Enumerators;
     using tormedex.src.Exceptions;
     using tormedex.src.Helper.ObjectSerialization;
     using static tormedex.src.Mappings.Generics.UserData;
@@ -234,7 +235,7 @@ namespace tormedex.src.Controllers
                                 AppLogger.SendLog(ClassName, exceptionMessage, LogType.ERROR, device.Id);
                                 errors.Add(new ErrorCommandItem { PersonId = Int32.Parse(person.PersonId), ErrorMessageCode = $"Sem resposta da ISAPI!", ExceptionMessage = exceptionMessage });
                             }
-                            else if (response.Status != 1 || !response.SubStatusMessage.Equals("ok", StringComparison.OrdinalIgnoreCase))
+                            else if (response.Status != (int)RequestStatus.OK || !response.SubStatusMessage.Equals("ok", StringComparison.OrdinalIgnoreCase))
                             {
                                 AppLogger.SendLog(ClassName, $"Ocorreu um erro ao remover a(s) digital(ais) da pessoa {person.PersonId}. Status: {response.Status}|Message: {response.StatusMessage}|StatusMessage: {response.SubStatusMessage}", LogType.ERROR, device.Id);
                                 errors.Add(new ErrorCommandItem { PersonId = Int32.Parse(person.PersonId), ErrorMessageCode = response.StatusMessage, ExceptionMessage = response.SubStatusMessage });

@@ -6,6 +6,7 @@ using tormedex.src.Mappings.Responses;
 using tormedex.src.Mappings.Responses.DSTCG405E;
 using tormedex.src.Mappings.Responses.IDS2CD7A46G0PIZHS;
 using tormedex.src.DTO;
+using tormedex.src.Enumerators;
 using tormedex.src.Services.LicensePlate;
 using common_gear_lib_api.src.Templates;
 
@@ -86,7 +87,7 @@ namespace tormedex.src.Controllers
 
                 // A batch counts as accepted only when Status is 1 and StatusMessage is "OK",
                 // ignoring case. Any other response, or none at all, becomes an error item.
-                if (result == null || result.Status != 1 || !result.StatusMessage.Equals("OK", StringComparison.OrdinalIgnoreCase))
+                if (result == null || result.Status != (int)RequestStatus.OK || !result.StatusMessage.Equals("OK", StringComparison.OrdinalIgnoreCase))
                 {
                     // The wording is chosen by the size of the whole input list, not of this
                     // batch.
@@ -180,7 +181,7 @@ namespace tormedex.src.Controllers
             var result = await _licensePlateService.DeleteLicensePlateAsync(device, licensePlatesRemove);
 
             // Uses the same acceptance rule as for adding: Status 1 and "OK".
-            if (result == null || result.Status != 1 || !result.StatusMessage.Equals("OK", StringComparison.OrdinalIgnoreCase))
+            if (result == null || result.Status != (int)RequestStatus.OK || !result.StatusMessage.Equals("OK", StringComparison.OrdinalIgnoreCase))
                 error.Add(new ErrorCommandItem { ErrorMessageCode = "Falha ao excluir placa(s)", ExceptionMessage = result == null ? "Sem resposta ou retorno inválido do equipamento!" : $"Exclusão de placas com erro! {result.Status} - {result.StatusMessage} - {result.SubStatusMessage}" });
             else
                 SendLog(ClassName, $"Sucesso na exclusão das placas mencionadas acima!", LogType.INFORMATION, device.Id);

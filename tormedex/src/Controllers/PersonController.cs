@@ -84,7 +84,7 @@ public class PersonController(IPersonService personService, CardController cardC
             
                   // Success needs both Status 1 and SubStatusMessage "ok", compared without case.
                   // Anything else is treated as a rejection by the device.
-                  if (responseJson.Status == 1 && responseJson.SubStatusMessage.Equals("ok", StringComparison.OrdinalIgnoreCase))
+                  if (responseJson.Status == (int)RequestStatus.OK && responseJson.SubStatusMessage.Equals("ok", StringComparison.OrdinalIgnoreCase))
                   {
                      AppLogger.SendLog(ClassName,$"O cadastro da pessoa {person.PersonId} {(person.ExistsOnDevice ? "foi atualizado com sucesso no dispositivo" : "foi adicionado com sucesso no dispositivo")}", LogType.INFORMATION, device.Id);
 
@@ -203,7 +203,7 @@ public class PersonController(IPersonService personService, CardController cardC
             
             // Here either Status 1 or SubStatusMessage "ok" counts as success. This is looser than
             // the check in SynchronizePerson, which needs both.
-            if (responseJson.Status == 1 || responseJson.SubStatusMessage.ToLower().Equals("ok"))
+            if (responseJson.Status == (int)RequestStatus.OK || responseJson.SubStatusMessage.ToLower().Equals("ok"))
             {
                continue;
             }

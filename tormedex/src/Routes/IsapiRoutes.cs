@@ -46,7 +46,7 @@ namespace tormedex.src.Routes
 
         public const string PUT_REMOVE_FINGERPRINT = "/ISAPI/AccessControl/FingerPrint/Delete?format=json";
 
-        public const string PUT_REMOVE_FINGERPRINT_PROCCESS = "/ISAPI/AccessControl/FingerPrint/DeleteProcess?format=json";
+        public const string PUT_REMOVE_FINGERPRINT_PROCESS = "/ISAPI/AccessControl/FingerPrint/DeleteProcess?format=json";
 
         public const string POST_ADD_FACE_REMOTELY = "/ISAPI/AccessControl/CaptureFaceData";
 

@@ -35,14 +35,14 @@ public class IPAddressHelper {
     /// <summary>
     /// Método responsável por realizar a conversão dos IPs armazenados para o formato para comparação
     /// </summary>
-    /// <param name="localHostIp">IP armazenado no banco de dados da tabela "Device" do agent</param>
-    /// <param name="apiServerIp">IP do evento retornado pelo dispositivo</param>
+    /// <param name="storedIp">IP armazenado no banco de dados da tabela "Device" do agent</param>
+    /// <param name="eventIp">IP do evento retornado pelo dispositivo</param>
     /// <returns>True, caso os endereços IPs sejam iguais e false caso contrário</returns>
-    public static bool CompareIPAddress(string localHostIp, long apiServerIp) {
+    public static bool CompareIPAddress(string storedIp, long eventIp) {
         // Matches only when the stored address, padded per octet, parses to exactly the number
         // sent by the device. If the padded text is not numeric, TryParse fails and the result is
         // false.
-        if(long.TryParse(ConverterIpParaNumerico(localHostIp), out long localHostNumericIp) && localHostNumericIp == apiServerIp) {
+        if(long.TryParse(ConverterIpParaNumerico(storedIp), out long storedNumericIp) && storedNumericIp == eventIp) {
             return true;
         }
 

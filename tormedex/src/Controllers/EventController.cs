@@ -110,7 +110,7 @@ namespace tormedex.src.Controllers
 
                 // The terminal is always answered, whether the access was accepted or rejected, so
                 // it can finish the passage.
-                await _accessEventService.DeviceAccesEventCallbackAsync(device,
+                await _accessEventService.DeviceAccessEventCallbackAsync(device,
                     new RemoteCheckRequest()
                     {
                         AccessEvent = new RemoteCheckRequest.AccessValidation()

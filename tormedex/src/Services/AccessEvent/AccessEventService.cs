@@ -31,7 +31,7 @@ namespace tormedex.src.Services.AccessEvent
         /// <param name="device">Dados do dispositivo.</param>
         /// <param name="accessEvent">Dto de indentificação da pessoa.</param>
         /// <returns>Retorna uma resposta JSON</returns>
-        public async Task<GenericResponseJson> DeviceAccesEventCallbackAsync(Device device, RemoteCheckRequest accessEvent)
+        public async Task<GenericResponseJson> DeviceAccessEventCallbackAsync(Device device, RemoteCheckRequest accessEvent)
         {
             // remoteCheck answers a terminal's pending verification. It is sent as PUT with
             // format=json, so the reply is parsed as GenericResponseJson.

@@ -19,7 +19,7 @@ public interface IAccessEventService
    /// <param name="device">Dispositivo com as configurações de comunicação</param>
    /// <param name="accessEvent">Informações de acesso do usuário</param>
    /// <returns>Retorna AccessEventResponse caso tiver evento e GenericResponseJson caso não tiver.</returns>
-   Task<GenericResponseJson> DeviceAccesEventCallbackAsync(Device device, RemoteCheckRequest accessEvent);
+   Task<GenericResponseJson> DeviceAccessEventCallbackAsync(Device device, RemoteCheckRequest accessEvent);
 
    /// <summary>
    /// Obtém todos os eventos de acesso do dispositivo na data atual.

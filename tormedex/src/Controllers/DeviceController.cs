@@ -1208,7 +1208,7 @@ public class DeviceController
                         foreach (var device in devices.ToList())
                         {
                             // 🔹 Sincroniza a data/hora com o servidor central - TimeSync
-                            var cprTimeSync = await TimeSync(device);
+                            await TimeSync(device);
 
                             if (device.ConnectionStatus == ConnectionDeviceStatus.Online)
                             {

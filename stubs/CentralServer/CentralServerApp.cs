@@ -84,11 +84,7 @@ public static class CentralServerApp
                 ? Results.Json(new { token = store.IssueToken() })
                 : Results.Json(new { success = false, status = 401, message = "Login ou senha inválidos" }, statusCode: 401));
 
-        app.MapGet("/v1/apiInfo", () =>
-        {
-            store.CountApiInfoCall();
-            return Results.Json(store.ApiInfo);
-        });
+        app.MapGet("/v1/apiInfo", () => Results.Json(store.ApiInfo));
 
         app.MapGet("/v1/health", () =>
             Results.Json(new { status = "Healthy", checks = new[] { new { name = "store", status = "Healthy" } } }));

@@ -35,7 +35,6 @@ public class ServerStore
     public List<AccessValidation> Validations { get; } = new();
     public List<ChangeArea> AreaUpdates { get; } = new();
     public List<string> IssuedTokens { get; } = new();
-    public int ApiInfoCalls { get; private set; }
 
     public object Sync { get; } = new();
     private readonly HashSet<string> activeTokens = new();
@@ -64,10 +63,5 @@ public class ServerStore
     public void RevokeTokens()
     {
         lock (Sync) activeTokens.Clear();
-    }
-
-    public void CountApiInfoCall()
-    {
-        lock (Sync) ApiInfoCalls++;
     }
 }
